@@ -1,0 +1,7 @@
+namespace DE.Velmerix.Parser.A2L.Data.Xcp
+{
+    public abstract class CommunicationMode
+    {
+        internal CommunicationMode() { }
+    }
+}

@@ -1,0 +1,11 @@
+using log4net;
+
+namespace DE.Velmerix.Parser.A2L.Data.Xcp
+{
+    public class XcpOnTcp : XcpOnEthernet
+    {
+        internal XcpOnTcp()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace vc.cppcli.attributes.containers
+{
+  [global::System.AttributeUsageAttribute(global::System.AttributeTargets.Assembly, AllowMultiple=true)]
+  internal class CppInlineNamespaceAttribute : global::System.Attribute
+  {
+    public CppInlineNamespaceAttribute(string A_0)
+    {
+    }
+  }
+}

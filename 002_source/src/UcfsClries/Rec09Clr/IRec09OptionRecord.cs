@@ -1,0 +1,29 @@
+using DE.Velmerix.Library.Ucfs;
+
+namespace DE.Velmerix.Library.Ucfs.Rec09
+{
+    public class IRec09OptionRecord : IRec09Record
+    {
+        private void __dtor()
+        {
+        }
+
+        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    this.__dtor();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+                base.Dispose(false);
+        }
+    }
+}

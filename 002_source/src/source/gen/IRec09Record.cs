@@ -1,0 +1,145 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using std;
+
+namespace DE.Velmerix.Library.Ucfs.Rec09
+{
+  /// <summary>
+  /// <c>implemented by</c> any class that can parse an UCFS 2.2
+  /// document node.
+  /// </summary>
+  public class IRec09Record : IUcfsContent
+  {
+    private void __CleanupPrivate()
+    {
+    }
+    /// <summary>
+    /// <c>hide</c> Copies an array into a native array of USHORT
+    /// </summary>
+    /// <param name="arr">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.ArrToNat.arr
+    ///   Array to copy from
+    /// </param>
+    /// <param name="nat">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.ArrToNat.nat
+    ///   Pointer to array to copy to
+    /// </param>
+    /// <param name="len">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.ArrToNat.len
+    ///   Length of arr and nat
+    /// </param>
+    /// <returns>
+    /// <c>UcfsClr</c>.<c>void</c>
+    /// </returns>
+    protected unsafe void ArrToNat(ushort[] arr, ushort* nat, int len)
+    {
+      for (int i = 0; i < len; i++)
+      {
+        *(ushort*)(i * 2 + (byte*)nat) = arr[i];
+      }
+    }
+    /// <summary>
+    /// <c>hide</c> Copies an array into a native array of BYTE
+    /// </summary>
+    /// <param name="arr">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.ArrToNat.arr
+    ///   Array to copy from
+    /// </param>
+    /// <param name="nat">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.ArrToNat.nat
+    ///   Pointer to array to copy to
+    /// </param>
+    /// <param name="len">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.ArrToNat.len
+    ///   Length of arr and nat
+    /// </param>
+    /// <returns>
+    /// <c>UcfsClr</c>.<c>void</c>
+    /// </returns>
+    protected unsafe void ArrToNat(byte[] arr, byte* nat, int len)
+    {
+      for (int i = 0; i < len; i++)
+      {
+        *(byte*)(i + nat) = arr[i];
+      }
+    }
+    /// <summary>
+    /// <c>hide</c> Copies a native array of USHORT into an array
+    /// </summary>
+    /// <param name="nat">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.NatToArr.nat
+    ///   Srray to copy from
+    /// </param>
+    /// <param name="arr">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.NatToArr.arr
+    ///   Pointer to array to copy to
+    /// </param>
+    /// <param name="len">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.NatToArr.len
+    ///   Length of arr and nat
+    /// </param>
+    /// <returns>
+    /// <c>UcfsClr</c>.<c>void</c>
+    /// </returns>
+    protected unsafe void NatToArr(ushort* nat, ushort[] arr, int len)
+    {
+      for (int i = 0; i < len; i++)
+      {
+        arr[i] = *(ushort*)(i * 2 + (byte*)nat);
+      }
+    }
+    /// <summary>
+    /// <c>hide</c> Copies a native array of BYTE into an array
+    /// </summary>
+    /// <param name="nat">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.NatToArr.nat
+    ///   Srray to copy from
+    /// </param>
+    /// <param name="arr">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.NatToArr.arr
+    ///   Pointer to array to copy to
+    /// </param>
+    /// <param name="len">
+    /// <c>containing</c> <c>UcfsClr</c>.IRec09Record.NatToArr.len
+    ///   Length of arr and nat
+    /// </param>
+    /// <returns>
+    /// <c>UcfsClr</c>.<c>void</c>
+    /// </returns>
+    protected unsafe void NatToArr(byte* nat, byte[] arr, int len)
+    {
+      for (int i = 0; i < len; i++)
+      {
+        arr[i] = *(byte*)(i + nat);
+      }
+    }
+    /// <param name="A_0">
+    /// <c>containing</c> <c>UcfsClr</c>.<c>bool</c>
+    ///   *Unknown*
+    /// </param>
+    /// <returns>
+    /// <c>UcfsClr</c>.<c>void</c>
+    /// </returns>
+    [HandleProcessCorruptedStateExceptions]
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+    {
+      if (A_0)
+      {
+        try
+        {
+          __CleanupPrivate();
+        }
+        finally
+        {
+          base.Dispose(true );
+        }
+      }
+      else
+      {
+        base.Dispose(false);
+      }
+    }
+  }
+}

@@ -1,0 +1,938 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace DE.Velmerix.Library.Ucfs
+{
+    /// <summary>Callback delivering the result code, key and IV for a serial number.</summary>
+    public delegate Tuple<int, byte[], byte[]> AesCallbackDef(string serNo);
+
+    // Conversion from std::string to System.String.
+    internal sealed class UMarshaller
+    {
+        public static unsafe string StdToString(std.basic_string* input)
+        {
+            int count = *(int*)((byte*)input + 16);
+            sbyte* strPtr = (sbyte*)input;
+            if (*(uint*)((byte*)input + 20) >= 8u)
+            {
+                // the characters live outside the string object
+                strPtr = (sbyte*)*(int*)input;
+            }
+            return new string(strPtr, 0, count);
+        }
+
+        private UMarshaller()
+        {
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSContainer"/> class.</summary>
+    public class IUcfsContainer : IDisposable
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSContainer* container;
+        private IUcfsAesKey aeskey;
+
+        public unsafe IUcfsContainer(de.velmerix.lib.UCFS.IUCFSContainer* container, IUcfsAesKey aeskey)
+        {
+            if (container == null)
+            {
+                throw new ArgumentNullException(MethodBase.GetCurrentMethod().GetParameters()[0].Name, string.Empty);
+            }
+            this.container = container;
+            this.aeskey = aeskey;
+        }
+
+        [Obsolete("Use constructor with aeskey")]
+        public unsafe IUcfsContainer(de.velmerix.lib.UCFS.IUCFSContainer* container)
+            : this(container, null)
+        {
+        }
+
+        ~IUcfsContainer()
+        {
+            Dispose(false);
+        }
+
+        private void Destroy()
+        {
+            Release();
+        }
+
+        private unsafe void Release()
+        {
+            if (this.container != null)
+            {
+                this.container = null;
+            }
+            if (this.aeskey != null)
+            {
+                ((IDisposable)this.aeskey).Dispose();
+                this.aeskey = null;
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                Release();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSProperty"/> class.</summary>
+    public class IUcfsProperty
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSProperty* impl;
+
+        internal unsafe de.velmerix.lib.UCFS.IUCFSProperty* Implementation
+        {
+            get
+            {
+                return this.impl;
+            }
+        }
+
+        internal unsafe IUcfsProperty(de.velmerix.lib.UCFS.IUCFSProperty* implementation)
+        {
+            this.impl = implementation;
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSTimestamp"/> class.</summary>
+    public partial class IUcfsTimeStamp : IDisposable
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSTimestamp* timeStamp;
+
+        public unsafe IUcfsTimeStamp(de.velmerix.lib.UCFS.IUCFSTimestamp* timeStamp)
+        {
+            if (timeStamp == null)
+            {
+                throw new ArgumentNullException(MethodBase.GetCurrentMethod().GetParameters()[0].Name, string.Empty);
+            }
+            this.timeStamp = timeStamp;
+        }
+
+        ~IUcfsTimeStamp()
+        {
+            Dispose(false);
+        }
+
+        private void Destroy()
+        {
+            Release();
+        }
+
+        public unsafe de.velmerix.lib.UCFS.IUCFSTimestamp* TimeStamp
+        {
+            get
+            {
+                return this.timeStamp;
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                Release();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSAesKey"/> class.</summary>
+    public partial class IUcfsAesKey : IDisposable
+    {
+        private AesCallbackDef get_key_;
+        private GetKeyManagedDef get_key_managed_;
+        private unsafe de.velmerix.lib.UCFS.IUCFSAesKey* cbc;
+
+        private unsafe delegate int GetKeyManagedDef(sbyte* strSerialNo, byte* Key, byte* KeyLength, byte* IV, byte* IvLength);
+
+        public unsafe de.velmerix.lib.UCFS.IUCFSAesKey* GetIUCFSAesKeyObject()
+        {
+            return this.cbc;
+        }
+
+        private unsafe int GetKey(sbyte* strSerialNo, byte* Key, byte* KeyLength, byte* IV, byte* IvLength)
+        {
+            *KeyLength = 0;
+            *IvLength = 0;
+
+            if (get_key_ == null)
+            {
+                GC.KeepAlive(this);
+                return 0;
+            }
+
+            Tuple<int, byte[], byte[]> retVal;
+            string sn = string.Empty;
+            if (strSerialNo != null)
+            {
+                sn = new string(strSerialNo);
+            }
+            retVal = get_key_(sn);
+            if (retVal.Item1 != 0)
+            {
+                int result = retVal.Item1;
+                GC.KeepAlive(this);
+                return result;
+            }
+            else
+            {
+                byte[] key = retVal.Item2;
+                byte[] iv = retVal.Item3;
+                byte keyLength = (byte)((key != null ? key.Length : 0) & 0xFF);
+                byte ivLength = (byte)((iv != null ? iv.Length : 0) & 0xFF);
+                *KeyLength = keyLength;
+                *IvLength = ivLength;
+                if (keyLength > 0)
+                {
+                    for (int i = 0; i < keyLength; i++)
+                    {
+                        Key[i] = key[i];
+                    }
+                }
+
+                if (ivLength > 0)
+                {
+                    for (int i = 0; i < ivLength; i++)
+                    {
+                        IV[i] = iv[i];
+                    }
+                }
+
+                GC.KeepAlive(this);
+                return 0;
+            }
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSStream"/> class.</summary>
+    public partial class IUcfsStream : System.IO.Stream
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSStream* stream;
+        private IUcfsAesKey aeskey;
+
+        public virtual unsafe de.velmerix.lib.UCFS.IUCFSStream* Stream
+        {
+            get
+            {
+                return this.stream;
+            }
+        }
+
+        public override bool CanRead
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override bool CanSeek
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        public override bool CanWrite
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public override long Position
+        {
+            get
+            {
+                throw new NotSupportedException();
+            }
+            set
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        public override void Flush()
+        {
+        }
+
+        public override long Seek(long offset, System.IO.SeekOrigin origin)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetLength(long value)
+        {
+            throw new NotSupportedException();
+        }
+
+        public unsafe IUcfsStream(de.velmerix.lib.UCFS.IUCFSStream* stream, IUcfsAesKey aeskey)
+        {
+            try
+            {
+                if (stream == null)
+                {
+                    throw new ArgumentNullException(MethodBase.GetCurrentMethod().GetParameters()[0].Name, string.Empty);
+                }
+                this.stream = stream;
+                this.aeskey = aeskey;
+                GC.KeepAlive(this);
+            }
+            catch (Exception)
+            {
+                base.Dispose(true);
+                throw;
+            }
+        }
+
+        [Obsolete("Use constructor with aeskey")]
+        public unsafe IUcfsStream(de.velmerix.lib.UCFS.IUCFSStream* stream)
+            : this(stream, null)
+        {
+        }
+
+        ~IUcfsStream()
+        {
+            Dispose(false);
+        }
+
+        private void Destroy()
+        {
+            Release();
+        }
+
+        private unsafe void Release()
+        {
+            if (this.stream != null)
+            {
+                this.stream = null;
+            }
+            if (this.aeskey != null)
+            {
+                ((IDisposable)this.aeskey).Dispose();
+                this.aeskey = null;
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    Destroy();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                try
+                {
+                    Release();
+                }
+                finally
+                {
+                    base.Dispose(false);
+                }
+            }
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSContent"/> class.</summary>
+    public class IUcfsContent : IDisposable
+    {
+        private IUcfsContentProvider provider;
+        private unsafe de.velmerix.lib.UCFS.IUCFSContent* content;
+
+        public virtual IUcfsContentProvider Provider
+        {
+            get
+            {
+                return this.provider;
+            }
+            set
+            {
+                this.provider = value;
+            }
+        }
+
+        public virtual unsafe de.velmerix.lib.UCFS.IUCFSContent* Content
+        {
+            get
+            {
+                return this.content;
+            }
+        }
+
+        public unsafe IUcfsContent(de.velmerix.lib.UCFS.IUCFSContent* content)
+        {
+            if (content == null)
+            {
+                throw new ArgumentNullException(MethodBase.GetCurrentMethod().GetParameters()[0].Name, string.Empty);
+            }
+            this.content = content;
+            GC.KeepAlive(this);
+        }
+
+        ~IUcfsContent()
+        {
+            Dispose(false);
+        }
+
+        private unsafe void Destroy()
+        {
+            if (this.content != null)
+            {
+                this.content = null;
+            }
+        }
+
+        private unsafe void Release()
+        {
+            if (this.content != null)
+            {
+                this.content = null;
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                Release();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSDescription"/> class.</summary>
+    public partial class IUcfsDescription : IUcfsContent
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSDescription* description;
+
+        private void Destroy()
+        {
+            Release();
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    Destroy();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                try
+                {
+                    Release();
+                }
+                finally
+                {
+                    base.Dispose(false);
+                }
+            }
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSBoolProperty"/> class.</summary>
+    public partial class IUcfsBoolProperty : IUcfsProperty, IDisposable
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSBoolProperty* impl;
+
+        private void Destroy()
+        {
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSTimestampProperty"/> class.</summary>
+    public partial class IUcfsTimeStampProperty : IUcfsProperty, IDisposable
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSTimestampProperty* impl;
+
+        private void Destroy()
+        {
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSStringProperty"/> class.</summary>
+    public partial class IUcfsStringProperty : IUcfsProperty
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSStringProperty* impl;
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSWordProperty"/> class.</summary>
+    public partial class IUcfsWordProperty : IUcfsProperty
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSWordProperty* impl;
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSContentProvider"/> class.</summary>
+    public class IUcfsContentProvider : IDisposable
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSContentProvider* provider;
+        private IUcfsFactory factory;
+        private IUcfsAesKey aes;
+
+        public IUcfsFactory Factory
+        {
+            get
+            {
+                return this.factory;
+            }
+            internal set
+            {
+                this.factory = value;
+            }
+        }
+
+        public IUcfsAesKey Aes
+        {
+            get
+            {
+                return this.aes;
+            }
+            internal set
+            {
+                this.aes = value;
+            }
+        }
+
+        public unsafe IUcfsContentProvider(de.velmerix.lib.UCFS.IUCFSContentProvider* contentProvider)
+        {
+            if (contentProvider == null)
+            {
+                throw new ArgumentNullException(MethodBase.GetCurrentMethod().GetParameters()[0].Name, string.Empty);
+            }
+            this.provider = contentProvider;
+            GC.KeepAlive(this);
+        }
+
+        public IUcfsContentProvider()
+        {
+            this.aes = null;
+        }
+
+        ~IUcfsContentProvider()
+        {
+            Dispose(false);
+        }
+
+        private void Destroy()
+        {
+            Release();
+        }
+
+        private unsafe void Release()
+        {
+            if (this.provider != null)
+            {
+                this.provider = null;
+            }
+            if (this.aes != null)
+            {
+                ((IDisposable)this.aes).Dispose();
+            }
+            GC.KeepAlive(this);
+        }
+
+        public virtual unsafe void SetImplementation(de.velmerix.lib.UCFS.IUCFSContentProvider* implementation)
+        {
+            this.provider = implementation;
+        }
+
+        protected virtual unsafe de.velmerix.lib.UCFS.IUCFSContentProvider* ContentProvider
+        {
+            get
+            {
+                return this.provider;
+            }
+            set
+            {
+                this.provider = value;
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                Release();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSVolume"/> class.</summary>
+    public partial class IUcfsVolume : IDisposable
+    {
+        private unsafe de.velmerix.lib.UCFS.IUCFSVolume* volume;
+        private IUcfsAesKey aeskey;
+
+        public unsafe IUcfsVolume(de.velmerix.lib.UCFS.IUCFSVolume* volume, IUcfsAesKey aeskey)
+        {
+            if (volume == null)
+            {
+                throw new ArgumentNullException(MethodBase.GetCurrentMethod().GetParameters()[0].Name, string.Empty);
+            }
+            this.volume = volume;
+            this.aeskey = aeskey;
+        }
+
+        [Obsolete("Use constructor with aeskey")]
+        public unsafe IUcfsVolume(de.velmerix.lib.UCFS.IUCFSVolume* volume)
+            : this(volume, null)
+        {
+        }
+
+        ~IUcfsVolume()
+        {
+            Dispose(false);
+        }
+
+        private void Destroy()
+        {
+            Release();
+        }
+
+        private unsafe void Release()
+        {
+            if (this.volume != null)
+            {
+                // close the volume if not closed already
+                this.Close();
+                this.volume = null;
+            }
+            if (this.aeskey != null)
+            {
+                ((IDisposable)this.aeskey).Dispose();
+                this.aeskey = null;
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                Release();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSFactory"/> class.</summary>
+    public partial class IUcfsFactory : IDisposable
+    {
+        private UcfsRegistry registry;
+        private unsafe de.velmerix.lib.UCFS.IUCFSFactory* factory;
+
+        public UcfsRegistry Registry
+        {
+            get
+            {
+                return this.registry;
+            }
+            internal set
+            {
+                this.registry = value;
+            }
+        }
+
+        public virtual IUcfsContentProvider GetContentProvider(string type)
+        {
+            return this.GetContentProvider(type, false, null);
+        }
+
+        [Obsolete("Use method with encryption support.")]
+        public virtual IUcfsContainer OpenContainer(Uri uri)
+        {
+            return this.OpenContainer(uri, false, null);
+        }
+
+        [Obsolete("Use method with encryption support.")]
+        public virtual IUcfsStream OpenStream(Uri uri)
+        {
+            return this.OpenStream(uri, false, null);
+        }
+
+        [Obsolete("Use method with encryption support.")]
+        public virtual IUcfsVolume OpenVolume(Uri uri)
+        {
+            return this.OpenVolume(uri, false, null);
+        }
+
+        public unsafe IUcfsFactory(de.velmerix.lib.UCFS.IUCFSFactory* factory)
+        {
+            if (factory == null)
+            {
+                throw new ArgumentNullException(MethodBase.GetCurrentMethod().GetParameters()[0].Name, "");
+            }
+            this.factory = factory;
+            GC.KeepAlive(this);
+        }
+
+        ~IUcfsFactory()
+        {
+            Dispose(false);
+        }
+
+        private unsafe void Destroy()
+        {
+            if (this.factory != null)
+            {
+                this.factory = null;
+            }
+        }
+
+        private unsafe void Release()
+        {
+            if (this.factory != null)
+            {
+                this.factory = null;
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                Release();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+
+    /// <summary>Registry of content provider types by name.</summary>
+    public class UcfsRegistry : IDisposable
+    {
+        private static UcfsRegistry uniqueInstance;
+        private Dictionary<string, Type> providers;
+
+        public UcfsRegistry()
+        {
+            this.providers = new Dictionary<string, Type>();
+        }
+
+        ~UcfsRegistry()
+        {
+            Dispose(false);
+        }
+
+        private void Destroy()
+        {
+            Dictionary<string, Type> msp_providers = this.providers;
+            if (msp_providers != null)
+            {
+                // clear the list but don't delete referenced objects since not owned by us
+                msp_providers.Clear();
+            }
+            GC.KeepAlive(this);
+        }
+
+        private void Release()
+        {
+            this.providers.Clear();
+            this.providers = null;
+            NativeModule.Release();
+            GC.KeepAlive(this);
+        }
+
+        public static UcfsRegistry Instance
+        {
+            get
+            {
+                if (uniqueInstance == null)
+                {
+                    uniqueInstance = new UcfsRegistry();
+                }
+                return uniqueInstance;
+            }
+        }
+
+        public Type GetContentProviderType(string name)
+        {
+            if (this.providers.ContainsKey(name))
+            {
+                return this.providers[name];
+            }
+            return null;
+        }
+
+        public void RegisterContentProvider(string name, Type type)
+        {
+            if (!this.providers.ContainsKey(name))
+            {
+                // Add type to the dictionary.
+                this.providers.Add(name, type);
+            }
+            else // name already in dictionary
+            {
+                throw new ArgumentException("A content provider with same name is already registered.", MethodBase.GetCurrentMethod().GetParameters()[0].Name);
+            }
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                Destroy();
+            }
+            else
+            {
+                Release();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            // since we are not finalizing make sure the gc omits it
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
+        }
+    }
+}

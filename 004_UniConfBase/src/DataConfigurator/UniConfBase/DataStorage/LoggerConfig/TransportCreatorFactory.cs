@@ -1,0 +1,9 @@
+namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
+{
+    public sealed class TransportCreatorFactory : LoggerConfigCreatorFactory<ITransportCreator>
+    {
+        internal TransportCreatorFactory()
+        {
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+
+namespace DE.Velmerix.UniConf.Base.Basics
+{
+    public class ExpExpression : AbstractUnaryExpression, IArithExpression
+    {
+        /// <summary>
+        /// default constructor
+        /// </summary>
+        public ExpExpression()
+            :base()
+        {
+        }
+
+        /// <summary>
+        /// a string respresentation of the expression
+        /// </summary>
+        public override string ValueString
+        {
+            get
+            {
+                if (Expression != null)
+                {
+                    return "exp" + "(" + Expression.ValueString + ")";
+                }
+                else
+                {
+                    return string.Empty;
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// performs the exponential function
+        /// </summary>
+        public override IExpression Evaluate()
+        {
+            IExpression result;
+            if (Expression.GetType() == typeof(ConstExpression))
+            {
+                ConstExpression expr = (ConstExpression)Expression;
+                double res = 0;
+                if (expr.Value.GetType() == typeof(string))
+                {
+                    double.TryParse((string)expr.Value, out res);
+                }
+                else if (expr.Value.GetType() == typeof(double))
+                {
+                    res = (double)expr.Value;
+                }
+                expr.Value = Math.Exp(res);
+                result = expr;
+            }
+            else
+            {
+                result = this;
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DE.Velmerix.UniConf.Base.Interfaces
+{
+    public class DigitalIO : AbstractInterface
+    {
+        public DigitalIO()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DE.Velmerix.UniConf.Base.Interfaces
+{
+    public class ExternalAccess : ModemPort
+    {
+        public ExternalAccess()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DE.Velmerix.UniConf.Base.Interfaces
+{
+    public class SystemInterface : AbstractInterface
+    {
+        public SystemInterface()
+        {
+        }
+    }
+}

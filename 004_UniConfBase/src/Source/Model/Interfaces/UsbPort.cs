@@ -1,0 +1,11 @@
+namespace DE.Velmerix.UniConf.Base.Interfaces
+{
+    public class UsbPort : ModemPort
+    {
+        public UsbPort()
+           
+        {
+          
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using DE.Velmerix.UniConf.Base.Interfaces;
+using DE.Velmerix.UniConf.Base.Model.ModelBase;
+
+namespace DE.Velmerix.UniConf.Base.Model.DataLogger
+{
+    public class UC2S1210201 : UniCan2LoggerVelmerix
+    {
+        // UCI Konfig-Nr: 0x0024 UCI Vers-Nr: 0x0001 UCI Typ-Nr: 0x1210201
+        public UC2S1210201() : base()
+        {
+            this.F_ART = "ART1210201";
+            this.F_TP = (byte)eTimestamp.TStampFull;
+            this.F_LT = (byte)eMessageHeader.Long;
+            this.F_CG = 0;
+            this.F_NC = 0;
+            this.F_MG = 8;
+            this.F_DI = 0;
+            this.F_DO = 0;
+            this.F_MD = 0;
+            this.F_GP = 0;
+            this.F_GPHZ = 0;
+        }
+    }
+}

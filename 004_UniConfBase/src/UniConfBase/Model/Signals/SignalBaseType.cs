@@ -1,0 +1,13 @@
+namespace DE.Velmerix.UniConf.Base.Model
+{
+    /// <summary>
+    /// Base type of signal values
+    /// </summary>
+    public enum SignalBaseType
+    {
+        Unsigned,
+        Signed,
+        Float,
+        Double
+    }
+}

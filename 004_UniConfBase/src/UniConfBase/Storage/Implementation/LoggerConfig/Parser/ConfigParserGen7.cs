@@ -1,0 +1,22 @@
+namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig.Parser {
+    using System.Xml.Serialization;
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.8.9037.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false)]
+    public enum InterfaceTypeType {
+        
+        /// <remarks/>
+        Wlan,
+        
+        /// <remarks/>
+        Enet,
+        
+        /// <remarks/>
+        Rndis,
+        
+        /// <remarks/>
+        Modem,
+    }
+}
