@@ -174,7 +174,7 @@ namespace DE.Velmerix.UniConf.Base.Basics
         /// Converts an arbitrary value to the types internal supported type 
         /// if value type differes from the base type.
         /// </summary>
-        private object ConvertType(object value)
+        internal object ConvertType(object value)
         {
             object convertedValue;
             Type valueType = value.GetType();

@@ -44,7 +44,7 @@ namespace DE.Velmerix.UniConf.Base.Helpers
         internal static void DoHash(eProtectionStrength strength, string pw, byte[] salt, out byte[] key, out byte[] iv)
         {
             // we hash for key and iv together, and split afterwards
-            HashAlgorithm hashGen = strength <= eProtectionStrength.eMid ? (HashAlgorithm)new SHA256Managed() : new SHA384Managed();
+            HashAlgorithm hashGen = strength <= eProtectionStrength.Medium ? (HashAlgorithm)new SHA256Managed() : new SHA384Managed();
             using (hashGen)
             {
                 byte[] pwData = Encoding.UTF8.GetBytes(pw ?? string.Empty);
@@ -61,7 +61,7 @@ namespace DE.Velmerix.UniConf.Base.Helpers
                     pwData = btDataHash;
                 }
 
-                keyLen = strength <= eProtectionStrength.eMid ? 16 : strength >= eProtectionStrength.eHigh ? 32 : 24;
+                keyLen = strength <= eProtectionStrength.Medium ? 16 : strength >= eProtectionStrength.High ? 32 : 24;
                 byte[] aesHash = hashGen.ComputeHash(pwData);
                 key = new byte[keyLen];
 

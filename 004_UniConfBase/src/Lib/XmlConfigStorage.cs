@@ -13,7 +13,6 @@ using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage;
-using DE.Velmerix.UniConf.Base.Utility;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 {

@@ -99,7 +99,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
                         SynchFeatures = (eXcpSynchFeature)GetAttribute(subNode, "SynFeat", (int)eXcpSynchFeature.None),
                         Quality = (byte)GetAttribute(subNode, "Qual", 0u),
                         TimestampTicks = GetAttribute(subNode, "TTicks", 1u),
-                        TimestampUnit = (TimestampResolution)GetAttribute(subNode, "TUnit", (int)TimestampResolution.Resolution_1pS),
+                        TimestampUnit = (TimestampResolution)GetAttribute(subNode, "TUnit", (int)TimestampResolution.Time1PS),
                         TimestampSize8 = GetAttribute(subNode, "TSize8", true),
                         MaxTimestampVal = GetAttribute(subNode, "MaxTs", UInt64.MaxValue),
                         Epoch = (eXcpEpoch)GetAttribute(subNode, "Epoch", (int)eXcpEpoch.UNKNOWN)

@@ -9,12 +9,10 @@ using DE.Velmerix.UniConf.Base.Basics;
 using DE.Velmerix.UniConf.Base.Basics.Exceptions;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
-using DE.Velmerix.UniConf.Base.Model.Com.Can;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Rec;
 using DE.Velmerix.UniConf.Base.Model.SendGroups;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage;
 

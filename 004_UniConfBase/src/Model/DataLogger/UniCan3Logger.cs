@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using DE.Velmerix.UniConf.Base.Basics.Exceptions;
-using DE.Velmerix.UniConf.Base.Basics.Storage;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Basics;
 

@@ -72,7 +72,7 @@ namespace DE.Velmerix.UniConf.Base.Model.SendGroups
         }
 
         /// <inheritdoc />
-        public Trigger.ITrigger Trigger { get; set; }
+        public ITrigger Trigger { get; set; }
 
         internal virtual bool Check()
         {

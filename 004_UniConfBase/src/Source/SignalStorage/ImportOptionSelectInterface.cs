@@ -1,6 +1,3 @@
-using System.Windows.Controls;
-using DE.Velmerix.Utilities.View;
-using DE.Velmerix.UniConf.Base.Util.CustomDialogs;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
 {

@@ -9,7 +9,6 @@ using Csi = DE.Velmerix.UniConf.Base.Interfaces;
 using Cui = DE.Velmerix.UniConf.Base.Storage;
 using Dbg = System.Diagnostics;
 using Rt = System.Runtime.InteropServices;
-using Utl = DE.Velmerix.UniConf.Base.Basics.Utilities;
 using Scp = DE.Velmerix.UniConf.Base.Basics.Exceptions;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage

@@ -432,7 +432,7 @@ namespace DE.Velmerix.UniConf.Base.Model
             {
                 var wlanInterface = this.HardwareInterface as Wlan;
                 return wlanInterface != null &&
-                       wlanInterface.WlanSecurity >= Wlan.eSecurity.WPA_ENTERPRISE;
+                       wlanInterface.WlanSecurity >= eWlanSecurity.WPA_EAP;
             }
         }
 

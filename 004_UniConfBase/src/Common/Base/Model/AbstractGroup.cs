@@ -1,5 +1,4 @@
 using DE.Velmerix.UniConf.Base.Basics.Exceptions;
-using DE.Velmerix.UniConf.Base.Storage.Exceptions;
 using System;
 
 namespace DE.Velmerix.UniConf.Base.Model {

@@ -1,5 +1,4 @@
 using DE.Velmerix.UniConf.Base.Interfaces;
-using DE.Velmerix.UniConf.Base.Model.ModelBase;
 
 namespace DE.Velmerix.UniConf.Base.Model.DataLogger
 {

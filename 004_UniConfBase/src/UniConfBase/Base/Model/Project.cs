@@ -344,7 +344,7 @@ namespace DE.Velmerix.UniConf.Base.Model
                             if (tconfig.HardwareInterface is NetworkDataInterface)
                             {
                                 projVersion = ProjVersion_UniCAN3_Net;
-                                if (tconfig.HardwareInterface is Wlan wlan && wlan.WlanSecurity >= NetworkDataInterface.eSecurity.WPA_ENTERPRISE_TLS)
+                                if (tconfig.HardwareInterface is Wlan wlan && wlan.WlanSecurity >= eWlanSecurity.WPA_EAP)
                                 {
                                     projVersion = ProjVersion_WpaEnterprise;
                                     break;

@@ -8,6 +8,7 @@ namespace DE.Velmerix.UniConf.Base.Model
         Unsigned,
         Signed,
         Float,
-        Double
+        Double,
+        Vehspd
     }
 }

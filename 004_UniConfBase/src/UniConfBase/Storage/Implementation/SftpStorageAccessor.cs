@@ -167,7 +167,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
 
             var fullPath = this.CreateAbsoluteUri(path);
 
-            IEnumerable<SftpFile> files = null;
+            IEnumerable<ISftpFile> files = null;
             try
             {
                 files = this.sftpClient.ListDirectory(fullPath.AbsolutePath);

@@ -2,6 +2,7 @@ using DE.Velmerix.UniConf.Base.Basics;
 using DE.Velmerix.UniConf.Base.Storage.Events;
 using System;
 using System.IO;
+using ErrorEventArgs = DE.Velmerix.UniConf.Base.Storage.Events.ErrorEventArgs;
 
 
 namespace DE.Velmerix.UniConf.Base.Storage

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Xml;
 using DE.Velmerix.UniConf.Base.Basics;
 using DE.Velmerix.UniConf.Base.Basics.Exceptions;
-using DE.Velmerix.UniConf.Base.ComponentCommunication;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
 using DE.Velmerix.UniConf.Base.Model.Functions;

@@ -75,7 +75,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Conditions
             {
                 if (value != null)
                 {
-                    this.CheckSignalType(value);
+                    CheckSignalType(value);
                 }
 
                 base.Signal = value;

@@ -3,22 +3,17 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml;
-using DE.Velmerix.Rec09.Model;
 using DE.Velmerix.UniConf.Base.Basics;
-using DE.Velmerix.UniConf.Base.ECUNames;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.Conditions;
-using DE.Velmerix.UniConf.Base.Model.Conversion;
+using static DE.Velmerix.UniConf.Base.Model.Conversion;
 using DE.Velmerix.UniConf.Base.Model.Protocols;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Can;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Can.ManchesterCoder;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
-using DE.Velmerix.UniConf.Base.Model.Protocols.UDP;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage

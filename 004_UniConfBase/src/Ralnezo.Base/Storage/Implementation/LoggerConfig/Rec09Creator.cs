@@ -22,7 +22,6 @@ using DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage;
 
 using Protocol = DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage.Protocol;
 using DE.Velmerix.UniConf.Base.Model.Trigger;
-using DE.Velmerix.UniConf.Base.Model.DataLogger.Devices;
 using ICSharpCode.SharpZipLib.BZip2;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig

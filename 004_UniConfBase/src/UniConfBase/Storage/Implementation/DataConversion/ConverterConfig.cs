@@ -14,12 +14,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataConversion
   using DE.Velmerix.UniConf.Base.Basics.Exceptions;
   using DE.Velmerix.UniConf.Base.Model;
   using DE.Velmerix.UniConf.Base.Model.OutputFormat;
-  using DE.Velmerix.UniConf.Base.Model.OutputFormat.JobCreation;
   using DE.Velmerix.UniConf.Base.Model.Segmentations;
-  using DE.Velmerix.UniConf.Base.Runtime.Serialization;
-  using DE.Velmerix.UniConf.Base.Runtime.ValueVerification;
-  using DE.Velmerix.UniConf.Base.Runtime.WinApi;
-  using DE.Velmerix.UniConf.Base.Runtime.WinApi.Support;
   using DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage;
 
   /// <summary>

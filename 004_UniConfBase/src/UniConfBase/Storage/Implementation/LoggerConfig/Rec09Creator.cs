@@ -7,7 +7,6 @@ using DE.Velmerix.UniConf.Base.Helpers;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.Conditions;
-using DE.Velmerix.UniConf.Base.Helpers.STORE;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
 using DE.Velmerix.UniConf.Base.Model.Display;
 using DE.Velmerix.UniConf.Base.Model.Functions;

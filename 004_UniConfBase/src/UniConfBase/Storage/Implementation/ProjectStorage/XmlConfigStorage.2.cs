@@ -273,7 +273,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
         {
           AddAttribute(node, "pmaltsc", string.Join(",", raster.PMalternativeSampleCounts.Select(p => p.ToString()).ToArray()));
         }
-        SetMinFileVersion(VelmerixVersion.EightFortyEight);
+        SetMinFileVersion(VersionXcpGwPackedMd);
       }
     }
 
@@ -308,7 +308,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
       if(list.PackedModeSupported)
       {
         AddAttribute(node, "pmode", list.PackedModeSupported);
-        SetMinFileVersion(VelmerixVersion.EightFortyEight);
+        SetMinFileVersion(VersionXcpGwPackedMd);
       }
     }
 
@@ -351,7 +351,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
       if(orderedChannels)
       {
         AddAttribute(groupList, "orderedChg", true);
-        SetMinFileVersion(VelmerixVersion.SevenEightyFour);
+        SetMinFileVersion(VersionOrderedChgr);
       }
 
       foreach(IGroup g in groups)
@@ -414,7 +414,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
         node.AppendChild(chg);
         if(groupIsAsychronous)
         {
-          SetMinFileVersion(VelmerixVersion.EightFortyEight);
+          SetMinFileVersion(VersionXcpGwPackedMd);
         }
 
         AddAttribute(chg, "id", channel.Identifier);

@@ -18,11 +18,7 @@ using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
 using DE.Velmerix.UniConf.Base.Model.Protocols.SystemSignals;
 using DE.Velmerix.UniConf.Base.Model.SendGroups;
-using DE.Velmerix.UniConf.Base.Storage.Interfaces;
-using DE.Velmerix.UniConf.Base.Storage.Util.Storage;
 
-using Dev.Velmerix.Common.Basics.Log;
-using Velmerix.UniConf.Bsw.Base.Storage.Implementation.ProjectStorage;
 
 using SysXml = System.Xml;
 

@@ -17,7 +17,6 @@ using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
 using DE.Velmerix.UniConf.Base.Model.SendGroups;
 using DE.Velmerix.UniConf.Base.Model.Trigger;
-using DE.Velmerix.UniConf.Base.Properties;
 using DE.Velmerix.UniConf.Base.Storage;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage;
 #nullable enable
@@ -1210,7 +1209,7 @@ public sealed class RecordingConfiguration
 					{
 						if (item is XcpDevice xcpDevice)
 						{
-							if (xcpDevice.ExpectedSynch > XcpDevice.SynchCheckMode.None)
+							if (xcpDevice.ExpectedSynch > eXcpSyncState.DontCare)
 							{
 								gatewaySource = true;
 								break;

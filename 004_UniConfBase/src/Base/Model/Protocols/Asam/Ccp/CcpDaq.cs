@@ -1,7 +1,3 @@
-using DE.Velmerix.UniConf.Base.Ar;
-using DE.Velmerix.UniConf.Base.Model.Protocols.A2L;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.All;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Canbus;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using DE.Velmerix.UniConf.Base.Model.Protocols.A2L;
 using System;
 using System.Collections.ObjectModel;
 

@@ -1,6 +1,4 @@
 using DE.Velmerix.UniConf.Base.Basics;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.All;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Canbus;
 using System;
 
 namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp

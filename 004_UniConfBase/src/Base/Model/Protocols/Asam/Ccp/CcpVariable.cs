@@ -1,4 +1,3 @@
-using DE.Velmerix.UniConf.Base.Model.Protocols.All;
 
 namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp
 {

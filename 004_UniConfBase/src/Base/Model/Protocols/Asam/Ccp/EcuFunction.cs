@@ -1,5 +1,3 @@
-using DE.Velmerix.UniConf.Base.Model.Protocols.A2L;
-using DE.Velmerix.UniConf.Base.Model.Protocols.All;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reflection;

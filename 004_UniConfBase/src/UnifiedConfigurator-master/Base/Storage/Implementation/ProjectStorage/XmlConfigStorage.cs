@@ -11,7 +11,6 @@ using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Autosar;
-using DE.Velmerix.UniConf.Base.Model.Protocols.CanOpen;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
@@ -66,7 +65,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage {
 				result = new DiagnoseSignal();
 				ReadCarrierBase(node, result as CarrierSignal);
 				var diagnose = (DiagnoseSignal)result;
-				diagnose.ByteOrder = GetBooleanAttribute(node, "isMotorola") ? ByteOrder.Motorola : ByteOrder.Intel;
+				diagnose.ByteOrder = GetBooleanAttribute(node, "isMotorola") ? ByteOrder.MsbFirst : ByteOrder.LsbFirst;
 			}
 			if (result != null) {
 				signals.Add(result.Identifier, result);
@@ -430,7 +429,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage {
 				result.ElementSize = (byte)GetUnsignedAttribute(node, "elemSize");
 			}
 			bool isMotorola = GetBooleanAttribute(node, "isMotorola");
-			result.ByteOrder = isMotorola ? ByteOrder.Motorola : ByteOrder.Intel;
+			result.ByteOrder = isMotorola ? ByteOrder.MsbFirst : ByteOrder.LsbFirst;
 
 			moduleId = GetUnsignedAttribute(node, "module");
 			if (this.moduleSignals == null) {

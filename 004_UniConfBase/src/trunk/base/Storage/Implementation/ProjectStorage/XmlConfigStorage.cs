@@ -6,53 +6,17 @@ using System.Xml;
 using log4net;
 
 using DE.Velmerix.UniConf.Base.Basics;
-using DE.Velmerix.UniConf.Base.Infrastructure;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
-using DE.Velmerix.UniConf.Base.Model.DataStructures;
-using DE.Velmerix.UniConf.Base.Model.Nodes;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Basics;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Common;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Com;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Configurator;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Configurator.EcuCodeObjects;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Configurator.FirmwareOptions;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Configurator.FunctionalRoutine;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Kernel.Process;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Rdp;
-using DE.Velmerix.UniConf.Base.Model.Nodes.RoAlgo;
-using DE.Velmerix.UniConf.Base.Model.Nodes.RoAlgo.RTE;
-using DE.Velmerix.UniConf.Base.Model.Nodes.RoAlgo.RTE.BSW;
-using DE.Velmerix.UniConf.Base.Model.Nodes.RoAlgo.RTE.RTA;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Scheduler;
-using DE.Velmerix.UniConf.Base.Model.Nodes.TestAutomation;
-using DE.Velmerix.UniConf.Base.Model.Nodes.Eep;
 
 using DE.Velmerix.UniConf.Base.Model.Protocols;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Mcd18.McdChannels;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Can;
-using DE.Velmerix.UniConf.Base.Model.Protocols.BusMaster;
 
-using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnostic;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnostic.DiagApp4.Memory;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnostic.DiagApp4.File;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnostic.DiagApp4.Parameter;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnostic.DiagApp4.Dids;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnostic.DiagnosticApp4;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnostic.DiagnosticApp4.BoardAssignment;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnostic.DiagnosticApp4.FilterConfiguration;
 
-using DE.Velmerix.UniConf.Base.Model.Registers;
-using DE.Velmerix.UniConf.Base.Model.Resources;
-using DE.Velmerix.UniConf.Base.Model.Resources.BitManipulator;
-using DE.Velmerix.UniConf.Base.Model.Resources.ModePassword;
-using DE.Velmerix.UniConf.Base.Model.Resources.Memory;
 using DE.Velmerix.UniConf.Base.Model.SendGroups;
 
-using DE.Velmerix.UniConf.Base.Storage.IO;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 {

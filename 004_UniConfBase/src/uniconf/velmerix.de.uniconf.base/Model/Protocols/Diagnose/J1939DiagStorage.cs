@@ -1,10 +1,5 @@
-using DE.Velmerix.UniConf.Base.Extensions;
 using DE.Velmerix.UniConf.Base.Model.Functions;
-using DE.Velmerix.UniConf.Base.Model.Serie;
-using DE.Velmerix.UniConf.Base.Settings.System;
-using DE.Velmerix.UniConf.Base.UI.Core.v1;
 using DE.Velmerix.UniConf.Model.Diagnose.Parser;
-using IMeasureDevice = DE.Velmerix.UniConf.Base.Model.Serie.IMeasureDevice;
 
 
 

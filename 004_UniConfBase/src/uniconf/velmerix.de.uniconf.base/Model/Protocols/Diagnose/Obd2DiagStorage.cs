@@ -1,8 +1,6 @@
 using System;
 using DE.Velmerix.UniConf.Base.Model.Functions;
-using DE.Velmerix.UniConf.Base.Model.Serie;
 using DE.Velmerix.UniConf.Model.Diagnose.Parser;
-using IDataSource = DE.Velmerix.UniConf.Base.Model.Serie.IDataSource;
 
 
 

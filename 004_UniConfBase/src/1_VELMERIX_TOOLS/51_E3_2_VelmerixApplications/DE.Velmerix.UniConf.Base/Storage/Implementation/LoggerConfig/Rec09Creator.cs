@@ -6,23 +6,16 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 
-using DE.Velmerix.Libs.Skb;
 
 using DE.Velmerix.Library.Ucfs.Rec09;
 
-using DE.Velmerix.TCfg.TCfgEcu;
 
-using DE.Velmerix.UniConf.Base.BusDB;
-using DE.Velmerix.UniConf.Base.DataFlow;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
 using DE.Velmerix.UniConf.Base.Model.Protocols;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Can.UniCAN;
-using DE.Velmerix.UniConf.Base.Model.Signals;
-using DE.Velmerix.UniConf.Base.SeedKeyLogger;
 
 using SKB.Lib;
 

@@ -9,19 +9,14 @@ using System.Linq;
 using DE.Velmerix.Library.Ucfs;
 using DE.Velmerix.Library.Ucfs.Rec09;
 using DE.Velmerix.UniConf.Base.Basics.Exceptions;
-using DE.Velmerix.UniConf.Base.Basics.Logging;
-using DE.Velmerix.UniConf.Base.Extensions;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.Conditions;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
 using DE.Velmerix.UniConf.Base.Model.Protocols;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
-using DE.Velmerix.UniConf.Base.Model.Protocols.CAN;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
-using DE.Velmerix.UniConf.Base.Properties;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage;
-using DE.Velmerix.UniConf.Base.Storage.LoggerconfigStorage;
 
 #endregion
 

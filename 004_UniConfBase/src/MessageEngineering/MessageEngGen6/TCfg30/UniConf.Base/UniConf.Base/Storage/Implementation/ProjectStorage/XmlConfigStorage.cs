@@ -8,20 +8,11 @@ using System.Xml.Serialization;
 
 using DE.Velmerix.UniConf.Base.Basics;
 using DE.Velmerix.UniConf.Base.Model;
-using DE.Velmerix.UniConf.Base.Model.Equations;
 using DE.Velmerix.UniConf.Base.Storage;
-using DE.Velmerix.UniConf.Base.Storage.Endianness;
-using DE.Velmerix.UniConf.Base.Model.Python;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp.Transport;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp.Transport.Can;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
-using DE.Velmerix.UniConf.Base.Model.Test.LogEntryMatcher;
-using DE.Velmerix.UniConf.Base.Model.Test.TestSuite.Status;
-using DE.Velmerix.UniConf.Base.Model.Test;
-using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp.Protocol;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 {

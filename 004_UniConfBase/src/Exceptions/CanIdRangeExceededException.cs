@@ -1,0 +1,26 @@
+using System;
+
+namespace DE.Velmerix.UniConf.Base.Basics.Exceptions
+{
+    /// <summary>
+    /// No CAN identifier is left in the ranges given for the messages to create.
+    /// </summary>
+    [Serializable]
+    public class CanIdRangeExceededException : Exception
+    {
+        public CanIdRangeExceededException()
+            : base("The CAN identifier range is exhausted.")
+        {
+        }
+
+        public CanIdRangeExceededException(string message)
+            : base(message)
+        {
+        }
+
+        public CanIdRangeExceededException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+}
