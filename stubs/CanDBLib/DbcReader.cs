@@ -12,7 +12,6 @@ namespace DE.Velmerix.UniConf.CanDBLib
     /// <summary>What a DBC file holds.</summary>
     internal sealed class DbcContent
     {
-        public readonly List<string> Nodes = new List<string>();
         public readonly List<CanDBMessage> Messages = new List<CanDBMessage>();
         public readonly Dictionary<string, CanDBAttrib> GlobAttrib = new Dictionary<string, CanDBAttrib>();
         public readonly Dictionary<string, CanDBAttribDef> AttribDefs = new Dictionary<string, CanDBAttribDef>();
@@ -58,7 +57,7 @@ namespace DE.Velmerix.UniConf.CanDBLib
             "VERSION", "NS_", "NS_DESC_", "BS_", "BU_", "VAL_TABLE_", "BO_", "SG_", "BO_TX_BU_", "EV_", "ENVVAR_DATA_",
             "SGTYPE_", "SGTYPE_VAL_", "SIG_GROUP_", "SIG_TYPE_REF_", "CM_", "BA_DEF_", "BA_DEF_DEF_", "BA_", "BA_DEF_REL_",
             "BA_DEF_DEF_REL_", "BA_REL_", "BA_DEF_SGTYPE_", "BA_SGTYPE_", "VAL_", "SIG_VALTYPE_", "SIGTYPE_VALTYPE_",
-            "SG_MUL_VAL_", "CAT_DEF_", "CAT_", "FILTER", "BU_SG_REL_", "BU_EV_REL_", "BU_BO_REL_"
+            "SG_MUL_VAL_", "CAT_DEF_", "CAT_", "BU_SG_REL_", "BU_EV_REL_", "BU_BO_REL_"
         };
 
         private static readonly Regex MuxIndicator = new Regex("^m([0-9]+)(M?)$");
@@ -132,7 +131,7 @@ namespace DE.Velmerix.UniConf.CanDBLib
                         Expect(":");
                         while (Peek().Kind == Kind.Ident && !Keywords.Contains(Peek().Text))
                         {
-                            content.Nodes.Add(Next().Text);
+                            Next();
                         }
                         break;
                     case "BO_":
@@ -547,7 +546,7 @@ namespace DE.Velmerix.UniConf.CanDBLib
         private string ExpectIdent()
         {
             Token t = Next();
-            if (t.Kind != Kind.Ident)
+            if (t.Kind != Kind.Ident || Keywords.Contains(t.Text))
             {
                 throw Error(t, "name expected, found " + t.Text);
             }
