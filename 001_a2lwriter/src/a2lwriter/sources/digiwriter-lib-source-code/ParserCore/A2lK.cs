@@ -4,10 +4,10 @@ namespace DE.Velmerix.Parser.A2L
 	/// <summary>
 	/// Static class collecting all keywords used in ASAP2.
 	/// </summary>	
-	static class A2lK {
+	static class A2L {
 		internal const string A2LFile = "A2L_FILE";
 		internal const string A2lFunctionList = "FUNCTION_LIST";
-		internal const string A2ml = "A2ML";
+		internal const string A2ML = "A2ML";
 		internal const string A2mlVersion = "A2ML_VERSION";
 		internal const string AddressExtension = "ADDRESS_EXTENSION";
 		internal const string Alternate = "ALTERNATE";
@@ -63,7 +63,7 @@ namespace DE.Velmerix.Parser.A2L
 		internal const string Group = "GROUP";
 		internal const string GroupRoot = "ROOT";
 		internal const string Header = "HEADER";
-		internal const string IfData = "IF_DATA";
+		internal const string If_Data = "IF_DATA";
 		internal const string Include = "/include";
 		internal const string InMeasurement = "IN_MEASUREMENT";
 		internal const string KPBlob = "KP_BLOB";
@@ -75,7 +75,10 @@ namespace DE.Velmerix.Parser.A2L
 		internal const string MatrixDim = "MATRIX_DIM";
 		internal const string MaxRefresh = "MAX_REFRESH";
 		internal const string Measurement = "MEASUREMENT";
+		internal const string MemoryLayout = "MEMORY_LAYOUT";
+		internal const string MemorySegment = "MEMORY_SEGMENT";
 		internal const string ModCommon = "MOD_COMMON";
+		internal const string ModPar = "MOD_PAR";
 		internal const string Module = "MODULE";
 		internal const string MsbFirst = "MSB_FIRST";
 		internal const string MsbLast = "MSB_LAST";

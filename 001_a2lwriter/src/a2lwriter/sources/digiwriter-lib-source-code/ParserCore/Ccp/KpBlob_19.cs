@@ -42,7 +42,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Ccp {
 			// collect all available data raster
 			List<Token>.Enumerator tokens = blob.Token.GetEnumerator();
 			while (tokens.MoveNext()) {
-				if( tokens.Current.Value == A2lK.Raster ) {
+				if( tokens.Current.Value == A2L.Raster ) {
 					if( tokens.MoveNext() ) {
 						byte raster;
 						if( tokens.Current.TryParse( out raster ) ) {
@@ -70,7 +70,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Ccp {
 			input.Current.TryParse( out numberOfBytes );
 
 			while ( input.MoveNext() ) {
-				if ( input.Current.Value != A2lK.Raster ) {
+				if ( input.Current.Value != A2L.Raster ) {
 					break;
 				}
 				

@@ -39,23 +39,23 @@ namespace DE.Velmerix.Parser.A2L.Data.Ccp {
 			}
 			List<Token>.Enumerator tokens = node.Token.GetEnumerator();
 			while (tokens.MoveNext()) {
-				if( tokens.Current.Value == A2lK.Length ) {
+				if( tokens.Current.Value == A2L.Length ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out length ) ) HasError = true;
 					}
 				}
 
-				else if ( tokens.Current.Value == A2lK.CanIdVariable ) {
+				else if ( tokens.Current.Value == A2L.CanIdVariable ) {
 					isCanIdVariable = true;
 				}
 
-				else if ( tokens.Current.Value == A2lK.CanIdFixed ) {
+				else if ( tokens.Current.Value == A2L.CanIdFixed ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out fixedCanId ) ) HasError = true;
 					}
 				}
 
-				else if ( tokens.Current.Value == A2lK.Raster ) {
+				else if ( tokens.Current.Value == A2L.Raster ) {
 					if( tokens.MoveNext() ) {
 						int raster;
 						if( tokens.Current.TryParse( out raster ) ) {
@@ -67,18 +67,18 @@ namespace DE.Velmerix.Parser.A2L.Data.Ccp {
 					}
 				}
 
-				else if ( tokens.Current.Value == A2lK.Exclusive ) {
+				else if ( tokens.Current.Value == A2L.Exclusive ) {
 					if( tokens.MoveNext() ) {
 						int exclude;
 						if( !tokens.Current.TryParse( out exclude ) ) HasError = true;
 						else excluded.Add( exclude );
 					}
 
-				} else if( tokens.Current.Value == A2lK.ReductionAllowed ) {
+				} else if( tokens.Current.Value == A2L.ReductionAllowed ) {
 					isReductionAllowed = true;
 				}
 
-				else if ( tokens.Current.Value == A2lK.FirstPid ) {
+				else if ( tokens.Current.Value == A2L.FirstPid ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out firstPid ) ) HasError = true;
 					}

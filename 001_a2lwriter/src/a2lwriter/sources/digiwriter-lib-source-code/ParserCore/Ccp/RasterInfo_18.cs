@@ -48,7 +48,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Ccp {
 			// Excluded
 			List<Token>.Enumerator tokens = raster.Token.GetEnumerator();
 			while (tokens.MoveNext()) {
-				if( tokens.Current.Value == A2lK.Exclusive ) {
+				if( tokens.Current.Value == A2L.Exclusive ) {
 					if( tokens.MoveNext() ) {
 						byte excl;
 						if( !tokens.Current.TryParse( out excl ) ) HasError = true;

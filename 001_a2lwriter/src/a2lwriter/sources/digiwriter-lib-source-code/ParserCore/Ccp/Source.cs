@@ -40,7 +40,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Ccp {
 			// Display
 			List<Token>.Enumerator tokens = source.Token.GetEnumerator();
 			while (tokens.MoveNext()) {
-				if( tokens.Current.Value == A2lK.DisplayIdentifier ) {
+				if( tokens.Current.Value == A2L.DisplayIdentifier ) {
 					if( tokens.MoveNext() ) {
 						display = tokens.Current.Value;
 					}
@@ -48,7 +48,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Ccp {
 			}
 
 			foreach (A2LNode child in source.Elements) {
-				if( child.Type == A2lK.QpBlob ) {
+				if( child.Type == A2L.QpBlob ) {
 					QPBlob qp = new QPBlob();
 					qp.Parse( child );
 					if( !qp.HasError || !A2LParser.Instance.DiscardErrorousBlocks )

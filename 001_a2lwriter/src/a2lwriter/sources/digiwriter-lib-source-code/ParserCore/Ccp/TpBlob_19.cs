@@ -80,85 +80,85 @@ namespace DE.Velmerix.Parser.A2L.Data.Ccp {
 			List<Token>.Enumerator tokens = blob.Token.GetEnumerator();
 			while (tokens.MoveNext()) {
 				// BaudRate
-				if( tokens.Current.Value == A2lK.Baudrate ) {
+				if( tokens.Current.Value == A2L.Baudrate ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out baudRate ) ) HasError = true;
 					}
 				}
 
 				// SamplePoint
-				else if( tokens.Current.Value == A2lK.SamplePoint ) {
+				else if( tokens.Current.Value == A2L.SamplePoint ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out samplePoint ) ) HasError = true;
 					}
 				}
 
 				// SampleRate
-				else if( tokens.Current.Value == A2lK.SampleRate ) {
+				else if( tokens.Current.Value == A2L.SampleRate ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out sampleRate ) ) HasError = true;
 					}
 				}
 
 				// BtlCycles
-				else if( tokens.Current.Value == A2lK.BtlCycles ) {
+				else if( tokens.Current.Value == A2L.BtlCycles ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out btlCycles ) ) HasError = true;
 					}
 				}
 
 				// Sjw
-				else if( tokens.Current.Value == A2lK.Sjw ) {
+				else if( tokens.Current.Value == A2L.Sjw ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out sjw ) ) HasError = true;
 					}
 				}
 
 				// SyncEdge
-				else if( tokens.Current.Value == A2lK.SyncEdge ) {
+				else if( tokens.Current.Value == A2L.SyncEdge ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out syncEdge ) ) HasError = true;
 					}
 				}
 
 				// DaqMode
-				else if( tokens.Current.Value == A2lK.DaqMode ) {
+				else if( tokens.Current.Value == A2L.DaqMode ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out daqMode ) ) HasError = true;
 					}
 				}
 
 				// BytesOnly
-				else if( tokens.Current.Value == A2lK.BytesOnly ) {
+				else if( tokens.Current.Value == A2L.BytesOnly ) {
 					bytesOnly = true;
 				}
 
 				// ResumeSupported
-				else if( tokens.Current.Value == A2lK.ResumeSupported ) {
+				else if( tokens.Current.Value == A2L.ResumeSupported ) {
 					resumeSupported = true;
 				}
 
 				// StoreSupported
-				else if( tokens.Current.Value == A2lK.StoreSupported ) {
+				else if( tokens.Current.Value == A2L.StoreSupported ) {
 					storeSupported = true;
 				}
 
 				// Consistency
-				else if( tokens.Current.Value == A2lK.Consistency ) {
+				else if( tokens.Current.Value == A2L.Consistency ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out consistency ) ) HasError = true;
 					}
 				}
 
 				// AddressExtension
-				else if( tokens.Current.Value == A2lK.AddressExtension ) {
+				else if( tokens.Current.Value == A2L.AddressExtension ) {
 					if( tokens.MoveNext() ) {
 						if( !tokens.Current.TryParse( out addressExtension ) ) HasError = true;
 					}
 				}
 
 				// List<OptionalCommands>
-				else if ( tokens.Current.Value == A2lK.OptionalCommand ) {
+				else if ( tokens.Current.Value == A2L.OptionalCommand ) {
 					if( tokens.MoveNext() ) {
 						byte optCommand;
 						if( tokens.Current.TryParse( out optCommand ) ) {
@@ -172,7 +172,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Ccp {
 			}
 
 			foreach (A2LNode child in blob.Elements) {
-				if( child.Type == A2lK.CanParam ) {
+				if( child.Type == A2L.CanParam ) {
 					CanParam other = new CanParam();
 					other.Parse( child );
 					if( !other.HasError || !A2LParser.Instance.DiscardErrorousBlocks )
