@@ -103,7 +103,7 @@ namespace DE.Velmerix.Parser.A2L
 
                 success = true;
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 string msg = string.Format(CultureInfo.InvariantCulture, A2l.ErrorFormat, this.value);
                 A2LError error = new A2LError(line, file, msg);
@@ -136,7 +136,7 @@ namespace DE.Velmerix.Parser.A2L
 
                 success = true;
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 string msg = string.Format(CultureInfo.InvariantCulture, A2l.ErrorFormat, this.value);
                 A2LError error = new A2LError(line, file, msg);
@@ -161,7 +161,7 @@ namespace DE.Velmerix.Parser.A2L
                 value = double.Parse(this.value, CultureInfo.InvariantCulture);
                 success = true;
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 string msg = string.Format(CultureInfo.InvariantCulture, A2l.ErrorFormat, this.value);
                 A2LError error = new A2LError(line, file, msg);
@@ -362,7 +362,7 @@ namespace DE.Velmerix.Parser.A2L
 
                 success = true;
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 string msg = string.Format(CultureInfo.InvariantCulture, A2l.ErrorFormat, this.value);
                 A2LError error = new A2LError(line, file, msg);
@@ -390,7 +390,7 @@ namespace DE.Velmerix.Parser.A2L
 
                 success = true;
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 string msg = string.Format(CultureInfo.InvariantCulture, A2l.ErrorFormat, this.value);
                 A2LError error = new A2LError(line, file, msg);
@@ -1918,7 +1918,7 @@ namespace DE.Velmerix.Parser.A2L
 
                 success = true;
             }
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 if (raiseError)
                 {

@@ -56,6 +56,11 @@ namespace DE.Velmerix.Parser.A2L
             get { return this.lineCount; }
         }
 
+        internal string FileName
+        {
+            get { return this.fileName; }
+        }
+
         internal string FilePath
         {
             get

@@ -21,7 +21,7 @@ namespace DE.Velmerix.Parser.A2L
         internal A2LNode(string type, TokenReader reader)
         {
             this.type = type;
-            this.File = reader.FilePath;
+            this.File = reader.FileName;
             this.Line = reader.CurrentLine;
 
             this.InitializeMembers();

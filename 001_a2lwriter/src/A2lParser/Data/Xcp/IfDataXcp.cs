@@ -30,9 +30,9 @@ namespace DE.Velmerix.Parser.A2L.Data.Xcp
         #region internal methods
         internal override void Parse(A2LNode node)
         {
-            if (node.Token.Count >= 1)
+            if (node.Token.Count >= 2)
             {
-                if (uint.TryParse(node.Token[0].Value, out uint version))
+                if (node.Token[1].TryParseNoErr(out uint version))
                     Version = version;
             }
             else

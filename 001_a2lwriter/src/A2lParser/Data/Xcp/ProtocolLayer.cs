@@ -69,6 +69,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Xcp
                                               , node.Token[0].File
                                               , error);
                 A2LParser.Instance.AddError(errorObj);
+                return;
             }
 
             if (node.Token[TokenPosVersion].TryParse( out value))

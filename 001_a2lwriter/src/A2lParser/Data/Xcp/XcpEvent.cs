@@ -94,6 +94,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Xcp
             if (!node.CheckTokens(MinTokenNumber))
             {
                 HasError = true;
+                return;
             }
 
             var tokenList = node.Token;
