@@ -40,8 +40,8 @@ namespace DE.Velmerix.Parser.A2L
             this.fileName = fileName;
             this.filePath = filePath;
 
-            A2LParser.Instance.OpenedFiles.Add(this.fileName, this);
             FileStream fs = File.Open(this.fileName, FileMode.Open, FileAccess.Read);
+            A2LParser.Instance.OpenedFiles.Add(this.fileName, this);
 
             this.reader = encoding == null ? new StreamReader(fs) : new StreamReader(fs, encoding);
 
