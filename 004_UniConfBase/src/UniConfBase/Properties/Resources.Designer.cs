@@ -53,6 +53,8 @@ namespace DE.Velmerix.UniConf.Base
 
         internal static string BackslashEscape => ResourceManager.GetString("BackslashEscape", resourceCulture);
 
+        internal static string BadProtocolLayerType => ResourceManager.GetString("BadProtocolLayerType", resourceCulture);
+
         internal static string Description => ResourceManager.GetString("Description", resourceCulture);
 
         internal static string DescriptionOutOfRange => ResourceManager.GetString("DescriptionOutOfRange", resourceCulture);
