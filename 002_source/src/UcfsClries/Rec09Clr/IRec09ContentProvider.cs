@@ -161,6 +161,51 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         {
         }
 
+        /// <summary>Name the provider is registered under with the UcfsRegistry.</summary>
+        public static string InterfaceName
+        {
+            get
+            {
+                return de.velmerix.lib.UCFS.Rec09Lib.IRec09ContentProvider.Name;
+            }
+        }
+
+        internal de.velmerix.lib.UCFS.Rec09Lib.IRec09ContentProvider Rec09
+        {
+            get
+            {
+                return (de.velmerix.lib.UCFS.Rec09Lib.IRec09ContentProvider)this.ContentProvider;
+            }
+        }
+
+        /// <summary>Creates the record of wrapper class T (the native record is named after it).</summary>
+        internal T CreateRecord<T>() where T : IRec09Record
+        {
+            T record = UcfsWrapper.Wrap<T>(typeof(T).Namespace, this.Rec09.CreateRecord(typeof(T).Name));
+            record.Provider = this;
+            return record;
+        }
+
+        public IUcfsTimeStamp CreateTimeStamp()
+        {
+            return new IUcfsTimeStamp(this.Rec09.CreateTimestamp());
+        }
+
+        public IRec09CanId CreateCanId()
+        {
+            return new IRec09CanId(this.Rec09.CreateCanId());
+        }
+
+        public IRec09TimeInterval CreateTimeInterval()
+        {
+            return new IRec09TimeInterval(this.Rec09.CreateTimeInterval());
+        }
+
+        public IRec09LastRecord CreateLastRecord()
+        {
+            return this.CreateRecord<IRec09LastRecord>();
+        }
+
         private void __dtor()
         {
         }

@@ -4,9 +4,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
 {
     public partial class IRec09CounterRecord : IRec09OptionRecord
     {
-        private unsafe de.velmerix.lib.UCFS.Rec09Lib.IRec09CounterRecord* counter;
+        private de.velmerix.lib.UCFS.Rec09Lib.IRec09CounterRecord counter;
 
-        internal virtual unsafe de.velmerix.lib.UCFS.Rec09Lib.IRec09CounterRecord* Counter
+        internal virtual de.velmerix.lib.UCFS.Rec09Lib.IRec09CounterRecord Counter
         {
             get
             {

@@ -4,6 +4,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
 {
     public class IRec09OptionRecord : IRec09Record
     {
+        internal IRec09OptionRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+            : base(record)
+        {
+        }
         private void __dtor()
         {
         }

@@ -4,9 +4,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
 {
     public partial class IRec09TimeAdjustmentRecord : IRec09OptionRecord
     {
-        private unsafe de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeAdjustmentRecord* timeAdj;
+        private de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeAdjustmentRecord timeAdj;
 
-        internal virtual unsafe de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeAdjustmentRecord* TimeAdjust
+        internal virtual de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeAdjustmentRecord TimeAdjust
         {
             get
             {

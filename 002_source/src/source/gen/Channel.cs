@@ -10,6 +10,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09ChannelRecord : IRec09Record
   {
+    internal IRec09ChannelRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
     private void __CleanupPrivate()
     {
     }

@@ -9,6 +9,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09ByteFieldSignalType : IRec09SignalType
   {
+    internal IRec09ByteFieldSignalType(de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType type)
+      : base(type)
+    {
+    }
     private void __CleanupPrivate()
     {
     }

@@ -11,7 +11,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09CanId : IDisposable
   {
-    private unsafe IRec09CANID* impl;
+    private IRec09CANID impl;
     /// <summary>
     /// <c>hide</c> Initializes a new instance of the IRec09CanId class.
     /// </summary>
@@ -19,7 +19,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     /// <c>containing</c> <c>UcfsClr</c>.
     ///   *Unknown*
     /// </param>
-    internal unsafe IRec09CanId(IRec09CANID* source)
+    internal IRec09CanId(IRec09CANID source)
     {
       if (source == null)
       {
@@ -35,11 +35,25 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     /// Gets the native implementation.
     /// </summary>
     ///
-    internal unsafe virtual IRec09CANID* Impl
+    internal virtual IRec09CANID Impl
     {
       get
       {
         return this.impl;
+      }
+    }
+    /// <summary>
+    /// Gets or sets the CAN identifier.
+    /// </summary>
+    public uint Id
+    {
+      get
+      {
+        return this.impl.Id;
+      }
+      set
+      {
+        this.impl.Id = value;
       }
     }
     /// <summary>

@@ -10,7 +10,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public partial class IRec09TimeInterval : IDisposable
   {
-    private unsafe de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeInterval* interval;
+    private de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeInterval interval;
     /// <summary>
     /// <c>hide</c> Initializes a new instance of the IRec09TimeInterval class.
     /// </summary>
@@ -18,7 +18,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     /// <c>containing</c> <c>UcfsClr</c>.
     ///   *Unknown*
     /// </param>
-    internal unsafe IRec09TimeInterval(de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeInterval* timeInterval)
+    internal IRec09TimeInterval(de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeInterval timeInterval)
     {
       if (timeInterval == null)
       {
@@ -34,7 +34,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     /// Gets a native pointer to the native TimeInterval.
     /// </summary>
     ///
-    internal unsafe virtual de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeInterval* TimeInterval
+    internal virtual de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeInterval TimeInterval
     {
       get
       {

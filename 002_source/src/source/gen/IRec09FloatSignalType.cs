@@ -9,6 +9,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09FloatSignalType : IRec09SignalType
   {
+    internal IRec09FloatSignalType(de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType type)
+      : base(type)
+    {
+    }
     private void __CleanupPrivate()
     {
     }

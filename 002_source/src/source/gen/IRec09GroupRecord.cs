@@ -10,6 +10,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09GroupRecord : IRec09Record
   {
+    internal IRec09GroupRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
     private void __CleanupPrivate()
     {
     }

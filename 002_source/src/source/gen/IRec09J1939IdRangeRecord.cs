@@ -9,6 +9,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09J1939IdRangeRecord : IRec09IdRangeRecord
   {
+    internal IRec09J1939IdRangeRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
     private void __CleanupPrivate()
     {
     }

@@ -9,6 +9,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09J1939MaskValueRecord : IRec09MaskValueRecord
   {
+    internal IRec09J1939MaskValueRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
     private void __CleanupPrivate()
     {
     }

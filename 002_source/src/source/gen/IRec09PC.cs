@@ -11,6 +11,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09PCRecord : IRec09Record
   {
+    internal IRec09PCRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
     private void __CleanupPrivate()
     {
     }

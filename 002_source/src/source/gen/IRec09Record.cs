@@ -12,6 +12,45 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09Record : IUcfsContent
   {
+    internal IRec09Record(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    /// <summary>
+    /// Gets the native record; the record members get and set its fields.
+    /// </summary>
+    internal de.velmerix.lib.UCFS.Rec09Lib.IRec09Record Record
+    {
+      get
+      {
+        return (de.velmerix.lib.UCFS.Rec09Lib.IRec09Record)this.Content;
+      }
+    }
+    /// <summary>
+    /// Gets or sets the time stamp of the record (set as a copy).
+    /// </summary>
+    public IUcfsTimeStamp TimeStamp
+    {
+      get
+      {
+        de.velmerix.lib.UCFS.IUCFSTimestamp timeStamp = this.Record.TimeStamp;
+        return (timeStamp != null) ? new IUcfsTimeStamp(timeStamp) : null;
+      }
+      set
+      {
+        this.Record.TimeStamp = (value != null) ? value.TimeStamp : null;
+      }
+    }
+    /// <summary>
+    /// Gets the lowest firmware version that reads the record.
+    /// </summary>
+    public int MinFWVersion
+    {
+      get
+      {
+        return this.Record.MinFWVersion;
+      }
+    }
     private void __CleanupPrivate()
     {
     }

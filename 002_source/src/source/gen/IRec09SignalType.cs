@@ -10,7 +10,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public partial class IRec09SignalType : IDisposable
   {
-    private unsafe de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType* impl;
+    private de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType impl;
     /// <summary>
     /// <c>hide</c> Initializes a new instance of the IRec09SignalType class.
     /// </summary>
@@ -18,7 +18,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     /// <c>containing</c> <c>UcfsClr</c>.
     ///   *Unknown*
     /// </param>
-    internal unsafe IRec09SignalType(de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType* type)
+    internal IRec09SignalType(de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType type)
     {
       if (type == null)
       {
@@ -34,7 +34,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     /// Gets the native implementation.
     /// </summary>
     ///
-    internal unsafe virtual de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType* Impl
+    internal virtual de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType Impl
     {
       get
       {

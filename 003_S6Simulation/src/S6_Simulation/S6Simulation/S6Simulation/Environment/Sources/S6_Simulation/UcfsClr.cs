@@ -19,7 +19,7 @@ namespace DE.Velmerix.Library.Ucfs
             if (*(uint*)((byte*)input + 20) >= 8u)
             {
                 // the characters live outside the string object
-                strPtr = (sbyte*)*(int*)input;
+                strPtr = *(sbyte**)input;
             }
             return new string(strPtr, 0, count);
         }
@@ -32,10 +32,10 @@ namespace DE.Velmerix.Library.Ucfs
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSContainer"/> class.</summary>
     public class IUcfsContainer : IDisposable
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSContainer* container;
+        private de.velmerix.lib.UCFS.IUCFSContainer container;
         private IUcfsAesKey aeskey;
 
-        public unsafe IUcfsContainer(de.velmerix.lib.UCFS.IUCFSContainer* container, IUcfsAesKey aeskey)
+        public IUcfsContainer(de.velmerix.lib.UCFS.IUCFSContainer container, IUcfsAesKey aeskey)
         {
             if (container == null)
             {
@@ -46,9 +46,47 @@ namespace DE.Velmerix.Library.Ucfs
         }
 
         [Obsolete("Use constructor with aeskey")]
-        public unsafe IUcfsContainer(de.velmerix.lib.UCFS.IUCFSContainer* container)
+        public IUcfsContainer(de.velmerix.lib.UCFS.IUCFSContainer container)
             : this(container, null)
         {
+        }
+
+        /// <summary>Gets the size of the container in bytes.</summary>
+        public long Capacity
+        {
+            get
+            {
+                return this.container.Capacity;
+            }
+        }
+
+        /// <summary>Gets the bytes the streams of the container may still take.</summary>
+        public long FreeSpace
+        {
+            get
+            {
+                return this.container.FreeSpace;
+            }
+        }
+
+        /// <summary>Opens a stream of the container, e.g. "?R#MeasurementConfig" or "?R/sys/recdata/log.bin".</summary>
+        public IUcfsStream OpenStream(string stream)
+        {
+            return new IUcfsStream(this.container.OpenStream(stream), null);
+        }
+
+        /// <summary>Empties a stream of the container, e.g. "/sys/recdata/log.bin".</summary>
+        public void ClearStream(string stream)
+        {
+            this.container.ClearStream(stream);
+        }
+
+        public void Close()
+        {
+            if (this.container != null)
+            {
+                this.container.Close();
+            }
         }
 
         ~IUcfsContainer()
@@ -99,9 +137,25 @@ namespace DE.Velmerix.Library.Ucfs
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSProperty"/> class.</summary>
     public class IUcfsProperty
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSProperty* impl;
+        public static readonly string KeyDeviceType = de.velmerix.lib.UCFS.IUCFSProperty.KeyDeviceType;
+        public static readonly string KeyEncrypted = de.velmerix.lib.UCFS.IUCFSProperty.KeyEncrypted;
+        public static readonly string KeyEndOfData = de.velmerix.lib.UCFS.IUCFSProperty.KeyEndOfData;
+        public static readonly string KeyMinVersion = de.velmerix.lib.UCFS.IUCFSProperty.KeyMinVersion;
+        public static readonly string KeySequence = de.velmerix.lib.UCFS.IUCFSProperty.KeySequence;
+        public static readonly string KeySerialNumber = de.velmerix.lib.UCFS.IUCFSProperty.KeySerialNumber;
+        public static readonly string KeyStartCounter = de.velmerix.lib.UCFS.IUCFSProperty.KeyStartCounter;
+        public static readonly string KeyStream = de.velmerix.lib.UCFS.IUCFSProperty.KeyStream;
+        public static readonly string KeyTransactionComplete = de.velmerix.lib.UCFS.IUCFSProperty.KeyTransactionComplete;
+        public static readonly string KeyTransactionTime = de.velmerix.lib.UCFS.IUCFSProperty.KeyTransactionTime;
+        public static readonly string KeyUpdateDataDelete = de.velmerix.lib.UCFS.IUCFSProperty.KeyUpdateDataDelete;
+        public static readonly string KeyUpdateImmediately = de.velmerix.lib.UCFS.IUCFSProperty.KeyUpdateImmediately;
+        public static readonly string KeyUuid = de.velmerix.lib.UCFS.IUCFSProperty.KeyUuid;
+        public static readonly string KeyVersion = de.velmerix.lib.UCFS.IUCFSProperty.KeyVersion;
+        public static readonly string KeyVin = de.velmerix.lib.UCFS.IUCFSProperty.KeyVin;
 
-        internal unsafe de.velmerix.lib.UCFS.IUCFSProperty* Implementation
+        private de.velmerix.lib.UCFS.IUCFSProperty impl;
+
+        internal de.velmerix.lib.UCFS.IUCFSProperty Implementation
         {
             get
             {
@@ -109,18 +163,30 @@ namespace DE.Velmerix.Library.Ucfs
             }
         }
 
-        internal unsafe IUcfsProperty(de.velmerix.lib.UCFS.IUCFSProperty* implementation)
+        internal IUcfsProperty(de.velmerix.lib.UCFS.IUCFSProperty implementation)
         {
             this.impl = implementation;
+        }
+
+        public string Key
+        {
+            get
+            {
+                return this.impl.Key;
+            }
+            set
+            {
+                this.impl.Key = value;
+            }
         }
     }
 
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSTimestamp"/> class.</summary>
     public partial class IUcfsTimeStamp : IDisposable
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSTimestamp* timeStamp;
+        private de.velmerix.lib.UCFS.IUCFSTimestamp timeStamp;
 
-        public unsafe IUcfsTimeStamp(de.velmerix.lib.UCFS.IUCFSTimestamp* timeStamp)
+        public IUcfsTimeStamp(de.velmerix.lib.UCFS.IUCFSTimestamp timeStamp)
         {
             if (timeStamp == null)
             {
@@ -139,7 +205,7 @@ namespace DE.Velmerix.Library.Ucfs
             Release();
         }
 
-        public unsafe de.velmerix.lib.UCFS.IUCFSTimestamp* TimeStamp
+        public de.velmerix.lib.UCFS.IUCFSTimestamp TimeStamp
         {
             get
             {
@@ -174,11 +240,11 @@ namespace DE.Velmerix.Library.Ucfs
     {
         private AesCallbackDef get_key_;
         private GetKeyManagedDef get_key_managed_;
-        private unsafe de.velmerix.lib.UCFS.IUCFSAesKey* cbc;
+        private de.velmerix.lib.UCFS.IUCFSAesKey cbc;
 
         private unsafe delegate int GetKeyManagedDef(sbyte* strSerialNo, byte* Key, byte* KeyLength, byte* IV, byte* IvLength);
 
-        public unsafe de.velmerix.lib.UCFS.IUCFSAesKey* GetIUCFSAesKeyObject()
+        public de.velmerix.lib.UCFS.IUCFSAesKey GetIUCFSAesKeyObject()
         {
             return this.cbc;
         }
@@ -256,10 +322,10 @@ namespace DE.Velmerix.Library.Ucfs
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSStream"/> class.</summary>
     public partial class IUcfsStream : System.IO.Stream
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSStream* stream;
+        private de.velmerix.lib.UCFS.IUCFSStream stream;
         private IUcfsAesKey aeskey;
 
-        public virtual unsafe de.velmerix.lib.UCFS.IUCFSStream* Stream
+        public virtual de.velmerix.lib.UCFS.IUCFSStream Stream
         {
             get
             {
@@ -317,7 +383,7 @@ namespace DE.Velmerix.Library.Ucfs
             throw new NotSupportedException();
         }
 
-        public unsafe IUcfsStream(de.velmerix.lib.UCFS.IUCFSStream* stream, IUcfsAesKey aeskey)
+        public IUcfsStream(de.velmerix.lib.UCFS.IUCFSStream stream, IUcfsAesKey aeskey)
         {
             try
             {
@@ -337,7 +403,7 @@ namespace DE.Velmerix.Library.Ucfs
         }
 
         [Obsolete("Use constructor with aeskey")]
-        public unsafe IUcfsStream(de.velmerix.lib.UCFS.IUCFSStream* stream)
+        public IUcfsStream(de.velmerix.lib.UCFS.IUCFSStream stream)
             : this(stream, null)
         {
         }
@@ -356,6 +422,7 @@ namespace DE.Velmerix.Library.Ucfs
         {
             if (this.stream != null)
             {
+                this.stream.Close();
                 this.stream = null;
             }
             if (this.aeskey != null)
@@ -397,7 +464,7 @@ namespace DE.Velmerix.Library.Ucfs
     public class IUcfsContent : IDisposable
     {
         private IUcfsContentProvider provider;
-        private unsafe de.velmerix.lib.UCFS.IUCFSContent* content;
+        private de.velmerix.lib.UCFS.IUCFSContent content;
 
         public virtual IUcfsContentProvider Provider
         {
@@ -411,7 +478,7 @@ namespace DE.Velmerix.Library.Ucfs
             }
         }
 
-        public virtual unsafe de.velmerix.lib.UCFS.IUCFSContent* Content
+        public virtual de.velmerix.lib.UCFS.IUCFSContent Content
         {
             get
             {
@@ -419,7 +486,7 @@ namespace DE.Velmerix.Library.Ucfs
             }
         }
 
-        public unsafe IUcfsContent(de.velmerix.lib.UCFS.IUCFSContent* content)
+        public IUcfsContent(de.velmerix.lib.UCFS.IUCFSContent content)
         {
             if (content == null)
             {
@@ -427,6 +494,12 @@ namespace DE.Velmerix.Library.Ucfs
             }
             this.content = content;
             GC.KeepAlive(this);
+        }
+
+        /// <summary>Writes the content to the stream, after the contents written before.</summary>
+        public virtual void WriteTo(IUcfsStream stream)
+        {
+            this.content.WriteTo(stream.Stream);
         }
 
         ~IUcfsContent()
@@ -475,7 +548,7 @@ namespace DE.Velmerix.Library.Ucfs
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSDescription"/> class.</summary>
     public partial class IUcfsDescription : IUcfsContent
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSDescription* description;
+        private de.velmerix.lib.UCFS.IUCFSDescription description;
 
         private void Destroy()
         {
@@ -513,7 +586,7 @@ namespace DE.Velmerix.Library.Ucfs
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSBoolProperty"/> class.</summary>
     public partial class IUcfsBoolProperty : IUcfsProperty, IDisposable
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSBoolProperty* impl;
+        private de.velmerix.lib.UCFS.IUCFSBoolProperty impl;
 
         private void Destroy()
         {
@@ -539,7 +612,7 @@ namespace DE.Velmerix.Library.Ucfs
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSTimestampProperty"/> class.</summary>
     public partial class IUcfsTimeStampProperty : IUcfsProperty, IDisposable
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSTimestampProperty* impl;
+        private de.velmerix.lib.UCFS.IUCFSTimestampProperty impl;
 
         private void Destroy()
         {
@@ -565,19 +638,19 @@ namespace DE.Velmerix.Library.Ucfs
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSStringProperty"/> class.</summary>
     public partial class IUcfsStringProperty : IUcfsProperty
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSStringProperty* impl;
+        private de.velmerix.lib.UCFS.IUCFSStringProperty impl;
     }
 
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSWordProperty"/> class.</summary>
     public partial class IUcfsWordProperty : IUcfsProperty
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSWordProperty* impl;
+        private de.velmerix.lib.UCFS.IUCFSWordProperty impl;
     }
 
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSContentProvider"/> class.</summary>
     public class IUcfsContentProvider : IDisposable
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSContentProvider* provider;
+        private de.velmerix.lib.UCFS.IUCFSContentProvider provider;
         private IUcfsFactory factory;
         private IUcfsAesKey aes;
 
@@ -605,7 +678,7 @@ namespace DE.Velmerix.Library.Ucfs
             }
         }
 
-        public unsafe IUcfsContentProvider(de.velmerix.lib.UCFS.IUCFSContentProvider* contentProvider)
+        public IUcfsContentProvider(de.velmerix.lib.UCFS.IUCFSContentProvider contentProvider)
         {
             if (contentProvider == null)
             {
@@ -618,6 +691,37 @@ namespace DE.Velmerix.Library.Ucfs
         public IUcfsContentProvider()
         {
             this.aes = null;
+        }
+
+        /// <summary>Reads the next content of the stream, null at its end.</summary>
+        public virtual IUcfsContent ReadFrom(IUcfsStream stream)
+        {
+            IUcfsContent content = UcfsWrapper.Wrap<IUcfsContent>(this.GetType().Namespace, this.provider.ReadFrom(stream.Stream));
+            if (content != null)
+            {
+                content.Provider = this;
+            }
+            return content;
+        }
+
+        public IUcfsWordProperty CreateWordProperty()
+        {
+            return new IUcfsWordProperty(this.provider.CreateWordProperty());
+        }
+
+        public IUcfsStringProperty CreateStringProperty()
+        {
+            return new IUcfsStringProperty(this.provider.CreateStringProperty());
+        }
+
+        public IUcfsBoolProperty CreateBoolProperty()
+        {
+            return new IUcfsBoolProperty(this.provider.CreateBoolProperty());
+        }
+
+        public IUcfsTimeStampProperty CreateTimeStampProperty()
+        {
+            return new IUcfsTimeStampProperty(this.provider.CreateTimestampProperty());
         }
 
         ~IUcfsContentProvider()
@@ -643,12 +747,12 @@ namespace DE.Velmerix.Library.Ucfs
             GC.KeepAlive(this);
         }
 
-        public virtual unsafe void SetImplementation(de.velmerix.lib.UCFS.IUCFSContentProvider* implementation)
+        public virtual void SetImplementation(de.velmerix.lib.UCFS.IUCFSContentProvider implementation)
         {
             this.provider = implementation;
         }
 
-        protected virtual unsafe de.velmerix.lib.UCFS.IUCFSContentProvider* ContentProvider
+        protected virtual de.velmerix.lib.UCFS.IUCFSContentProvider ContentProvider
         {
             get
             {
@@ -685,10 +789,10 @@ namespace DE.Velmerix.Library.Ucfs
     /// <summary>This object wrapper class wraps the native <see cref="de.velmerix.lib.UCFS.IUCFSVolume"/> class.</summary>
     public partial class IUcfsVolume : IDisposable
     {
-        private unsafe de.velmerix.lib.UCFS.IUCFSVolume* volume;
+        private de.velmerix.lib.UCFS.IUCFSVolume volume;
         private IUcfsAesKey aeskey;
 
-        public unsafe IUcfsVolume(de.velmerix.lib.UCFS.IUCFSVolume* volume, IUcfsAesKey aeskey)
+        public IUcfsVolume(de.velmerix.lib.UCFS.IUCFSVolume volume, IUcfsAesKey aeskey)
         {
             if (volume == null)
             {
@@ -699,7 +803,7 @@ namespace DE.Velmerix.Library.Ucfs
         }
 
         [Obsolete("Use constructor with aeskey")]
-        public unsafe IUcfsVolume(de.velmerix.lib.UCFS.IUCFSVolume* volume)
+        public IUcfsVolume(de.velmerix.lib.UCFS.IUCFSVolume volume)
             : this(volume, null)
         {
         }
@@ -755,7 +859,7 @@ namespace DE.Velmerix.Library.Ucfs
     public partial class IUcfsFactory : IDisposable
     {
         private UcfsRegistry registry;
-        private unsafe de.velmerix.lib.UCFS.IUCFSFactory* factory;
+        private de.velmerix.lib.UCFS.IUCFSFactory factory;
 
         public UcfsRegistry Registry
         {
@@ -792,7 +896,7 @@ namespace DE.Velmerix.Library.Ucfs
             return this.OpenVolume(uri, false, null);
         }
 
-        public unsafe IUcfsFactory(de.velmerix.lib.UCFS.IUCFSFactory* factory)
+        public IUcfsFactory(de.velmerix.lib.UCFS.IUCFSFactory factory)
         {
             if (factory == null)
             {
@@ -890,6 +994,25 @@ namespace DE.Velmerix.Library.Ucfs
                 }
                 return uniqueInstance;
             }
+        }
+
+        /// <summary>Gets the factory of a format name ("V0000", "V0SSL"), null when there is none.</summary>
+        public IUcfsFactory GetFactory(string name)
+        {
+            de.velmerix.lib.UCFS.IUCFSFactory factory = NativeModule.GetFactory(name);
+            if (factory == null)
+            {
+                return null;
+            }
+            IUcfsFactory result = new IUcfsFactory(factory);
+            result.Registry = this;
+            return result;
+        }
+
+        /// <summary>Loads the factory libraries matching pattern in path.</summary>
+        public static void LoadFactories(string path, string pattern)
+        {
+            NativeModule.LoadFactories(path, pattern);
         }
 
         public Type GetContentProviderType(string name)
