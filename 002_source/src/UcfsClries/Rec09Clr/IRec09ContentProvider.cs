@@ -21,6 +21,8 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         TcmOff,
         TcmLegacy,
         TcmAdvanced,
+        Legacy = TcmLegacy,
+        Extended = TcmAdvanced,
     }
 
     public enum IRec09FirmwareVersion
@@ -36,6 +38,20 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         FWVersion0325 = 0x325,
         FWVersion0326 = 0x326,
         FWVersion0330 = 0x330,
+        Ecu1_1_0 = FWVersion0301,
+        Ecu2_0_0 = FWVersion0305,
+        Ecu2_0_1 = FWVersion0310,
+        Release1_0_0 = FWVersion0311,
+        Release1_0_2 = FWVersion0315,
+        Release1_1_0 = FWVersion0317,
+        Release1_1_2 = FWVersion0326,
+        Release2_0_0_Expired = 0x351,
+        Release2_1_0 = 0x365,
+        Release2_1_2 = 0x371,
+        Release3_0_0 = 0x411,
+        Release4_1_0 = 0x440,
+        Release4_2_0 = 0x442,
+        Release5_0_0 = 0x480,
     }
 
     public enum eGroupType
@@ -44,7 +60,8 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         GTpRasterChannel,
         GTpEventChannel,
         GTpMessage,
-        GTpOutput
+        GTpOutput,
+        SingleShot,
     }
 
     public enum IRec09ReferenceType
@@ -62,6 +79,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         CcpDaq = 0x000C0002,
         CcpElement = 0x000C0003,
         Library = 0x000B0001,
+        InterfaceCan = CanInterface,
     }
 
     public enum IRec09TATimeUnit
@@ -78,6 +96,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         EmitterGPS = 2,
         EmitterCAN = 3,
         EmitterSignal = 4,
+        Ntp = EmitterNTP,
     }
 
     public enum IRec09TATimeFormat
@@ -91,12 +110,16 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         PmNone,
         PmElement,
         PmEvent,
+        GroupedListAndEvent = PmElement,
+        InterleavedListAndEvent = PmEvent,
     }
 
     public enum eXcpTimestampMode
     {
         TsmLast,
         TsmFirst,
+        RegularTimestamp = TsmLast,
+        FirstSampleTimestamp = TsmFirst,
     }
 
     public enum eXcpStartDaqSyncState
@@ -111,6 +134,8 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         StandardFrame = 0,
         ExtendedFrame = 1,
         AutoFrame = 2,
+        Normal = StandardFrame,
+        Extended = ExtendedFrame,
     }
 
     public enum IRec09ObdEvaluationType
@@ -118,6 +143,8 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         SystemMessage = 0,
         SingleShot = 1,
         EventLog = 2,
+        GenericSignals = SystemMessage,
+        VehicleInfo = SingleShot,
     }
 
     public enum IRec09SourceType
@@ -128,13 +155,17 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         Xcp,
         J1939,
         Kwp2000,
-        Odbii
+        Odbii,
+        Pdu,
     }
 
     public enum IRec09DeviceType
     {
         None = 0,
         UniCan2ProSsl = 1,
+        UniCan = None,
+        Ssl = UniCan2ProSsl,
+        UniCan3 = 3,
     }
 
     public enum IRec09GpsProtocol
@@ -155,6 +186,21 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         DigOutOn = 1,
     }
 
+    public enum IRec09SendGroupType
+    {
+        StopLoggingInterruptible = 3,
+    }
+
+    public enum IRec09SendToDestination
+    {
+        CAN1 = 1,
+    }
+
+    public enum IRec09MessageType
+    {
+        Generic = 0,
+    }
+
     public class IRec09ContentProvider : IUcfsContentProvider
     {
         internal IRec09ContentProvider()
@@ -167,6 +213,18 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
             get
             {
                 return de.velmerix.lib.UCFS.Rec09Lib.IRec09ContentProvider.Name;
+            }
+        }
+
+        /// <summary>
+        /// Registers the provider with the registry under InterfaceName, unless a provider is registered there already;
+        /// the registry's factories then answer it for the measurement configuration.
+        /// </summary>
+        public static void Register(UcfsRegistry registry)
+        {
+            if (registry.GetContentProviderType(InterfaceName) == null)
+            {
+                registry.RegisterContentProvider(InterfaceName, typeof(IRec09ContentProvider));
             }
         }
 
@@ -186,6 +244,12 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
             return record;
         }
 
+        /// <summary>Creates the signal type of wrapper class T (the native signal type is named after it).</summary>
+        internal T CreateSignalType<T>() where T : IRec09SignalType
+        {
+            return UcfsWrapper.Wrap<T>(typeof(T).Namespace, this.Rec09.CreateSignalType(typeof(T).Name));
+        }
+
         public IUcfsTimeStamp CreateTimeStamp()
         {
             return new IUcfsTimeStamp(this.Rec09.CreateTimestamp());
@@ -201,9 +265,244 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
             return new IRec09TimeInterval(this.Rec09.CreateTimeInterval());
         }
 
+        public IRec09ArCanFrameRecord CreateArCanFrameRecord()
+        {
+            return this.CreateRecord<IRec09ArCanFrameRecord>();
+        }
+
+        public IRec09ArEthFrameRecord CreateArEthFrameRecord()
+        {
+            return this.CreateRecord<IRec09ArEthFrameRecord>();
+        }
+
+        public IRec09ArModuleRecord CreateArModuleRecord()
+        {
+            return this.CreateRecord<IRec09ArModuleRecord>();
+        }
+
+        public IRec09ArPduRecord CreateArPduRecord()
+        {
+            return this.CreateRecord<IRec09ArPduRecord>();
+        }
+
+        public IRec09BinaryAttributeRecord CreateBinaryAttributeRecord()
+        {
+            return this.CreateRecord<IRec09BinaryAttributeRecord>();
+        }
+
+        public IRec09CanBusIfRecord CreateCanBusIfRecord()
+        {
+            return this.CreateRecord<IRec09CanBusIfRecord>();
+        }
+
+        public IRec09CanBusIfExtRecord CreateCanBusIfExtRecord()
+        {
+            return this.CreateRecord<IRec09CanBusIfExtRecord>();
+        }
+
+        public IRec09CanSendElementRecord CreateCanSendElementRecord()
+        {
+            return this.CreateRecord<IRec09CanSendElementRecord>();
+        }
+
+        public IRec09CanSendGroupRecord CreateCanSendGroupRecord()
+        {
+            return this.CreateRecord<IRec09CanSendGroupRecord>();
+        }
+
+        public IRec09CanSendMessageRecord CreateCanSendMessageRecord()
+        {
+            return this.CreateRecord<IRec09CanSendMessageRecord>();
+        }
+
+        public IRec09CcpDaqRecord CreateCcpDaqRecord()
+        {
+            return this.CreateRecord<IRec09CcpDaqRecord>();
+        }
+
+        public IRec09CcpEcuRecord CreateCcpEcuRecord()
+        {
+            return this.CreateRecord<IRec09CcpEcuRecord>();
+        }
+
+        public IRec09CcpElementRecord CreateCcpElementRecord()
+        {
+            return this.CreateRecord<IRec09CcpElementRecord>();
+        }
+
+        public IRec09CcpUploadRecord CreateCcpUploadRecord()
+        {
+            return this.CreateRecord<IRec09CcpUploadRecord>();
+        }
+
+        public IRec09ChannelRecord CreateChannelRecord()
+        {
+            return this.CreateRecord<IRec09ChannelRecord>();
+        }
+
+        public IRec09ConditionRecord CreateConditionRecord()
+        {
+            return this.CreateRecord<IRec09ConditionRecord>();
+        }
+
+        public IRec09DigOutIfRecord CreateDigOutIfRecord()
+        {
+            return this.CreateRecord<IRec09DigOutIfRecord>();
+        }
+
+        public IRec09DtcRecord CreateDtcRecord()
+        {
+            return this.CreateRecord<IRec09DtcRecord>();
+        }
+
+        public IRec09GpsIfRecord CreateGpsIfRecord()
+        {
+            return this.CreateRecord<IRec09GpsIfRecord>();
+        }
+
+        public IRec09GroupRecord CreateGroupRecord()
+        {
+            return this.CreateRecord<IRec09GroupRecord>();
+        }
+
+        public IRec09IdRangeRecord CreateIdRangeRecord()
+        {
+            return this.CreateRecord<IRec09IdRangeRecord>();
+        }
+
+        public IRec09IntAttributeRecord CreateIntAttributeRecord()
+        {
+            return this.CreateRecord<IRec09IntAttributeRecord>();
+        }
+
+        public IRec09J1939CARecord CreateJ1939CARecord()
+        {
+            return this.CreateRecord<IRec09J1939CARecord>();
+        }
+
+        public IRec09J1939IdRangeRecord CreateJ1939IdRangeRecord()
+        {
+            return this.CreateRecord<IRec09J1939IdRangeRecord>();
+        }
+
+        public IRec09J1939MaskValueRecord CreateJ1939MaskValueRecord()
+        {
+            return this.CreateRecord<IRec09J1939MaskValueRecord>();
+        }
+
+        public IRec09J1939TPRangeRecord CreateJ1939TPRangeRecord()
+        {
+            return this.CreateRecord<IRec09J1939TPRangeRecord>();
+        }
+
         public IRec09LastRecord CreateLastRecord()
         {
             return this.CreateRecord<IRec09LastRecord>();
+        }
+
+        public IRec09LastFWRecord CreateLastFWRecord()
+        {
+            return this.CreateRecord<IRec09LastFWRecord>();
+        }
+
+        public IRec09LiveMonitorRecord CreateLiveMonitorRecord()
+        {
+            return this.CreateRecord<IRec09LiveMonitorRecord>();
+        }
+
+        public IRec09MaskValueRecord CreateMaskValueRecord()
+        {
+            return this.CreateRecord<IRec09MaskValueRecord>();
+        }
+
+        public IRec09MasterRecord CreateMasterRecord()
+        {
+            return this.CreateRecord<IRec09MasterRecord>();
+        }
+
+        public IRec09ModemIfRecord CreateModemIfRecord()
+        {
+            return this.CreateRecord<IRec09ModemIfRecord>();
+        }
+
+        public IRec09NetIfRecord CreateNetIfRecord()
+        {
+            return this.CreateRecord<IRec09NetIfRecord>();
+        }
+
+        public IRec09ObdClientRecord CreateObdClientRecord()
+        {
+            return this.CreateRecord<IRec09ObdClientRecord>();
+        }
+
+        public IRec09ObdParameterRecord CreateObdParameterRecord()
+        {
+            return this.CreateRecord<IRec09ObdParameterRecord>();
+        }
+
+        public IRec09SeedKeyRecord CreateSeedKeyRecord()
+        {
+            return this.CreateRecord<IRec09SeedKeyRecord>();
+        }
+
+        public IRec09SignalRecord CreateSignalRecord()
+        {
+            return this.CreateRecord<IRec09SignalRecord>();
+        }
+
+        public IRec09SingleShotRecord CreateSingleShotRecord()
+        {
+            return this.CreateRecord<IRec09SingleShotRecord>();
+        }
+
+        public IRec09SKBLibraryRecord CreateSKBLibraryRecord()
+        {
+            return this.CreateRecord<IRec09SKBLibraryRecord>();
+        }
+
+        public IRec09StringAttributeRecord CreateStringAttributeRecord()
+        {
+            return this.CreateRecord<IRec09StringAttributeRecord>();
+        }
+
+        public IRec09TimeAdjustmentRecord CreateTimeAdjustmentRecord()
+        {
+            return this.CreateRecord<IRec09TimeAdjustmentRecord>();
+        }
+
+        public IRec09TriggerRecord CreateTriggerRecord()
+        {
+            return this.CreateRecord<IRec09TriggerRecord>();
+        }
+
+        public IRec09XcpDaqRecord CreateXcpDaqRecord()
+        {
+            return this.CreateRecord<IRec09XcpDaqRecord>();
+        }
+
+        public IRec09XcpEcuRecord CreateXcpEcuRecord()
+        {
+            return this.CreateRecord<IRec09XcpEcuRecord>();
+        }
+
+        public IRec09XcpElementRecord CreateXcpElementRecord()
+        {
+            return this.CreateRecord<IRec09XcpElementRecord>();
+        }
+
+        public IRec09BitFieldSignalType CreateBitFieldSignalType()
+        {
+            return this.CreateSignalType<IRec09BitFieldSignalType>();
+        }
+
+        public IRec09ByteFieldSignalType CreateByteFieldSignalType()
+        {
+            return this.CreateSignalType<IRec09ByteFieldSignalType>();
+        }
+
+        public IRec09FloatSignalType CreateFloatSignalType()
+        {
+            return this.CreateSignalType<IRec09FloatSignalType>();
         }
 
         private void __dtor()

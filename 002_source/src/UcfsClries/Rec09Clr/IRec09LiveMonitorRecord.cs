@@ -8,6 +8,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
             : base(record)
         {
         }
+        public byte[] BinaryValue { get { return this.Record.Get<byte[]>(); } set { this.Record.Set(value); } }
         private void __dtor()
         {
         }

@@ -8,6 +8,14 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
             : base(record)
         {
         }
+        public bool CustomMac { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+        public bool CustomMtu { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+        public byte[] Ipv4Address { get { return this.Record.Get<byte[]>(); } set { this.Record.Set(value); } }
+        public byte[] Ipv4Gw { get { return this.Record.Get<byte[]>(); } set { this.Record.Set(value); } }
+        public byte[] Ipv4Mask { get { return this.Record.Get<byte[]>(); } set { this.Record.Set(value); } }
+        public byte[] MacAddress { get { return this.Record.Get<byte[]>(); } set { this.Record.Set(value); } }
+        public int Ipv4Mode { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+        public ushort Mtu { get { return this.Record.Get<ushort>(); } set { this.Record.Set(value); } }
         private void __dtor()
         {
         }

@@ -8,6 +8,25 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
             : base(record)
         {
         }
+        public int ClientNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+        public int NAr { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+        public int NCr { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+        public int P2CanMax { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+        public int P2StarCanMax { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+        public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+        public int Trigger { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+        public bool ForceEobdCompliance { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+        public bool ForceMaxPdu { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+        public bool ForceSingleRequest { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+        public bool LogSupportedParams { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+        public bool StayActive { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+        public IRec09ObdFrameType FrameType { get { return this.Record.Get<IRec09ObdFrameType>(); } set { this.Record.Set(value); } }
+        public void SetEcuAddress(int index, int address)
+        {
+            int[] addresses = this.Record.Get<int[]>("EcuAddresses") ?? new int[8];
+            addresses[index] = address;
+            this.Record.Set(addresses, "EcuAddresses");
+        }
         private void __dtor()
         {
         }

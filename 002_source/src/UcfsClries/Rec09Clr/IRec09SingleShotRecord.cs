@@ -8,6 +8,11 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
             : base(record)
         {
         }
+        public byte Assignment { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+        public byte Identifier { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+        public byte ShotType { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+        public int Length { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+        public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
         private void __dtor()
         {
         }

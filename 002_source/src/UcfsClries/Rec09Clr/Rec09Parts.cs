@@ -28,6 +28,21 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
             this.timeAdj = timeAdj;
         }
 
+        public uint Flags { get { return this.timeAdj.Get<uint>(); } set { this.timeAdj.Set(value); } }
+        public IRec09CanId MsgIdentifier { get { return this.GetCanId(); } set { this.SetCanId(value); } }
+        public int MsgSource { get { return this.timeAdj.Get<int>(); } set { this.timeAdj.Set(value); } }
+        public int TriggerNumber { get { return this.timeAdj.Get<int>(); } set { this.timeAdj.Set(value); } }
+        public string NtpName { get { return this.timeAdj.Get<string>(); } set { this.timeAdj.Set(value); } }
+        public IRec09BitFieldSignalType SignalFormat { get { return this.GetSignalType<IRec09BitFieldSignalType>(); } set { this.SetSignalType(value); } }
+        public IRec09TATimeEmitter TimeEmitter { get { return this.timeAdj.Get<IRec09TATimeEmitter>(); } set { this.timeAdj.Set(value); } }
+        public IRec09TATimeFormat TimeFormat { get { return this.timeAdj.Get<IRec09TATimeFormat>(); } set { this.timeAdj.Set(value); } }
+        public IRec09TATimeUnit TimeUnit { get { return this.timeAdj.Get<IRec09TATimeUnit>(); } set { this.timeAdj.Set(value); } }
+        public void SetMaxDrift(int rtcMaxDrift, int systemMaxDrift)
+        {
+            this.timeAdj.Set(rtcMaxDrift, "RtcMaxDrift");
+            this.timeAdj.Set(systemMaxDrift, "SystemMaxDrift");
+        }
+
         private void __dtor()
         {
             if (this.timeAdj != null)
@@ -65,6 +80,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
 
     public partial class IRec09SignalType
     {
+        /// <summary>Gets or sets the offset of the value in its message or sample.</summary>
+        public int Offset { get { return this.impl.Get<int>(); } set { this.impl.Set(value); } }
+        public bool BigEndian { get { return this.impl.Get<bool>(); } set { this.impl.Set(value); } }
+
         private void __CleanupPrivate()
         {
             if (this.impl != null)

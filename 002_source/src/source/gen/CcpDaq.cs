@@ -14,6 +14,18 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public bool AsyncDaq { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool EcuDtoAsCanId { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool VariableCanId { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public int DaqAssignment { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int EventChannel { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int FirstPid { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Prescaler { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Size { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public IRec09CanId Dto { get { return this.GetCanId(); } set { this.SetCanId(value); } }
+    public IRec09CanId ProtocolMessage { get { return this.GetCanId(); } set { this.SetCanId(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

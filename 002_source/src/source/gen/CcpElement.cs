@@ -14,6 +14,18 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public uint Address { get { return this.Record.Get<uint>(); } }
+    public byte AddressExtension { get { return this.Record.Get<byte>(); } }
+    public IRec09SignalType CcpType { get { return this.GetSignalType<IRec09SignalType>(); } set { this.SetSignalType(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
+    public int SignalAssignment { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Size { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public bool UsePrevious { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public void SetAddress(uint address, byte extension)
+    {
+      this.Record.Set(address, "Address");
+      this.Record.Set(extension, "AddressExtension");
+    }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,20 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public uint Address { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public uint Length { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public byte AddressExtension { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public byte EcuAssignment { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public byte Identifier { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public byte Resources { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public byte SeedKey { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public byte Trigger { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public bool CalculateChecksum { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool Interruptible { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool SaveChecksum { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool SaveTimeStamp { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool UnlockResources { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

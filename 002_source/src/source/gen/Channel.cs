@@ -14,6 +14,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int SourceNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public IRec09TimeInterval Rate { get { return this.GetTimeInterval(); } set { this.SetTimeInterval(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,17 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public bool AutoClear { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool InitialState { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool Negation { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool Negative { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool OccurrenceCount { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public IRec09TimeInterval LagTime { get { return this.GetTimeInterval(); } set { this.SetTimeInterval(value); } }
+    public IRec09TimeInterval LeadTime { get { return this.GetTimeInterval(); } set { this.SetTimeInterval(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
+    public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int SourceNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int SourceType { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
       base.Dispose();

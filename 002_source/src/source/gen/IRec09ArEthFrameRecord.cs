@@ -14,6 +14,12 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public int Offset { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public byte[] OrigIP { get { return this.Record.Get<byte[]>(); } set { this.Record.Set(value); } }
+    public byte[] TargIP { get { return this.Record.Get<byte[]>(); } set { this.Record.Set(value); } }
+    public uint OrigPort { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public uint TargPort { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public IRec09CanId Identifier { get { return this.GetCanId(); } set { this.SetCanId(value); } }
+    public int Offset { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

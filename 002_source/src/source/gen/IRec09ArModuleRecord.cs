@@ -14,6 +14,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public bool CanLinearSearch { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool CheckLicense { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool EthLinearSearch { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,11 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public uint PduFlags { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public uint PduHeaderID { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public uint PduLength { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public uint SysMsgID { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public int PduLengthRequired { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

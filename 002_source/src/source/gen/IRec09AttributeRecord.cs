@@ -14,6 +14,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
+    public uint Reference { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public IRec09ReferenceType ReferenceType { get { return this.Record.Get<IRec09ReferenceType>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

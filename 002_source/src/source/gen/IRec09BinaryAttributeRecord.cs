@@ -13,6 +13,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public byte[] Value { get { return this.Record.Get<byte[]>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -13,6 +13,8 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(type)
     {
     }
+    public bool Signed { get { return this.Impl.Get<bool>(); } set { this.Impl.Set(value); } }
+    public int Size { get { return this.Impl.Get<int>(); } set { this.Impl.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,15 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public bool DistinguishFd { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool IsoCompatibleFd { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool TDelayCompensation { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public int SecSamplePoint { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public void SetDriverBitrateFd(int bitrate, int samplePoint)
+    {
+      this.Record.Set(bitrate, "BitrateData");
+      this.Record.Set(samplePoint, "SamplePointData");
+    }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,23 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public int Identifier { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public bool ListenOnly { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool ReceiveEcho { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool ReceiveErrorFrames { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool TripleSampled { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool WakeupEnabled { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public void SetDriverBitTimingRegisters(byte btr0, byte btr1)
+    {
+      this.Record.Set(btr0, "Btr0");
+      this.Record.Set(btr1, "Btr1");
+    }
+    public void SetDriverBitrate(int bitrate, int samplePoint, int sjw)
+    {
+      this.Record.Set(bitrate, "BitrateNominal");
+      this.Record.Set(samplePoint, "SamplePointNominal");
+      this.Record.Set(sjw, "SjwNominal");
+    }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public IRec09SignalType ElementType { get { return this.GetSignalType<IRec09SignalType>(); } set { this.SetSignalType(value); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int SourceType { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

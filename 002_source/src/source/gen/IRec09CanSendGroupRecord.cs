@@ -14,6 +14,15 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public long CycleDelay { get { return this.Record.Get<long>(); } set { this.Record.Set(value); } }
+    public long Rate { get { return this.Record.Get<long>(); } set { this.Record.Set(value); } }
+    public bool FinishInterruptible { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool InitInterruptible { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool InitRequired { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public int GroupType { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Trigger { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

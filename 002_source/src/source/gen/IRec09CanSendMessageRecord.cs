@@ -14,6 +14,17 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public int CanId { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Destination { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int GroupNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int ListNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int MessageType { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public uint Delay { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public void SetData(int dlc, byte[] data)
+    {
+      this.Record.Set(dlc, "Dlc");
+      this.Record.Set(data, "Data");
+    }
     private void __CleanupPrivate()
     {
     }

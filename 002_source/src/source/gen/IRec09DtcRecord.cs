@@ -14,6 +14,11 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public int Condition { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int FmiMask { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int OccurrenceCount { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Spn { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int SpnFormat { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

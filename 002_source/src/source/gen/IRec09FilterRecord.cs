@@ -14,6 +14,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public int AssignementNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int AssignementType { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int DataSource { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

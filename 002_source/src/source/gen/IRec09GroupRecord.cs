@@ -14,6 +14,28 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public bool CircularBuffer { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool Transfer { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public eGroupType GroupType { get { return this.Record.Get<eGroupType>(); } set { this.Record.Set(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
+    public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int PretriggerTime { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int TriggerNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public void SetMaxSize(bool active, uint size)
+    {
+      this.Record.Set(active, "MaxSizeActive");
+      this.Record.Set(size, "MaxSize");
+    }
+    public void SetMinSize(bool active, uint size)
+    {
+      this.Record.Set(active, "MinSizeActive");
+      this.Record.Set(size, "MinSize");
+    }
+    public void SetPretriggerSize(bool active, int size)
+    {
+      this.Record.Set(active, "PretriggerSizeActive");
+      this.Record.Set(size, "PretriggerSize");
+    }
     private void __CleanupPrivate()
     {
     }

@@ -13,6 +13,13 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public byte Address { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public bool J1939CanFd { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool J1939Coexistence { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool UniCan { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
+    public ulong SaeName { get { return this.Record.Get<ulong>(); } set { this.Record.Set(value); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,37 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    /// <summary>
+    /// Gets the mask (mask/value range) or the last identifier of the range, last PG and SA.
+    /// </summary>
+    public int Mask { get { return this.MaskValue ? this.Record.Get<int>() : (this.Record.Get<int>("LastPG") << 8) | this.Record.Get<int>("LastSA"); } }
+    /// <summary>
+    /// Gets the value (mask/value range) or the first identifier of the range, first PG and SA.
+    /// </summary>
+    public int Value { get { return this.MaskValue ? this.Record.Get<int>() : (this.Record.Get<int>("FirstPG") << 8) | this.Record.Get<int>("FirstSA"); } }
+    public bool MaskValue { get { return this.Record.Get<bool>(); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public void SetDA(int first, int last)
+    {
+      this.Record.Set(first, "FirstDA");
+      this.Record.Set(last, "LastDA");
+    }
+    public void SetMaskValue(int mask, int value)
+    {
+      this.Record.Set(true, "MaskValue");
+      this.Record.Set(mask, "Mask");
+      this.Record.Set(value, "Value");
+    }
+    public void SetPG(int first, int last)
+    {
+      this.Record.Set(first, "FirstPG");
+      this.Record.Set(last, "LastPG");
+    }
+    public void SetSA(int first, int last)
+    {
+      this.Record.Set(first, "FirstSA");
+      this.Record.Set(last, "LastSA");
+    }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,8 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public IRec09CanId Mask { get { return this.GetCanId(); } set { this.SetCanId(value); } }
+    public IRec09CanId Value { get { return this.GetCanId(); } set { this.SetCanId(value); } }
     private void __CleanupPrivate()
     {
     }

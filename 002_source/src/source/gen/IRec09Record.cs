@@ -51,6 +51,64 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         return this.Record.MinFWVersion;
       }
     }
+    /// <summary>
+    /// <c>hide</c> Gets the CAN id field of the name, live: changes to it change the record (a new one when unset).
+    /// </summary>
+    internal IRec09CanId GetCanId([CallerMemberName] string name = null)
+    {
+      return new IRec09CanId(this.Record.GetOrAdd(() => new de.velmerix.lib.UCFS.Rec09Lib.IRec09CANID(), name));
+    }
+    /// <summary>
+    /// <c>hide</c> Sets the CAN id field of the name to a copy of the value.
+    /// </summary>
+    internal void SetCanId(IRec09CanId value, [CallerMemberName] string name = null)
+    {
+      this.Record.Set(value.Impl, name);
+    }
+    /// <summary>
+    /// <c>hide</c> Gets the time interval field of the name, live: changes to it change the record (a new one when unset).
+    /// </summary>
+    internal IRec09TimeInterval GetTimeInterval([CallerMemberName] string name = null)
+    {
+      return new IRec09TimeInterval(this.Record.GetOrAdd(() => new de.velmerix.lib.UCFS.Rec09Lib.IRec09TimeInterval(), name));
+    }
+    /// <summary>
+    /// <c>hide</c> Sets the time interval field of the name to a copy of the value.
+    /// </summary>
+    internal void SetTimeInterval(IRec09TimeInterval value, [CallerMemberName] string name = null)
+    {
+      this.Record.Set(value.TimeInterval, name);
+    }
+    /// <summary>
+    /// <c>hide</c> Gets the time stamp field of the name, live (null when unset).
+    /// </summary>
+    internal IUcfsTimeStamp GetTimeStamp([CallerMemberName] string name = null)
+    {
+      de.velmerix.lib.UCFS.IUCFSTimestamp timeStamp = this.Record.Get<de.velmerix.lib.UCFS.IUCFSTimestamp>(name);
+      return (timeStamp != null) ? new IUcfsTimeStamp(timeStamp) : null;
+    }
+    /// <summary>
+    /// <c>hide</c> Sets the time stamp field of the name to a copy of the value.
+    /// </summary>
+    internal void SetTimeStamp(IUcfsTimeStamp value, [CallerMemberName] string name = null)
+    {
+      this.Record.Set((value != null) ? value.TimeStamp : null, name);
+    }
+    /// <summary>
+    /// <c>hide</c> Gets the signal type field of the name as its wrapper class, live: changes to it change the
+    /// record (null when unset).
+    /// </summary>
+    internal T GetSignalType<T>([CallerMemberName] string name = null) where T : IRec09SignalType
+    {
+      return UcfsWrapper.Wrap<T>(typeof(T).Namespace, this.Record.Get<de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType>(name));
+    }
+    /// <summary>
+    /// <c>hide</c> Sets the signal type field of the name to a copy of the value.
+    /// </summary>
+    internal void SetSignalType(IRec09SignalType value, [CallerMemberName] string name = null)
+    {
+      this.Record.Set(value.Impl, name);
+    }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public ushort DllFlags { get { return this.Record.Get<ushort>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

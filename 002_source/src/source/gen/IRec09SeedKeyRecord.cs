@@ -14,6 +14,11 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public byte Id { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public void SetCode(byte[] code)
+    {
+      this.Record.Set(code, "Code");
+    }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public bool MeasurementStart { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool MeasurementStop { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -14,6 +14,13 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public uint Identifier { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public int MultiSampleOffset { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public bool MultiSampleSignal { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool PureEventBasedSignal { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public IRec09SignalType SignalType { get { return this.GetSignalType<IRec09SignalType>(); } set { this.SetSignalType(value); } }
+    public IRec09SourceType SourceType { get { return this.Record.Get<IRec09SourceType>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

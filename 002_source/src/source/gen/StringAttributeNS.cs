@@ -13,6 +13,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public string Value { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }
