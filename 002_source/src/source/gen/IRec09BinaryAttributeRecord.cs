@@ -9,6 +9,11 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09BinaryAttributeRecord : IRec09AttributeRecord
   {
+    internal IRec09BinaryAttributeRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public byte[] Value { get { return this.Record.Get<byte[]>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -10,6 +10,19 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09CanBusIfExtRecord : IRec09CanBusIfRecord
   {
+    internal IRec09CanBusIfExtRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public bool DistinguishFd { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool IsoCompatibleFd { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool TDelayCompensation { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public int SecSamplePoint { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public void SetDriverBitrateFd(int bitrate, int samplePoint)
+    {
+      this.Record.Set(bitrate, "BitrateData");
+      this.Record.Set(samplePoint, "SamplePointData");
+    }
     private void __CleanupPrivate()
     {
     }

@@ -10,6 +10,13 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09CanSendElementRecord : IRec09Record
   {
+    internal IRec09CanSendElementRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public IRec09SignalType ElementType { get { return this.GetSignalType<IRec09SignalType>(); } set { this.SetSignalType(value); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int SourceType { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

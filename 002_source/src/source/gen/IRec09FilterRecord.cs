@@ -10,6 +10,13 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09FilterRecord : IRec09Record
   {
+    internal IRec09FilterRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public int AssignementNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int AssignementType { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int DataSource { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

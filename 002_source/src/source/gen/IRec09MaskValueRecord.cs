@@ -10,6 +10,12 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09MaskValueRecord : IRec09FilterRecord
   {
+    internal IRec09MaskValueRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public IRec09CanId Mask { get { return this.GetCanId(); } set { this.SetCanId(value); } }
+    public IRec09CanId Value { get { return this.GetCanId(); } set { this.SetCanId(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -10,6 +10,17 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09SignalRecord : IRec09Record
   {
+    internal IRec09SignalRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public uint Identifier { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public int MultiSampleOffset { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public bool MultiSampleSignal { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool PureEventBasedSignal { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public IRec09SignalType SignalType { get { return this.GetSignalType<IRec09SignalType>(); } set { this.SetSignalType(value); } }
+    public IRec09SourceType SourceType { get { return this.Record.Get<IRec09SourceType>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }
