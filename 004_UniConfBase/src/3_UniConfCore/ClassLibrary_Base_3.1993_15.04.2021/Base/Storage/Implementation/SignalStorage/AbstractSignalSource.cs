@@ -137,8 +137,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage {
                 MethodBase methodBase = MethodInfo.GetCurrentMethod();
                 throw new ArgumentNullException(methodBase.GetParameters()[0].Name, Resources.ArgumentNullException);
             }
-            filePath = Uri.EscapeUriString(filePath);
-            if (!Uri.IsWellFormedUriString(filePath, UriKind.RelativeOrAbsolute)) {
+            if (!Uri.IsWellFormedUriString(Uri.EscapeUriString(filePath), UriKind.RelativeOrAbsolute)) {
                 MethodBase methodBase = MethodInfo.GetCurrentMethod();
                 throw new ArgumentException(Resources.ArgumentException, methodBase.GetParameters()[0].Name);
             }

@@ -19,6 +19,7 @@ using Pdu = DE.Velmerix.UniConf.Base.Model.Protocols.Autosar.Pdu;
 using ArCanFrame = DE.Velmerix.Library.AutosarImport.Data.CanFrame;
 using ArEthernetFrame = DE.Velmerix.Library.AutosarImport.Data.EthernetFrame;
 using ArPdu = DE.Velmerix.Library.AutosarImport.Data.Pdu;
+using ISignal = DE.Velmerix.Library.AutosarImport.Data.ISignal;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
 {
@@ -81,12 +82,49 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
 
         public override bool UseDeviceInterface => false;
 
+        public override bool CanHandle(string filePath)
+        {
+            // base method sets also Current member.
+            base.CanHandle(filePath);
+
+            bool res = false;
+            if (Current.IsFile)
+            {
+                try
+                {
+                    res = ArSystem.Load(Current.LocalPath) != null;
+                }
+                catch (InvalidDataException)
+                {
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
+            }
+
+            if (!res)
+            {
+                Current = null;
+            }
+            else
+            {
+                // Store the file path.
+                SourcePath = Current.ToString();
+            }
+            return res;
+        }
+
         private void Loading()
         {
             try
             {
                 // Initialize the version for the first time.
                 Version = new VelmerixVersion((ushort)0x0100);
+
+                this.arSystem = ArSystem.Load(Current.LocalPath);
 
                 // At the moment we have only been tested with single-network files and take only the first one.
                 INetwork arNetwork = this.arSystem.Networks[0];
@@ -226,7 +264,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
                             mFrame.OrigEndpts.Add(new EthEndpoint()
                             {
                                 IpAddr = oEndpt.IpAddr,
-                                IpProtocol = oEndpt.IpProtocol,
+                                IpProtocol = (EIpProtocol)oEndpt.IpProtocol,
                                 Port = oEndpt.Port
                             });
                             isOriginator = true;
@@ -239,7 +277,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
                             mFrame.TargEndpts.Add(new EthEndpoint()
                             {
                                 IpAddr = dEndpt.IpAddr,
-                                IpProtocol = dEndpt.IpProtocol,
+                                IpProtocol = (EIpProtocol)dEndpt.IpProtocol,
                                 Port = dEndpt.Port
                             });
                             isRecipient = true;
@@ -346,7 +384,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
                     pdu.ContainedBy = series;
                     pdu.Name = arPdu.Name;
                     pdu.Comment = arPdu.Comment;
-                    pdu.HeaderType = arPdu.PduHeaderType;
+                    pdu.HeaderType = arPdu.PduHeaderType == EPduHeaderType.LongHeader ? ePduHeaderType.LongHeader
+                                     : arPdu.PduHeaderType == EPduHeaderType.ShortHeader ? ePduHeaderType.ShortHeader
+                                     : ePduHeaderType.NoHeader;
                     pdu.HeaderId = arPdu.HeaderId;
                     pdu.Offset = arPdu.Offset;
                     pdu.PayloadLength = arPdu.Bytecount;
@@ -391,7 +431,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
 
             mSig.Name = arMSignal.Name;
             mSig.Comment = arMSignal.Comment;
-            mSig.ByteOrder = arMSignal.IsMotorola ? ByteOrder.MotorolaLSB : ByteOrder.IntelLSB;
+            mSig.ByteOrder = arMSignal.IsMotorola ? ByteOrder.MsbFirst : ByteOrder.LsbFirst;
             {
                 uint ofs = arMSignal.Startbit;
                 if (arMSignal.IsMotorola)
