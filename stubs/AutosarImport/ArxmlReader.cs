@@ -304,7 +304,7 @@ namespace DE.Velmerix.Library.AutosarImport.Data
                 yield return new T
                     {
                         Name = signal.Name,
-                        Comment = Desc(iSignal),
+                        Comment = Desc(iSignal) ?? string.Empty,
                         IsMotorola = Text(mapping, "PACKING-BYTE-ORDER") == "MOST-SIGNIFICANT-BYTE-FIRST",
                         Startbit = (uint)ParseLong(Text(mapping, "START-POSITION") ?? "0"),
                         Signal = signal

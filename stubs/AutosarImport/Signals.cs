@@ -8,7 +8,9 @@ namespace DE.Velmerix.Library.AutosarImport.Data
     public class MappedSignal
     {
         public string Name { get; set; }
-        public string Comment { get; set; }
+
+        /// <summary>DESC of the I-SIGNAL, empty if it has none.</summary>
+        public string Comment { get; set; } = string.Empty;
 
         /// <summary>PACKING-BYTE-ORDER MOST-SIGNIFICANT-BYTE-FIRST.</summary>
         public bool IsMotorola { get; set; }

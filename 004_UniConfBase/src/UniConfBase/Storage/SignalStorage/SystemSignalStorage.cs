@@ -44,8 +44,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
 
         internal SystemSignalStorage(string filePath) : this()
         {
-            filePath = Uri.EscapeUriString(filePath);
-            if (!Uri.IsWellFormedUriString(filePath, UriKind.RelativeOrAbsolute))
+            if (!Uri.IsWellFormedUriString(Uri.EscapeUriString(filePath), UriKind.RelativeOrAbsolute))
             {
                 throw ExceptionRaiser.Argument(MethodBase.GetCurrentMethod(), 0);
             }
