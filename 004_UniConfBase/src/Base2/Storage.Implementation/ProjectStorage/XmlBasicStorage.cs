@@ -9,7 +9,6 @@ using Csi = DE.Velmerix.UniConf.Base.Interfaces;
 using Cui = DE.Velmerix.UniConf.Base.Storage;
 using Dbg = System.Diagnostics;
 using Rt = System.Runtime.InteropServices;
-using Utl = DE.Velmerix.UniConf.Base.Basics.Utilities;
 using Scp = DE.Velmerix.UniConf.Base.Basics.Exceptions;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
@@ -592,7 +591,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 			int iType = GetAttribute(root, "type", 0);
 			String uri = GetAttribute(root, "uri", "");
 			ani.netConnCheckType =
-				iType == 0 ? Csi.eNetConnCheckType.None : Csi.eNetConnCheckType.CustomUri;
+				iType == 0 ? Csi.eNetConnCheckType.None : Csi.eNetConnCheckType.Start;
 			ani.nettConnCheckUri = uri;
 		}
 
@@ -646,7 +645,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 						(Csi.SerialHandshaking)GetUnsignedAttribute(child, "handshaking");
 					serialPort.DataBits = (Int16)GetSignedAttribute(child, "dataBits");
 					serialPort.StopBits = (Int16)GetSignedAttribute(child, "stopBits");
-					serialPort.Parity = (Csi.Parity)GetSignedAttribute(child, "parity");
+					serialPort.Parity = (System.IO.Ports.Parity)GetSignedAttribute(child, "parity");
 				}
 			}
 
@@ -793,7 +792,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 
 		private static void WriteConnTInfo(Csi.AbstractNetworkInterface ani, XmlNode root)
 		{
-			if (ani == null || ani.netConnCheckType == Csi.eNetConnCheckType.Disable)
+			if (ani == null || ani.netConnCheckType == Csi.eNetConnCheckType.NotConfigured)
 			{
 				return;
 			}

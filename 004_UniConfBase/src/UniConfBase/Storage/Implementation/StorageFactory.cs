@@ -20,6 +20,35 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
         private static List<Type> storages;
 
         /// <summary>
+        /// The library's own storage types, in the order the factories try them: each factory registers
+        /// those that implement <typeparamref name="T"/> when it is first used.
+        /// </summary>
+        private static readonly Type[] libraryStorages =
+        {
+            // IProjectStorage
+            typeof(ProjectStorage.XmlProjectStorage),
+            // ISummaryStorage
+            typeof(ProjectStorage.XmlSummaryStorage),
+            // IConfigStorage
+            // IDataStorage
+            // ISignalSource
+        };
+
+        /// <summary>
+        /// Registers the library's own storage types for <typeparamref name="T"/>.
+        /// </summary>
+        static StorageFactory()
+        {
+            foreach (var storage in libraryStorages)
+            {
+                if (typeof(T).IsAssignableFrom(storage))
+                {
+                    RegisterStorage(storage);
+                }
+            }
+        }
+
+        /// <summary>
         /// Internal construction to avoid instantiating
         /// </summary>
         internal StorageFactory()

@@ -1,9 +1,6 @@
 using System.Xml;
-using DE.Velmerix.UniConf.Base.Logger;
 using DE.Velmerix.UniConf.Base.Model;
-using DE.Velmerix.UniConf.Base.Model.Conversion;
-using DE.Velmerix.UniConf.Base.Model.Storage;
-using DE.Velmerix.UniConf.Base.Storage.Serialization;
+using static DE.Velmerix.UniConf.Base.Model.Conversion;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 {

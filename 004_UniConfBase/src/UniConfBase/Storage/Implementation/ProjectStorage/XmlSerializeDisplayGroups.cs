@@ -1,10 +1,6 @@
 using System.Xml;
-using DE.Velmerix.UniConf.Base.Logger;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.Display;
-using DE.Velmerix.UniConf.Base.Model.Interface;
-using DE.Velmerix.UniConf.Base.Model.Storage;
-using DE.Velmerix.UniConf.Base.Storage.Serialization;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.DataConversion;
-using DE.Velmerix.UniConf.Base.Storage.Serialization;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using DE.Velmerix.UniConf.Base.Devices;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
-using DE.Velmerix.UniConf.Base.Storage.Serialization;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 {

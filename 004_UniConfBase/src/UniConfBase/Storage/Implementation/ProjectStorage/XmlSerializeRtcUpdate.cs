@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
-using DE.Velmerix.UniConf.Base.Storage.Serialization;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 {

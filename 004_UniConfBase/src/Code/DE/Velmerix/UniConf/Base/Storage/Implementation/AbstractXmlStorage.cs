@@ -437,9 +437,8 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation {
         throw new ArgumentNullException(MethodBase.GetCurrentMethod().GetParameters()[0].Name, Resources.ArgumentNullException);
       }
 
-      filePath = Uri.EscapeUriString(filePath);
       Uri tmpPath;
-      if (!Uri.IsWellFormedUriString(filePath, UriKind.RelativeOrAbsolute)) {
+      if (!Uri.IsWellFormedUriString(Uri.EscapeUriString(filePath), UriKind.RelativeOrAbsolute)) {
         var parameterInfo = MethodBase.GetCurrentMethod().GetParameters();
         throw new ArgumentException(Resources.ArgumentExceptionValue, parameterInfo[0].Name);
       }

@@ -14,7 +14,6 @@ using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
 using DE.Velmerix.UniConf.Base.Model.OutputFormat;
 using DE.Velmerix.UniConf.Base.Model.Segmentations;
-using DE.Velmerix.UniConf.Base.Storage.Basics;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage {
