@@ -10,6 +10,13 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09ArCanFrameRecord : IRec09ProtocolRecord
   {
+    internal IRec09ArCanFrameRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public IRec09CanId Identifier { get { return this.GetCanId(); } set { this.SetCanId(value); } }
+    public int Offset { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -10,6 +10,13 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09AttributeRecord : IRec09PCRecord
   {
+    internal IRec09AttributeRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
+    public uint Reference { get { return this.Record.Get<uint>(); } set { this.Record.Set(value); } }
+    public IRec09ReferenceType ReferenceType { get { return this.Record.Get<IRec09ReferenceType>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -9,6 +9,12 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09BitFieldSignalType : IRec09SignalType
   {
+    internal IRec09BitFieldSignalType(de.velmerix.lib.UCFS.Rec09Lib.IRec09SignalType type)
+      : base(type)
+    {
+    }
+    public bool Signed { get { return this.Impl.Get<bool>(); } set { this.Impl.Set(value); } }
+    public int Size { get { return this.Impl.Get<int>(); } set { this.Impl.Set(value); } }
     private void __CleanupPrivate()
     {
     }

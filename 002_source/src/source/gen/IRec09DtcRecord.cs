@@ -10,6 +10,15 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09DtcRecord : IRec09Record
   {
+    internal IRec09DtcRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public int Condition { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int FmiMask { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int OccurrenceCount { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int Spn { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int SpnFormat { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -10,6 +10,15 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09SeedKeyRecord : IRec09Record
   {
+    internal IRec09SeedKeyRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public byte Id { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public void SetCode(byte[] code)
+    {
+      this.Record.Set(code, "Code");
+    }
     private void __CleanupPrivate()
     {
     }

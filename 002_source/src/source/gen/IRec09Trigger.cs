@@ -10,6 +10,13 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09TriggerRecord : IRec09Record
   {
+    internal IRec09TriggerRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public bool MeasurementStart { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool MeasurementStop { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }
