@@ -26,9 +26,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
         private static readonly Type[] libraryStorages =
         {
             // IProjectStorage
-            typeof(ProjectStorage.XmlProjectStorage),
             // ISummaryStorage
-            typeof(ProjectStorage.XmlSummaryStorage),
             // IConfigStorage
             // IDataStorage
             // ISignalSource
