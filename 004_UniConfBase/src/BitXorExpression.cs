@@ -21,6 +21,11 @@ namespace DE.Velmerix.UniConf.Base.Basics
             {
                 success = int.TryParse((string)left, out leftValue);
             }
+            else if (left.GetType() == typeof(double))
+            {
+                leftValue = (int)(double)left;
+                success = true;
+            }
             else if (left.GetType() == typeof(int))
             {
                 leftValue = (int)left;
@@ -35,6 +40,11 @@ namespace DE.Velmerix.UniConf.Base.Basics
             {
                 success &= int.TryParse((string)right, out rightValue);
             }
+            else if (right.GetType() == typeof(double))
+            {
+                rightValue = (int)(double)right;
+                success &= success;
+            }
             else if (right.GetType() == typeof(int))
             {
                 rightValue = (int)right;
@@ -47,7 +57,7 @@ namespace DE.Velmerix.UniConf.Base.Basics
 
             if (success)
             {
-                result = Operation(leftValue, rightValue);
+                result = (double)Operation(leftValue, rightValue);
             }
             else
             {

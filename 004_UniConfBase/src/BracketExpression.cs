@@ -44,11 +44,11 @@ namespace DE.Velmerix.UniConf.Base.Basics
             {
                 if (value != null)
                 {
-                    return "(" + value.ToString() + ")";
+                    return "(" + value.ValueString + ")";
                 }
                 else
                 {
-                    return string.Empty;
+                    return base.ValueString;
                 }
             }
         }

@@ -37,13 +37,17 @@ namespace DE.Velmerix.UniConf.Base.Basics
         public override IExpression Evaluate()
         {
             IExpression result;
+            Expression = Expression.Evaluate();
             if (Expression.GetType() == typeof(ConstExpression))
             {
                 ConstExpression expr = (ConstExpression)Expression;
                 double res = 0;
                 if (expr.Value.GetType() == typeof(string))
                 {
-                    double.TryParse((string)expr.Value, out res);
+                    if (!double.TryParse((string)expr.Value, out res))
+                    {
+                        return this;
+                    }
                 }
                 else if (expr.Value.GetType() == typeof(double))
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using DE.Velmerix.UniConf.Base.Basics;
 
 namespace DE.Velmerix.UniConf.Base.Model.Functions
 {
@@ -109,15 +110,37 @@ namespace DE.Velmerix.UniConf.Base.Model.Functions
 
             if (functionType == typeof(DE.Velmerix.UniConf.Base.Basics.ConstExpression))
             {
-                success = double.TryParse(tree.ValueString, out offset); // offset = const 
+                success = double.TryParse(tree.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out offset); // offset = const 
                 if (!success && tree.ValueString.Contains("X"))
                 {
                     offset = 0;
                     factor = 1;
+                    success = true;
                 }
                 else
                 {
                     factor = 0;
+                }
+            }
+            else if ((functionType == typeof(DE.Velmerix.UniConf.Base.Basics.AddExpression) || functionType == typeof(DE.Velmerix.UniConf.Base.Basics.SubExpression))
+                && ((DE.Velmerix.UniConf.Base.Basics.IBinaryExpression)tree).Left.GetType() == typeof(DE.Velmerix.UniConf.Base.Basics.ConstExpression) && ((DE.Velmerix.UniConf.Base.Basics.IBinaryExpression)tree).Right.GetType() == typeof(DE.Velmerix.UniConf.Base.Basics.ConstExpression))
+            {// add|sub(const, X) or add|sub(X, const)
+                DE.Velmerix.UniConf.Base.Basics.IBinaryExpression a = (DE.Velmerix.UniConf.Base.Basics.IBinaryExpression)tree;
+                if (a.Left.ValueString.Contains("X"))
+                {
+                    success = double.TryParse(a.Right.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out offset);
+                    if (functionType == typeof(DE.Velmerix.UniConf.Base.Basics.SubExpression))
+                    {
+                        offset *= -1;
+                    }
+                }
+                else
+                {
+                    success = double.TryParse(a.Left.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out offset) && a.Right.ValueString.Contains("X");
+                    if (functionType == typeof(DE.Velmerix.UniConf.Base.Basics.SubExpression))
+                    {
+                        factor = -1;
+                    }
                 }
             }
             else if (functionType == typeof(DE.Velmerix.UniConf.Base.Basics.AddExpression) || functionType == typeof(DE.Velmerix.UniConf.Base.Basics.SubExpression))
@@ -132,15 +155,19 @@ namespace DE.Velmerix.UniConf.Base.Model.Functions
                 }
                 else if (a.Left.GetType() == typeof(DE.Velmerix.UniConf.Base.Basics.MulExpression) && a.Right.GetType() == typeof(DE.Velmerix.UniConf.Base.Basics.ConstExpression))
                 {// add|sub(mul(const, X), const)
-                    success = double.TryParse(a.Right.ValueString, out offset);
+                    success = double.TryParse(a.Right.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out offset);
                     if (typeof(DE.Velmerix.UniConf.Base.Basics.SubExpression) == functionType)
                     {
                         offset *= -1;
                     }
                     a = (DE.Velmerix.UniConf.Base.Basics.IBinaryExpression)a.Left;
                 }
+                else
+                {
+                    success = false;
+                }
 
-                if (a.Left.GetType() != typeof(DE.Velmerix.UniConf.Base.Basics.ConstExpression) && a.Right.GetType() != typeof(DE.Velmerix.UniConf.Base.Basics.ConstExpression) && success)
+                if (!success || a.Left.GetType() != typeof(DE.Velmerix.UniConf.Base.Basics.ConstExpression) || a.Right.GetType() != typeof(DE.Velmerix.UniConf.Base.Basics.ConstExpression))
                 {   // add|sub(add|sub|div, add|sub|div)
                     factor = 1;
                     offset = 0;
@@ -150,11 +177,11 @@ namespace DE.Velmerix.UniConf.Base.Model.Functions
                 {
                     if (a.Left.ValueString.Contains("X"))
                     {
-                        success = double.TryParse(a.Right.ValueString, out factor);
+                        success = double.TryParse(a.Right.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out factor);
                     }
                     else
                     {
-                        success = double.TryParse(a.Left.ValueString, out factor);
+                        success = double.TryParse(a.Left.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out factor);
                     }
                     if (functionType == typeof(DE.Velmerix.UniConf.Base.Basics.SubExpression) && multiply)
                     {
@@ -170,12 +197,20 @@ namespace DE.Velmerix.UniConf.Base.Model.Functions
                 {
                     if (a.Left.ValueString.Contains("X"))
                     {
-                        success = double.TryParse(a.Right.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out offset);
+                        success = double.TryParse(a.Right.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out factor);
+                        if (functionType == typeof(DE.Velmerix.UniConf.Base.Basics.DivExpression))
+                        {// div(X, const)
+                            factor = 1 / factor;
+                        }
                     }
                     else
                     {
-                        success = double.TryParse(a.Left.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out offset);
+                        success = double.TryParse(a.Left.ValueString, NumberStyles.Float, CultureInfo.InvariantCulture, out factor) && functionType == typeof(DE.Velmerix.UniConf.Base.Basics.MulExpression);
                     }
+                }
+                else
+                {
+                    success = false;
                 }
             }
             else
@@ -189,6 +224,100 @@ namespace DE.Velmerix.UniConf.Base.Model.Functions
             }
 
             return success;
+        }
+
+        /// <summary>
+        /// Calculates a new value with the function: as <see cref="DE.Velmerix.UniConf.Base.Model.Functions.FactorOffset"/> does
+        /// if the function has a factor and an offset, else by evaluating the function tree with the value for X.
+        /// </summary>
+        /// <param name="value">The given value (input value).</param>
+        /// <returns>The calculated value (output value); the given value if the function could not be evaluated.</returns>
+        public override Value Calculate(Value value)
+        {
+            Value newValue = value;
+            if (CalculateFactorOffset())
+            {
+                DE.Velmerix.UniConf.Base.Model.Functions.FactorOffset linear = new DE.Velmerix.UniConf.Base.Model.Functions.FactorOffset();
+                linear.Factor = Factor;
+                linear.Offset = Offset;
+                newValue = linear.Calculate(value);
+            }
+            else if (tree != null && (value.ValueType.BaseType == BaseType.Decimal || value.ValueType.BaseType == BaseType.Integer || value.ValueType.BaseType == BaseType.Unsigned))
+            {
+                double input = Convert.ToDouble(value.CurrentValue, CultureInfo.InvariantCulture);
+                IExpression result = Bind(tree, input).Evaluate();
+                if (result.GetType() == typeof(ConstExpression) && ((ConstExpression)result).Value.GetType() == typeof(double))
+                {
+                    newValue = new Value(new VelmerixValueType(BaseType.Decimal));
+                    newValue.CurrentValue = ((ConstExpression)result).Value;
+                }
+            }
+            return newValue;
+        }
+
+        /// <summary>
+        /// Calculates the reverse function, as <see cref="DE.Velmerix.UniConf.Base.Model.Functions.FactorOffset"/> does.
+        /// </summary>
+        /// <param name="value">The given value.</param>
+        /// <returns>The calculated value.</returns>
+        /// <exception cref="InvalidOperationException">The function has no factor and offset (or a factor of 0) and cannot be inverted.</exception>
+        public override Value Invert(Value value)
+        {
+            if (!CalculateFactorOffset() || Factor == 0)
+            {
+                throw new InvalidOperationException(Resources.InvalidOperationException);
+            }
+            DE.Velmerix.UniConf.Base.Model.Functions.FactorOffset linear = new DE.Velmerix.UniConf.Base.Model.Functions.FactorOffset();
+            linear.Factor = Factor;
+            linear.Offset = Offset;
+            return linear.Invert(value);
+        }
+
+        /// <summary>
+        /// Copies the expression with every identifier (X, X1, ...) replaced by the input, so that evaluating
+        /// the copy leaves the function tree as it is.
+        /// </summary>
+        private static IExpression Bind(IExpression expression, double input)
+        {
+            IExpression copy = expression;
+            double number;
+            if (expression.GetType() == typeof(ConstExpression))
+            {
+                object constant = ((ConstExpression)expression).Value;
+                if (constant.GetType() == typeof(string) && !double.TryParse((string)constant, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                {
+                    constant = input;
+                }
+                copy = new ConstExpression() { Value = constant };
+            }
+            else if (expression is AbstractBinaryExpression)
+            {
+                AbstractBinaryExpression binary = (AbstractBinaryExpression)expression;
+                AbstractBinaryExpression newBinary;
+                if (expression.GetType() == typeof(BitShiftExpression))
+                {
+                    newBinary = new BitShiftExpression(((BitShiftExpression)expression).LeftShift);
+                }
+                else
+                {
+                    newBinary = (AbstractBinaryExpression)Activator.CreateInstance(expression.GetType());
+                }
+                newBinary.Left = Bind(binary.Left, input);
+                newBinary.Right = Bind(binary.Right, input);
+                copy = newBinary;
+            }
+            else if (expression is AbstractUnaryExpression)
+            {
+                AbstractUnaryExpression unary = (AbstractUnaryExpression)expression;
+                AbstractUnaryExpression newUnary = (AbstractUnaryExpression)Activator.CreateInstance(expression.GetType());
+                newUnary.Operator = unary.Operator;
+                if (unary.Expression != null)
+                {
+                    newUnary.Expression = Bind(unary.Expression, input);
+                }
+                copy = newUnary;
+            }
+            return copy;
         }
 
         #endregion Methods 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Reflection;
+using DE.Velmerix.UniConf.Base.Basics;
 
 namespace DE.Velmerix.UniConf.Base.Model.Functions
 {
@@ -89,6 +91,64 @@ namespace DE.Velmerix.UniConf.Base.Model.Functions
                 }
             }
             return temp != null && ranges.Remove(temp);
+        }
+
+        /// <summary>
+        /// Calculates a new value: the output of the range that holds the value (borders included).
+        /// </summary>
+        /// <param name="value">The given value (input value).</param>
+        /// <returns>The output as a decimal value; the given value if no range holds it or the output is a text that is no number.</returns>
+        public override Value Calculate(Value value)
+        {
+            Value newValue = value;
+            if (IsNumber(value))
+            {
+                double input = Convert.ToDouble(value.CurrentValue, CultureInfo.InvariantCulture);
+                double result;
+                foreach (RangeOut range in ranges)
+                {
+                    if (input >= range.Lower && input <= range.Upper)
+                    {
+                        if (double.TryParse(range.Output, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
+                        {
+                            newValue = new Value(new VelmerixValueType(BaseType.Decimal));
+                            newValue.CurrentValue = result;
+                        }
+                        break;
+                    }
+                }
+            }
+            return newValue;
+        }
+
+        /// <summary>
+        /// Calculates the reverse function: the lower border of the first range whose output is the value.
+        /// </summary>
+        /// <param name="value">The given value.</param>
+        /// <returns>The lower border as a decimal value; the given value if no range has it as output.</returns>
+        public override Value Invert(Value value)
+        {
+            Value newValue = value;
+            if (IsNumber(value))
+            {
+                double output = Convert.ToDouble(value.CurrentValue, CultureInfo.InvariantCulture);
+                double result;
+                foreach (RangeOut range in ranges)
+                {
+                    if (double.TryParse(range.Output, NumberStyles.Float, CultureInfo.InvariantCulture, out result) && result == output)
+                    {
+                        newValue = new Value(new VelmerixValueType(BaseType.Decimal));
+                        newValue.CurrentValue = range.Lower;
+                        break;
+                    }
+                }
+            }
+            return newValue;
+        }
+
+        private static bool IsNumber(Value value)
+        {
+            return value.ValueType.BaseType == BaseType.Decimal || value.ValueType.BaseType == BaseType.Integer || value.ValueType.BaseType == BaseType.Unsigned;
         }
 
         #endregion Methods 

@@ -1,0 +1,9 @@
+namespace DE.Velmerix.UniConf.Base.Basics
+{
+    /// <summary>
+    /// an expression with a numeric result
+    /// </summary>
+    public interface IArithExpression : IExpression
+    {
+    }
+}
