@@ -1,5 +1,6 @@
 using System;
 using DE.Velmerix.UniConf.Base.Basics;
+using DE.Velmerix.UniConf.Base.Model.Conditions;
 using DE.Velmerix.UniConf.Base.Model.Functions;
 using DE.Velmerix.UniConf.Base.Model.Trigger;
 using Xunit;
@@ -115,7 +116,7 @@ namespace Tests
         [Fact]
         public void GatedTrigger_ConditionOperand_StaysUnfolded()
         {
-            object condition = new object();
+            CycleCondition condition = new CycleCondition();
             GatedTrigger trigger = new GatedTrigger();
             trigger.OnList = new AndExpression()
             {
