@@ -12,6 +12,8 @@ using System.Xml.Serialization;
 
 namespace DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2
 {
+  using SignalType = DE.Velmerix.UniConf.Model.Diagnose.Parser.SignalType;
+
   public class Obd2DiagDefinitionTemplate
   {
     private const string SupportedParmPattern = "Event\\: \\{00\\-000E\\-00000002\\} OBD2\\: Server \\(Addr\\:(?<ecu>[0-9]+)\\).+\\(Service #(?<serv>[0-9A-F]+)\\)(?<pids> [0-9A-F]{8})+";
@@ -322,7 +324,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2
       // Determine ignition type to select the reference services
       bool hasGasoline = ecuServ.ContainsSID_PID(09, 08);
       bool hasDiesel = ecuServ.ContainsSID_PID(09, 11);
-      if (ignType != eIgnitionType.Auto)
+      if (ignType != eIgnitionType.Unknown)
       {
         hasGasoline = ignType == eIgnitionType.Spark || ignType == eIgnitionType.Both;
         hasDiesel = ignType == eIgnitionType.Compression || ignType == eIgnitionType.Both;

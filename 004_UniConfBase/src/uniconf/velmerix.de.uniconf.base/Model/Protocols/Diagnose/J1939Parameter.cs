@@ -1,4 +1,3 @@
-using DE.Velmerix.UniConf.Base.Model.Serie;
 using DE.Velmerix.UniConf.Base.Model.Functions;
 
 

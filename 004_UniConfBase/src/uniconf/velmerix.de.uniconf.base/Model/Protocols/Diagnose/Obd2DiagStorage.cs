@@ -1,8 +1,6 @@
 using System;
 using DE.Velmerix.UniConf.Base.Model.Functions;
-using DE.Velmerix.UniConf.Base.Model.Serie;
 using DE.Velmerix.UniConf.Model.Diagnose.Parser;
-using IDataSource = DE.Velmerix.UniConf.Base.Model.Serie.IDataSource;
 
 
 
@@ -123,7 +121,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2
       var nestedDiagnoseDef = this.diagnoseDef.ProtocolClient[0];
 
       // Interface
-      if (nestedDiagnoseDef.InterfacePar.intfType != InterfaceTypeType.CAN)
+      if (nestedDiagnoseDef.InterfacePar.intfType != DiagInterfaceType.CAN)
       {
         return false;
       }
@@ -192,12 +190,12 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2
 
               DiagnoseSignal newSignal = new DiagnoseSignal();
 
-              newSignal.ByteOrder = (currSignal.order == SignalTypeOrder.intel) ? ByteOrder.LittleEndian : ByteOrder.BigEndian;
+              newSignal.ByteOrder = (currSignal.order == ByteOrderType.intel) ? ByteOrder.LsbFirst : ByteOrder.MsbFirst;
               newSignal.Comment = currSignal.description ?? diagParameter.Comment;
               newSignal.DataOffset = currSignal.firstBit;
 
               FactorOffset fo = new FactorOffset();
-              if(currSignal.CompuMethod.cmType == CompuMethodTypeType.linear)
+              if(currSignal.CompuMethod.cmType == CompuMethodTypeCmType.linear)
               {
                 fo.Factor = currSignal.CompuMethod.factor;
                 fo.Offset = currSignal.CompuMethod.offset;
@@ -213,7 +211,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2
               newSignal.Function = fo;
               newSignal.Name = currSignal.name;
               newSignal.Unit = currSignal.CompuMethod.unit ?? string.Empty;
-              newSignal.SignalType = new Base.Model.Serie.SignalType(CreateSignalType(currSignal));
+              newSignal.SignalType = new Base.Model.SignalType(CreateSignalType(currSignal));
               newSignal.SignalType.DataSize = currSignal.bitLen;
               
               // If limits are defined, apply them

@@ -1,5 +1,4 @@
 using System;
-using DE.Velmerix.UniConf.Base.Model.Serie;
 using DE.Velmerix.UniConf.Base.Model.Functions;
 
 
