@@ -140,7 +140,10 @@ namespace Tests
 
                 Assert.Contains(0x02, first.Services[9].Parameters.Keys);
                 Assert.Contains(0x0A, first.Services[9].Parameters.Keys);
-                Assert.Equal(new[] { 0x00, 0x05, 0x0D }, second.Services[1].Parameters.Keys.OrderBy(k => k));
+                Assert.Equal(new[] { 0x00, 0x05, 0x0D, 0x20, 0x24 }, second.Services[1].Parameters.Keys.OrderBy(k => k));
+                // without PID 4F of its own the second ECU keeps the template's scaling
+                lambda = Signal(second.Services[1].Parameters[0x24], "LAMBDA_B1S1_01");
+                Assert.Equal(2.0 / 65536, Assert.IsType<FactorOffset>(lambda.Function).Factor, 12);
             }
             finally
             {

@@ -459,14 +459,14 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2
                   currParamType = templateSvc.Parameter.Find(x => ByteArrToInt(x.pid) == currPID);
                 }
 
-                // Adapt scaling, considering the optionally present values of PID 014F_xx
-                if (currSid == 1)
-                {
-                  UpdateScaling(currParamType, currPID, p014F_A, p014F_B, p014F_C, p014F_D, p0150_A);
-                }
-
                 // Create PID copy in custom template
                 CloneParameter(newSvc.Parameter, currParamType, addrExt);
+
+                // Adapt scaling of the copy, considering the optionally present values of PID 014F_xx
+                if (currSid == 1 && currParamType != null)
+                {
+                  UpdateScaling(newSvc.Parameter[newSvc.Parameter.Count - 1], currPID, p014F_A, p014F_B, p014F_C, p014F_D, p0150_A);
+                }
                 if (currParamType == null)
                 {
                   LLog.Warn(string.Format("ECU {0}, SID_{1:X2}, PID_{2:X2}: Missing info in template.", currEcu.address, currSid, currPID));
