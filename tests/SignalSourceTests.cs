@@ -8,7 +8,6 @@ using DE.Velmerix.UniConf.Base.Model.Functions;
 using DE.Velmerix.UniConf.Base.Model.Protocols;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Autosar;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
-using DE.Velmerix.UniConf.Base.Model.Protocols.SystemSignals;
 using DE.Velmerix.UniConf.Base.Model.SendGroups;
 using DE.Velmerix.UniConf.Base.Storage;
 using DE.Velmerix.UniConf.Base.Storage.Implementation;
@@ -42,8 +41,100 @@ namespace Tests
             return Assert.IsType<FactorOffset>(signal.Function);
         }
 
+        [Theory]
+        [InlineData(typeof(DbcStorage))]
+        [InlineData(typeof(DbcStorageExtended))]
+        public void Load_Dbc_GivesDevicesMessagesAndSignals(Type type)
+        {
+            var source = Open(type, Data("sample.dbc"));
+
+            Assert.True(source.Load());
+
+            Assert.Equal(new[] { "Engine", "Gateway" }, source.Devices.Select(d => d.Name));
+            IMeasureDevice engine = source.Devices[0];
+            IMeasureDevice gateway = source.Devices[1];
+            Assert.All(source.Devices, d => Assert.IsType<CanDevice>(d));
+
+            var engineData = engine.Series.OfType<CanMessage>().Single(m => m.Name == "EngineData");
+            Assert.Equal(256u, engineData.MessageId);
+            Assert.Equal("Engine values, sent every 10 ms", engineData.Comment);
+            Assert.False(engineData.IsCanFd);
+
+            // Motorola: the DBC start bit 7 (MSB) becomes data offset 0; Intel keeps its start bit.
+            var speed = Signal<CanSignal>(engine, "EngineSpeed");
+            Assert.True(speed.IsMotorola);
+            Assert.Equal(0u, speed.DataOffset);
+            Assert.Equal(0.25, Factors(speed).Factor);
+            Assert.Equal("rpm", speed.Unit);
+            Assert.Equal("Engine speed,\nMotorola byte order", speed.Comment.Replace("\r\n", "\n"));
+            var coolant = Signal<CanSignal>(engine, "CoolantTemp");
+            Assert.False(coolant.IsMotorola);
+            Assert.Equal(16u, coolant.DataOffset);
+            Assert.Equal(-40.0, Factors(coolant).Offset);
+            Assert.Equal("degC", coolant.Unit);
+            Assert.Equal(SignalBaseType.Signed, Signal<CanSignal>(engine, "Torque").SignalType.BaseType);
+
+            // Extended identifier (bit 31 set), multiplexor and multiplexed signals, a float signal.
+            var status = Assert.Single(gateway.Series.OfType<CanMessage>());
+            Assert.Equal(0x98FF1020u, status.MessageId);
+            Assert.True(status.IsExtended);
+            Assert.True(Signal<CanSignal>(gateway, "Mode").IsMultiplexor);
+            var voltage = Signal<CanSignal>(gateway, "Voltage");
+            var current = Signal<CanSignal>(gateway, "Current");
+            Assert.True(voltage.IsMultiplexed && current.IsMultiplexed);
+            Assert.Equal(0u, voltage.MultiplexerValue);
+            Assert.Equal(1u, current.MultiplexerValue);
+            Assert.Equal(0.001, Factors(voltage).Factor);
+            Assert.Equal(SignalBaseType.Float, Signal<CanSignal>(gateway, "Ratio").SignalType.BaseType);
+
+            // CAN FD frame of 16 bytes with bit rate switch and a 64 bit double beyond byte 8.
+            var fd = engine.Series.OfType<CanMessage>().Single(m => m.Name == "FdStatus");
+            Assert.Equal(512u, fd.MessageId);
+            Assert.True(fd.IsCanFd);
+            Assert.True(fd.BitrateSwitch);
+            var position = Signal<CanSignal>(engine, "Position");
+            Assert.Equal(64u, position.DataOffset);
+            Assert.Equal(SignalBaseType.Double, position.SignalType.BaseType);
+            Assert.Equal("mm", position.Unit);
+        }
+
+        // ProtocolType "J1939": by default (no handler for the decision) the messages become parameter groups;
+        // the import option PAR_DSM_NO_J1939 keeps them plain CAN messages.
+        [Theory]
+        [InlineData(typeof(DbcStorage), null, true)]
+        [InlineData(typeof(DbcStorageExtended), null, true)]
+        [InlineData(typeof(DbcStorage), ImportOptions.PAR_DSM_NO_J1939, false)]
+        [InlineData(typeof(DbcStorageExtended), ImportOptions.PAR_DSM_NO_J1939, false)]
+        public void Load_J1939Dbc_GivesParameterGroups(Type type, string option, bool j1939)
+        {
+            var source = Open(type, Data("j1939.dbc"));
+            if (option != null)
+            {
+                source.ImportOptionsEvent += (sender, e) => e.Options[ImportOptions.IO_DBC_SELECT_MODE] = option;
+            }
+
+            Assert.True(source.Load());
+
+            Assert.Equal(new[] { "Engine", "Transmission" }, source.Devices.Select(d => d.Name));
+            var groups = source.Devices[0].Series.OfType<CanMessage>().OrderBy(m => m.MessageId).ToList();
+            Assert.Equal(new[] { 0x8CF00400u, 0x98FEEE00u }, groups.Select(g => g.MessageId));
+            Assert.All(groups, g => Assert.Equal(j1939, g is ParameterGroup));
+            Assert.All(source.Devices.SelectMany(d => d.Signals), s => Assert.Equal(j1939, s is Parameter));
+            if (j1939)
+            {
+                Assert.Equal(8u, ((ParameterGroup)groups[0]).Length);
+                Assert.Equal(0xF004u, ((ParameterGroup)groups[0]).Pgn);
+            }
+            Assert.Equal(0.125, Factors(Signal<CanSignal>(source.Devices[0], "EngineSpeed")).Factor);
+        }
+
         // Signal sources refuse files of another kind (and a DBC with a syntax error).
         [Theory]
+        [InlineData(typeof(DbcStorage), "no_database.txt")]
+        [InlineData(typeof(DbcStorage), "sample.arxml")]
+        [InlineData(typeof(DbcStorage), "broken.dbc")]
+        [InlineData(typeof(DbcStorageExtended), "no_database.txt")]
+        [InlineData(typeof(DbcStorageExtended), "broken.dbc")]
         [InlineData(typeof(AutosarStorage), "no_database.txt")]
         [InlineData(typeof(AutosarStorage), "sample.dbc")]
         [InlineData(typeof(AutosarStorage), "system.xml")]
@@ -57,12 +148,97 @@ namespace Tests
         // SignalSourceFactory finds the source of a file through the library's registration; none for other files.
         [Theory]
         [InlineData("sample.arxml", typeof(AutosarStorage))]
+        [InlineData("sample.dbc", typeof(DbcStorage))]
         [InlineData("no_database.txt", null)]
         public void GetStorage_File_GivesTheSourceThatHandlesIt(string name, Type expected)
         {
             ISignalSource source = SignalSourceFactory.GetStorage(Data(name));
 
             Assert.Equal(expected, source?.GetType());
+        }
+
+        // AbstractSignalSource.CanHandle keeps a space in an absolute and in a relative path.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void CanHandle_PathWithSpace_FindsTheFile(bool absolute)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "signal source " + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string file = Path.Combine(dir, "sample data.dbc");
+                File.Copy(Data("sample.dbc"), file);
+                string path = absolute ? file : Path.GetRelativePath(Directory.GetCurrentDirectory(), file);
+
+                var source = Open(typeof(DbcStorage), path);
+
+                Assert.Equal(file, new Uri(source.SourcePath).LocalPath);
+                Assert.True(source.Load());
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void Write_SendGroups_GivesADbcThatDbcStorageLoads()
+        {
+            var seq = new MessageSequence { Active = true };
+            var status = new CanSendMessage { MessageId = 0x123, Name = "Status", Comment = "Sent by the logger" };
+            status.AddSignal(new SendSignal(new CanSignal
+                {
+                    Name = "Level", Unit = "V", Function = new FactorOffset { Factor = 0.5, Offset = 0 },
+                    SignalType = new SignalType(SignalBaseType.Unsigned) { DataSize = 8 }
+                }) { Name = "Level" });
+            status.AddSignal(new SendSignal(new CanSignal
+                {
+                    Name = "Temp", Unit = "degC", Function = new FactorOffset { Factor = 0.1, Offset = -5 },
+                    SignalType = new SignalType(SignalBaseType.Signed) { DataSize = 16 }
+                }) { Name = "Temp" });
+            var fd = new CanSendMessage { MessageId = 0x200, Name = "Bulk", IsCanFd = true, BitrateSwitch = true };
+            fd.AddSignal(new SendSignal(new CanSignal
+                {
+                    Name = "Block", SignalType = new SignalType(SignalBaseType.Unsigned) { DataSize = 64 }
+                }) { Name = "Block" });
+            fd.AddSignal(new SendSignal(new CanSignal
+                {
+                    Name = "Tail", SignalType = new SignalType(SignalBaseType.Unsigned) { DataSize = 32 }
+                }) { Name = "Tail" });
+            seq.Messages.Add(status);
+            seq.Messages.Add(fd);
+            var inactive = new MessageSequence { Active = false };
+            inactive.Messages.Add(new CanSendMessage { MessageId = 0x300, Name = "Unused" });
+            string file = Path.Combine(Path.GetTempPath(), "sendgroups-" + Guid.NewGuid().ToString("N") + ".dbc");
+            try
+            {
+                CanSendDbc.Write(file, new Collection<MessageSequence> { seq, inactive });
+
+                var source = Open(typeof(DbcStorage), file);
+                Assert.True(source.Load());
+
+                var device = Assert.Single(source.Devices);
+                Assert.Equal("UniCAN", device.Name);
+                var messages = device.Series.OfType<CanMessage>().OrderBy(m => m.MessageId).ToList();
+                Assert.Equal(new[] { 0x123u, 0x200u }, messages.Select(m => m.MessageId));
+                Assert.Equal("Sent by the logger", messages[0].Comment);
+                Assert.True(messages[1].IsCanFd);
+                Assert.True(messages[1].BitrateSwitch);
+                var level = Signal<CanSignal>(device, "Level");
+                var temp = Signal<CanSignal>(device, "Temp");
+                Assert.Equal(0u, level.DataOffset);
+                Assert.Equal(8u, temp.DataOffset);
+                Assert.Equal(0.5, Factors(level).Factor);
+                Assert.Equal(-5.0, Factors(temp).Offset);
+                Assert.Equal("degC", temp.Unit);
+                Assert.Equal(SignalBaseType.Signed, temp.SignalType.BaseType);
+                Assert.Equal(64u, Signal<CanSignal>(device, "Tail").DataOffset);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]

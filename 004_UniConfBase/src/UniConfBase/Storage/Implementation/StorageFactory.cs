@@ -31,6 +31,8 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
             // IDataStorage
             // ISignalSource
             typeof(SignalStorage.AutosarStorage),
+            typeof(SignalStorage.DbcStorage),
+            typeof(SignalStorage.DbcStorageExtended),
         };
 
         /// <summary>
