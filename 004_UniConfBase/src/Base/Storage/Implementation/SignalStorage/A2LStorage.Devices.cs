@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using DE.Velmerix.UniConf.Base.Basics;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
@@ -229,7 +230,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
             }
             device.Daq = daq;
 
-            foreach (A2lXcp.XcpEvent a2lEvent in a2lDaq.Events)
+            foreach (A2lXcp.XcpEvent a2lEvent in a2lDaq.Events ?? new Collection<A2lXcp.XcpEvent>())
             {
                 try
                 {
@@ -260,7 +261,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
             }
             else
             {
-                foreach (A2lXcp.XcpDaqList a2lList in a2lDaq.DaqList)
+                foreach (A2lXcp.XcpDaqList a2lList in a2lDaq.DaqList ?? new Collection<A2lXcp.XcpDaqList>())
                 {
                     try
                     {
@@ -292,11 +293,11 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
             {
                 protocol.SetTimeout(i, a2lProtocol.GetTimeout(i));
             }
-            foreach (A2lXcp.CommandCode command in a2lProtocol.OptionalCommands)
+            foreach (A2lXcp.CommandCode command in a2lProtocol.OptionalCommands ?? new Collection<A2lXcp.CommandCode>())
             {
                 protocol.Commands.Add((uint)command);
             }
-            foreach (A2lXcp.Lev1CommandCode command in a2lProtocol.Lev1OptionalCommands)
+            foreach (A2lXcp.Lev1CommandCode command in a2lProtocol.Lev1OptionalCommands ?? new Collection<A2lXcp.Lev1CommandCode>())
             {
                 if (command != A2lXcp.Lev1CommandCode.None)
                 {
@@ -488,9 +489,10 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
             }
             daqList.Transport = CreateDaqListSettings(can, a2lList.Number);
 
-            daqList.Predefined = a2lList.Predefined.Count > 0;
+            Collection<A2lXcp.XcpOdt> predefined = a2lList.Predefined ?? new Collection<A2lXcp.XcpOdt>();
+            daqList.Predefined = predefined.Count > 0;
             int index = 0;
-            foreach (A2lXcp.XcpOdt a2lOdt in a2lList.Predefined)
+            foreach (A2lXcp.XcpOdt a2lOdt in predefined)
             {
                 OdtUsage usage = FindOdtSignals(a2lOdt, measurements);
                 byte maxEntries = daqList.CalculateMaxOdtEntries();

@@ -312,7 +312,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
 
         private static void AddMemorySegments(Module module, A2lData.Module a2lModule)
         {
-            if (a2lModule.ModPar == null)
+            if (a2lModule.ModPar == null || a2lModule.ModPar.Memory == null)
             {
                 return;
             }
@@ -408,15 +408,15 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
                 {
                     A2lXcp.XcpDaqEvent daqEvent = xcpData.CommonParameters.DaqEvent;
                     variable.Events = new Collection<uint>();
-                    foreach (uint number in daqEvent.FixedEvents.Count > 0 ? daqEvent.FixedEvents : daqEvent.AvailableEvents)
+                    foreach (uint number in daqEvent.FixedEvents ?? daqEvent.AvailableEvents ?? new Collection<uint>())
                     {
                         variable.Events.Add(number);
                     }
-                    if (daqEvent.DefaultEvents.Count > 0)
+                    if (daqEvent.DefaultEvents != null && daqEvent.DefaultEvents.Count > 0)
                     {
                         variable.DefaultEvent = daqEvent.DefaultEvents[0];
                     }
-                    else if (daqEvent.FixedEvents.Count > 0)
+                    else if (daqEvent.FixedEvents != null && daqEvent.FixedEvents.Count > 0)
                     {
                         variable.DefaultEvent = daqEvent.FixedEvents[0];
                     }
