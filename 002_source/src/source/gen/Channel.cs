@@ -10,6 +10,13 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09ChannelRecord : IRec09Record
   {
+    internal IRec09ChannelRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int SourceNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public IRec09TimeInterval Rate { get { return this.GetTimeInterval(); } set { this.SetTimeInterval(value); } }
     private void __CleanupPrivate()
     {
     }

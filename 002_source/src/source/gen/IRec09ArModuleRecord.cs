@@ -10,6 +10,13 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09ArModuleRecord : IRec09ProtocolRecord
   {
+    internal IRec09ArModuleRecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public bool CanLinearSearch { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool CheckLicense { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool EthLinearSearch { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

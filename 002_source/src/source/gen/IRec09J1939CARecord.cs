@@ -9,6 +9,17 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
   /// </summary>
   public class IRec09J1939CARecord : IRec09ProtocolRecord
   {
+    internal IRec09J1939CARecord(de.velmerix.lib.UCFS.Rec09Lib.IRec09Record record)
+      : base(record)
+    {
+    }
+    public byte Address { get { return this.Record.Get<byte>(); } set { this.Record.Set(value); } }
+    public bool J1939CanFd { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool J1939Coexistence { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public bool UniCan { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
+    public ulong SaeName { get { return this.Record.Get<ulong>(); } set { this.Record.Set(value); } }
+    public int Source { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }
