@@ -30,6 +30,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
             // IConfigStorage
             // IDataStorage
             // ISignalSource
+            typeof(SignalStorage.A2LStorage),
         };
 
         /// <summary>
