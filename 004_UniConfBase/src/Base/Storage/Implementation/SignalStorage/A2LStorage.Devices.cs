@@ -165,7 +165,10 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
                 }
                 if (first)
                 {
+                    // its findings were reported with the device just built
+                    errorsReported = false;
                     module.DefaultDevices[Module.Xcp] = CreateXcpDevice(module, xcp, layer, module.Name, measurements);
+                    errorsReported = true;
                     first = false;
                 }
                 devices.Add(device);

@@ -30,6 +30,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
         private Dictionary<string, string> importOptions;
         private Collection<Module> modules;
         private bool hasErrors;
+        private bool errorsReported;
         private byte lastProgress;
 
         /// <summary>
@@ -108,6 +109,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
             Devices.Clear();
             modules.Clear();
             hasErrors = false;
+            errorsReported = true;
             lastProgress = 0;
 
             A2LParser parser = A2LParser.Instance;
@@ -163,6 +165,10 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
 
         private void RaiseError(string message, string file, ulong line)
         {
+            if (!errorsReported)
+            {
+                return;
+            }
             hasErrors = true;
             var args = new ErrorEventArgs();
             args.Error = message;
@@ -226,7 +232,10 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
                 CcpDevice device = CreateCcpDevice(module, ccp, module.Name);
                 if (device != null)
                 {
+                    // the module's default device is built alike; its findings were reported with the first
+                    errorsReported = false;
                     module.DefaultDevices[Module.Ccp] = CreateCcpDevice(module, ccp, module.Name);
+                    errorsReported = true;
                     devices.Add(device);
                 }
             }
