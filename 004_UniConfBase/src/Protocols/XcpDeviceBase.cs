@@ -83,7 +83,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
                 return;
             }
 
-            device.ExpectedSynch = (eXcpSyncState)GetAttribute(node, "ExpSyn", (int)eXcpSyncState.State0);
+            device.ExpectedSynch = (eXcpSyncState)GetAttribute(node, "ExpSyn", (int)eXcpSyncState.DontCare);
             device.ClusterId = GetAttribute(node, "ClusterId", 0u);
             device.TimeCorrLevel = (eXcpTimeCorrLevel)GetAttribute(node, "Level", (int)eXcpTimeCorrLevel.None);
 
@@ -94,15 +94,15 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
                     device.TimeCorrDevPara = new TimeCorrelationDevPara()
                     {
                         DaqTimestampsRelateToEcu = GetAttribute(subNode, "TsRelEcu", true),
-                        ClockSource = (eXcpClockSource)GetAttribute(subNode, "ClSrc", (int)eXcpClockSource.SynchCommand),
-                        Readability = (eXcpClockReadability)GetAttribute(subNode, "ClRdab", (int)eXcpClockReadability.Off),
-                        SynchFeatures = (eXcpSynchFeature)GetAttribute(subNode, "SynFeat", (int)eXcpSynchFeature.None),
+                        ClockSource = (eXcpClockSource)GetAttribute(subNode, "ClSrc", (int)eXcpClockSource.XcpSlaveClock),
+                        Readability = (eXcpClockReadability)GetAttribute(subNode, "ClRdab", (int)eXcpClockReadability.NotReadable),
+                        SynchFeatures = (eXcpSynchFeature)GetAttribute(subNode, "SynFeat", (int)eXcpSynchFeature.SynUnsupported),
                         Quality = (byte)GetAttribute(subNode, "Qual", 0u),
                         TimestampTicks = GetAttribute(subNode, "TTicks", 1u),
                         TimestampUnit = (TimestampResolution)GetAttribute(subNode, "TUnit", (int)TimestampResolution.Time1PS),
                         TimestampSize8 = GetAttribute(subNode, "TSize8", true),
                         MaxTimestampVal = GetAttribute(subNode, "MaxTs", UInt64.MaxValue),
-                        Epoch = (eXcpEpoch)GetAttribute(subNode, "Epoch", (int)eXcpEpoch.UNKNOWN)
+                        Epoch = (eXcpEpoch)GetAttribute(subNode, "Epoch", (int)eXcpEpoch.Arbitrary)
                     };
 
                     var cid = GetArrayAttribute(subNode, "ClockId");

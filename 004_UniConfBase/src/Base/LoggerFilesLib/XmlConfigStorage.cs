@@ -15,6 +15,7 @@ using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
 using DE.Velmerix.UniConf.Base.Model.SendGroups;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage;
+using Module = DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Module;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 {
@@ -241,6 +242,142 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
             return entries;
         }
 
+        private void ReadSendSignals(XmlNodeList nodes, IList<SendSignal> sendSignals)
+        {
+            foreach (XmlNode node in nodes)
+            {
+                if (node.Name != "SendSignal")
+                {
+                    continue;
+                }
+
+                var sendSignal = new SendSignal();
+                sendSignal.Multiplexed = GetBooleanAttribute(node, "multiplexor");
+                sendSignal.Name = GetAttribute(node, "name");
+                sendSignal.Rate = GetAttribute(node, "rate", sendSignal.Rate);
+
+                if (GetAttribute(node, "signalType") == typeof(ConstantSignal).Name)
+                {
+                    // a constant signal is written in place of the reference
+                    sendSignal.Signal = ReadConstantSignal(node);
+                }
+                else
+                {
+                    uint signalId = GetUnsignedAttribute(node, "signal");
+                    if (signals.ContainsKey(signalId))
+                    {
+                        sendSignal.Signal = signals[signalId];
+                    }
+                }
+
+                sendSignals.Add(sendSignal);
+            }
+        }
+
+        private void ReadSendGroups(XmlNodeList groups, RecordingConfiguration config)
+        {
+            foreach (XmlNode node in groups)
+            {
+                if (node.Name != "SendGroup")
+                {
+                    continue;
+                }
+
+                ISendGroup group = null;
+                string type = GetAttribute(node, "type");
+                if (type == typeof(MessageSendGroup).Name)
+                {
+                    group = ReadMessageSendGroup(node, config);
+                }
+                else if (type == typeof(SignalSendGroup).Name)
+                {
+                    group = ReadSignalSendGroup(node);
+                }
+
+                if (group != null)
+                {
+                    group.Id = GetUnsignedAttribute(node, "id");
+                    ReadTriggerable(node, group);
+                    config.AddSendGroup(group);
+                }
+            }
+        }
+
+        private MessageSendGroup ReadMessageSendGroup(XmlNode node, RecordingConfiguration config)
+        {
+            var group = new MessageSendGroup();
+
+            foreach (XmlNode child in node.ChildNodes)
+            {
+                if (child.Name == "Sequences")
+                {
+                    foreach (XmlNode sequenceNode in child.ChildNodes)
+                    {
+                        if (sequenceNode.Name == "Sequence")
+                        {
+                            group.Sequence.Add(ReadSequence(sequenceNode, config));
+                        }
+                    }
+                }
+            }
+
+            return group;
+        }
+
+        private Sequence ReadSequence(XmlNode node, RecordingConfiguration config)
+        {
+            var sequence = new Sequence();
+            sequence.CycleDelay = GetUnsignedAttribute(node, "delay");
+            sequence.InitRequired = GetBooleanAttribute(node, "initRequired");
+
+            uint interfaceId = GetUnsignedAttribute(node, "interface");
+            if (interfaces.ContainsKey(interfaceId))
+            {
+                sequence.Output = interfaces[interfaceId];
+            }
+
+            foreach (XmlNode child in node.ChildNodes)
+            {
+                if (child.Name == "Finish")
+                {
+                    ReadMessageSequence(child, sequence.Finish, config);
+                }
+                else if (child.Name == "Repeat")
+                {
+                    ReadMessageSequence(child, sequence.Repeat, config);
+                }
+                else if (child.Name == "Init")
+                {
+                    ReadMessageSequence(child, sequence.Init, config);
+                }
+            }
+
+            return sequence;
+        }
+
+        private void ReadMessageSequence(XmlNode node, MessageSequence sequence, RecordingConfiguration config)
+        {
+            sequence.Active = GetBooleanAttribute(node, "active");
+            sequence.Interruptible = GetAttribute(node, "interruptible", sequence.Interruptible);
+            sequence.Rate = GetUnsignedAttribute(node, "rate");
+
+            foreach (XmlNode child in node.ChildNodes)
+            {
+                if (child.Name == "Messages")
+                {
+                    foreach (XmlNode messageNode in child.ChildNodes)
+                    {
+                        // each message is written as a series of its own
+                        var message = messageNode.Name == "Series" ? ReadSeries(messageNode, config) as CanSendMessage : null;
+                        if (message != null)
+                        {
+                            sequence.Messages.Add(message);
+                        }
+                    }
+                }
+            }
+        }
+
         private void WriteSendGroups(XmlNode root, Collection<ISendGroup> groups)
         {
             XmlNode node = root.OwnerDocument.CreateElement("SendGroups");
@@ -269,6 +406,20 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
             else if (typeof(SignalSendGroup) == type)
             {
                 WriteSignalSendGroup(node, group as SignalSendGroup);
+            }
+        }
+
+        private void ReadTriggerable(XmlNode node, ITriggerable triggerable)
+        {
+            triggerable.Name = GetAttribute(node, "name");
+            triggerable.Comment = GetAttribute(node, "comment");
+            triggerable.ShortName = GetAttribute(node, "shortName");
+
+            // resolved when all triggers are read
+            uint triggerId = GetUnsignedAttribute(node, "trigger");
+            if (triggerId != 0)
+            {
+                triggerableToTriggerId.Add(triggerable, triggerId);
             }
         }
 
@@ -544,6 +695,17 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
             {
                 WriteTrigger(node, tr);
             }
+        }
+
+        private void ReadAutoWake(XmlNode node, RecordingConfiguration config)
+        {
+            var autoWake = new AutoWake();
+            autoWake.AutoWakeMode = (AutoWakeModes) GetUnsignedAttribute(node, "mode");
+            autoWake.MeasureActive = GetBooleanAttribute(node, "measureActive");
+            autoWake.MeasureTime = GetUnsignedAttribute(node, "measureTime");
+            autoWake.WakeUpTime = GetUnsignedAttribute(node, "wakeTime");
+            autoWake.WeekDayMask = GetUnsignedAttribute(node, "dayMask");
+            config.AutoWake = autoWake;
         }
 
         private bool WriteAutoWake(XmlNode root, IAutoWake autoWake)

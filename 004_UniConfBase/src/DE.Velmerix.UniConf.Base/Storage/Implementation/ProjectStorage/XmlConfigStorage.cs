@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Xml;
 using DE.Velmerix.UniConf.Base.Basics;
 using DE.Velmerix.UniConf.Base.Interfaces;
@@ -9,6 +10,7 @@ using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.Conditions;
 using static DE.Velmerix.UniConf.Base.Model.Conversion;
 using DE.Velmerix.UniConf.Base.Model.Protocols;
+using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose;
@@ -183,6 +185,180 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
         }
 
         /// <summary>
+        /// Reads a boolean expression, the mirror of <see cref="WriteBoolExpression"/>.
+        /// </summary>
+        /// <param name="node">The expression node (AND, OR, NOT or Const).</param>
+        /// <returns>The expression or null, if a part of it is unknown.</returns>
+        private IBoolExpression ReadBoolExpression(XmlNode node)
+        {
+            IBoolExpression result = null;
+
+            if (node.Name == "AND" || node.Name == "OR")
+            {
+                IExpression left = null;
+                IExpression right = null;
+
+                foreach (XmlNode child in node.ChildNodes)
+                {
+                    if (child.Name == "Left" && child.ChildNodes.Count > 0)
+                    {
+                        left = this.ReadBoolExpression(child.ChildNodes[0]);
+                    }
+                    else if (child.Name == "Right" && child.ChildNodes.Count > 0)
+                    {
+                        right = this.ReadBoolExpression(child.ChildNodes[0]);
+                    }
+                }
+
+                if (left != null && right != null)
+                {
+                    AbstractBinBoolExpression e = node.Name == "AND" ? (AbstractBinBoolExpression)new AndExpression() : new OrExpression();
+                    e.Left = left;
+                    e.Right = right;
+                    result = e;
+                }
+            }
+            else if (node.Name == "NOT")
+            {
+                IBoolExpression expression = node.ChildNodes.Count > 0 ? this.ReadBoolExpression(node.ChildNodes[0]) : null;
+                if (expression != null)
+                {
+                    result = new Negation() { Expression = expression };
+                }
+            }
+            else if (node.Name == "Const")
+            {
+                string type = GetAttribute(node, "type");
+
+                if (type == typeof(bool).Name)
+                {
+                    bool value;
+                    if (bool.TryParse(GetAttribute(node, "value"), out value))
+                    {
+                        result = new ConstExpression() { Value = value };
+                    }
+                }
+                else if (type == "Condition")
+                {
+                    uint id = GetUnsignedAttribute(node, "id");
+                    if (this.conditions.ContainsKey(id))
+                    {
+                        result = new ConstExpression() { Value = this.conditions[id] };
+                    }
+                    else
+                    {
+                        // This is a configuration error
+                        this.OnError(string.Format(CultureInfo.CurrentCulture,
+                            "The condition {0} used by trigger {1} was not found. The trigger's condition list will not be present. " +
+                            "Please check and adept your configuration.", id, GetAttribute(node.SelectSingleNode("ancestor::Trigger"), "name")));
+                    }
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Reads the arithmetic expression written below <paramref name="root"/>, the mirror of <see cref="WriteArithExpression"/>.
+        /// </summary>
+        /// <param name="root">The node holding the expression node.</param>
+        /// <returns>The expression or null.</returns>
+        private IArithExpression ReadArithExpression(XmlNode root)
+        {
+            return root.ChildNodes.Count > 0 ? this.ReadArithOperand(root.ChildNodes[0]) as IArithExpression : null;
+        }
+
+        /// <summary>
+        /// Reads one node of an arithmetic expression and its operands.
+        /// </summary>
+        /// <param name="node">The expression node.</param>
+        /// <returns>The expression or null, if it is unknown.</returns>
+        private IExpression ReadArithOperand(XmlNode node)
+        {
+            AbstractBinaryExpression binary = null;
+            AbstractUnaryExpression unary = null;
+
+            switch (node.Name)
+            {
+                case "ADD":
+                    binary = new AddExpression();
+                    break;
+                case "DIV":
+                    binary = new DivExpression();
+                    break;
+                case "MUL":
+                    binary = new MulExpression();
+                    break;
+                case "SUB":
+                    binary = new SubExpression();
+                    break;
+                case "BitAnd":
+                    binary = new BitAndExpression();
+                    break;
+                case "BitOr":
+                    binary = new BitOrExpression();
+                    break;
+                case "Shift":
+                    binary = new BitShiftExpression(GetBooleanAttribute(node, "left"));
+                    break;
+                case "BitXor":
+                    binary = new BitXorExpression();
+                    break;
+                case "MOD":
+                    binary = new ModExpression();
+                    break;
+                case "POWER":
+                    binary = new PowerExpression();
+                    break;
+                case "Const":
+                    // numbers are written as double, variable names as they are
+                    double number;
+                    string value = GetAttribute(node, "value");
+                    unary = new ConstExpression()
+                    {
+                        Value = double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? (object)number : value
+                    };
+                    break;
+                case "Bracket":
+                    unary = new BracketExpression();
+                    break;
+                case "Exp":
+                    unary = new ExpExpression();
+                    break;
+                case "Negative":
+                    unary = new Negation();
+                    break;
+            }
+
+            if (binary != null)
+            {
+                IExpression left = node.ChildNodes.Count == 2 ? this.ReadArithOperand(node.ChildNodes[0]) : null;
+                IExpression right = node.ChildNodes.Count == 2 ? this.ReadArithOperand(node.ChildNodes[1]) : null;
+                if (left == null || right == null)
+                {
+                    return null;
+                }
+
+                binary.Left = left;
+                binary.Right = right;
+                return binary;
+            }
+
+            if (unary != null && node.ChildNodes.Count > 0)
+            {
+                IExpression expression = this.ReadArithOperand(node.ChildNodes[0]);
+                if (expression == null)
+                {
+                    return null;
+                }
+
+                unary.Expression = expression;
+            }
+
+            return unary;
+        }
+
+        /// <summary>
         /// Clears the read lists.
         /// </summary>
         private void ClearReadLists()
@@ -339,7 +515,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
                 return this.trigger[id];
             }
 
-            ITrigger newTrigger = this.CreateTrigger(GetAttribute(node, "type"));
+            ITrigger newTrigger = CreateTrigger(GetAttribute(node, "type"));
 
             if (newTrigger != null)
             {
@@ -528,27 +704,27 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 
                     if (type == "MaskValueFilter")
                     {
-                        newFilter = this.ReadMaskValueFilter(node);
+                        newFilter = ReadMaskValueFilter(node);
                     }
                     else if (type == "RangeFilter")
                     {
-                        newFilter = this.ReadRangeFilter(node);
+                        newFilter = ReadRangeFilter(node);
                     }
                     else if (type == "SysMsgFilter")
                     {
-                        newFilter = this.ReadSysMsgFilter(node);
+                        newFilter = ReadSysMsgFilter(node);
                     }
                     else if (type == "StatusFilter")
                     {
-                        newFilter = this.ReadStatusFilter(node);
+                        newFilter = ReadStatusFilter(node);
                     }
                     else if (type == typeof(PGRangeFilter).Name)
                     {
-                        newFilter = this.ReadPGRangeFilter(node);
+                        newFilter = ReadPGRangeFilter(node);
                     }
                     else if (type == typeof(PGSourceFilter).Name)
                     {
-                        newFilter = this.ReadPGSourceFilter(node);
+                        newFilter = ReadPGSourceFilter(node);
                     }
 
                     if (newFilter != null)

@@ -153,7 +153,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
     private void WriteAttributes(XmlNode node, SegmentPage page)
     {
       AddAttribute(node, "access", (long)page.AccessType);
-      AddAttribute(node, "init", page.InitSegment ? 1U : 0U);
+      AddAttribute(node, "init", (uint)page.InitSegment);
       AddAttribute(node, "number", page.Number);
       AddAttribute(node, "readAccess", (long)page.ReadAccess);
       AddAttribute(node, "writeAccess", (long)page.WriteAccess);

@@ -327,7 +327,8 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
     private void WriteSignal(XmlNode node, VirtualSignal signal)
     {
       AddAttribute(node, "type", "VirtualSignal");
-      WriteArithExpression(node, signal.Definition);
+      // the reader expects the expression inside a single Signal element
+      WriteArithExpression(CreateSubNode(node, "Signal"), signal.Definition);
     }
 
     private void WriteSignal(XmlNode node, XcpVariable signal)

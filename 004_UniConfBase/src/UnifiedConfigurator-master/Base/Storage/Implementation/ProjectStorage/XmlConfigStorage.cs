@@ -185,6 +185,16 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage {
 			return result;
 		}
 
+		private ISignal ReadConstantSignal(XmlNode node) {
+			var result = new ConstantSignal();
+			ReadSignalBase(node, result);
+			// the signal type gave the constant its value type
+			if (result.Value != null) {
+				result.Value.CurrentValue = GetValue(node, "value", result.Value.ValueType.BaseType);
+			}
+			return result;
+		}
+
 		private ISignal ReadPduSignal(XmlNode node) {
 			var result = new PduSignal();
 			ReadSignalBase(node, result);
@@ -508,7 +518,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage {
 					}
 				}
 				if (result is CcpDevice && result.Interfaces.Count > 0) {
-					this.CanInterfaceToCcp(result as CcpDevice);
+					CanInterfaceToCcp(result as CcpDevice);
 				}
 				if (deviceSignals.ContainsKey(result.Id)) {
 					foreach (ISignal signal in deviceSignals[result.Id]) {

@@ -50,6 +50,36 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
             result.SourceAddress = GetULongAttribute(node, "source");
         }
 
+        private static void ReadAttributes(XcpRaster raster, XmlNode node)
+        {
+            raster.Consistency = (Consistency)GetUnsignedAttribute(node, "consistency");
+            raster.ListType = (XcpDaqListType)GetSignedAttribute(node, "type");
+            raster.MaxDaqList = (byte)GetUnsignedAttribute(node, "maxDaq");
+            raster.Name = GetAttribute(node, "name");
+            raster.Number = GetUnsignedAttribute(node, "number");
+            raster.Priority = (byte)GetUnsignedAttribute(node, "priority");
+            raster.ShortName = GetAttribute(node, "shortName");
+            raster.Cycle = GetUnsignedAttribute(node, "cycleTime");
+            raster.Unit = GetUnsignedAttribute(node, "unit");
+            raster.UserDefined = GetBooleanAttribute(node, "user");
+
+            raster.PackedModeSupported = GetBooleanAttribute(node, "pmode");
+            if (raster.PackedModeSupported)
+            {
+                raster.PMisElementGrouped = GetBooleanAttribute(node, "pmelgr");
+                raster.PMisTimestampOfFirstSample = GetBooleanAttribute(node, "pmtsfirst");
+                raster.PMisPackedModeMandatory = GetBooleanAttribute(node, "pmmandt");
+                raster.PMSampleCount = GetUnsignedAttribute(node, "pmscnt");
+
+                string sampleCounts = GetAttribute(node, "pmaltsc");
+                if (sampleCounts.Length > 0)
+                {
+                    raster.PMalternativeSampleCounts = Array.ConvertAll(sampleCounts.Split(','),
+                        count => uint.Parse(count, System.Globalization.CultureInfo.InvariantCulture));
+                }
+            }
+        }
+
         private static void ReadSignalCommons(ISignal signal, XmlNode node)
         {
             signal.Comment = GetAttribute(node, "comment");

@@ -80,8 +80,8 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 
             result.Daq.AddressExtension = (Asam.AddressExtensionType)(GetBooleanAttribute(node, "addressExtension") ? 3 : 1);
             daq.AddressExtension = (Asam.AddressExtensionType)(GetBooleanAttribute(node, "sourceDaqAddressExtension") ? 3 : 1);
-            result.Daq.DaqConsistency = GetBooleanAttribute(node, "consistency");           
-            daq.DaqConsistency = GetAttribute(node, "sourceDaqConsistency", result.Daq.DaqConsistency);
+            daqSource.DaqConsistency = GetBooleanAttribute(node, "consistency");           
+            daq.DaqConsistency = GetAttribute(node, "sourceDaqConsistency", daqSource.DaqConsistency);
 
             if (node.Attributes["dtoId"] != null) {
                 transportSource.SlaveId = GetUnsignedAttribute(node, "dtoId");
@@ -428,6 +428,78 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 
         //------------------
 
+        private void ReadCanMessageBasics(CanMessage message, XmlNode node) {
+            message.MessageId = GetUnsignedAttribute(node, "canId");
+            message.IsCanFd = GetBooleanAttribute(node, "canFd");
+            message.BitrateSwitch = GetBooleanAttribute(node, "brs");
+            this.ReadSignalIdList(node, message);
+        }
+
+        //------------------
+
+        private ISeries ReadCanSendMessage(XmlNode node) {
+            CanSendMessage result = new CanSendMessage();
+            ReadCanMessageBasics(result, node);
+            result.RemoteFrame = GetBooleanAttribute(node, "remote");
+            result.Dlc = GetAttribute(node, "dlc", result.Dlc);
+            result.SendDelay = GetUnsignedAttribute(node, "delay");
+            foreach (XmlNode child in node.ChildNodes) {
+                if (child.Name == "SendSignals") {
+                    ReadSendSignals(child.ChildNodes, result.SendSignals);
+                }
+            }
+            return result;
+        }
+
+        //------------------
+
+        private void ReadSignalIdList(XmlNode node, ISeries series) {
+            foreach (XmlNode listNode in node.ChildNodes) {
+                if (listNode.Name != "SignalList") {
+                    continue;
+                } //endif
+                foreach (XmlNode signalNode in listNode.ChildNodes) {
+                    if (signalNode.Name != "Signal") {
+                        continue;
+                    } //endif
+                    if (GetAttribute(signalNode, "type") == typeof(ConstantSignal).Name) {
+                        // constant signals are written in place of a reference
+                        series.AddSignal(ReadConstantSignal(signalNode));
+                    } else {
+                        uint signalId = GetUnsignedAttribute(signalNode, "id");
+                        if (signals.ContainsKey(signalId)) {
+                            series.AddSignal(signals[signalId]);
+                        } //endif
+                    } //endif
+                }
+            }
+        }
+
+        //------------------
+
+        private ISeries ReadEcuFunction(XmlNode node) {
+            // a sub-function may stand later in the series list: every id gets its object at once,
+            // which is filled when the series node of that id is read
+            uint id = GetUnsignedAttribute(node, "id");
+            if (!functions.ContainsKey(id)) {
+                functions.Add(id, new Asam.Ccp.EcuFunction());
+            } //endif
+            Asam.Ccp.EcuFunction result = functions[id];
+            foreach (XmlNode child in node.ChildNodes) {
+                if (child.Name == "SeriesList") {
+                    foreach (XmlNode subNode in child.ChildNodes) {
+                        uint subId = GetUnsignedAttribute(subNode, "id");
+                        if (!functions.ContainsKey(subId)) {
+                            functions.Add(subId, new Asam.Ccp.EcuFunction() { Id = subId });
+                        } //endif
+                        result.AddSubFunction(functions[subId]);
+                    }
+                } //endif
+            }
+            this.ReadSignalIdList(node, result);
+            return result;
+        }
+
         private ISeries ReadParameterSeries(XmlNode node) {
             J1939.ParameterGroup result = new J1939.ParameterGroup();
             ReadCanMessageBasics(result, node);
@@ -491,6 +563,41 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
                 result = null;
             } //endif
             return result;
+        }
+
+        //------------------
+
+        private Autosar.EthernetFrame ReadEthFrame(XmlNode node, RecordingConfiguration configuration) {
+            Autosar.EthernetFrame result = new Autosar.EthernetFrame();
+            uint ownerId = GetUnsignedAttribute(node, "owned");
+            IMeasureDevice owner = configuration.FindDevice(ownerId);
+            if (owner != null) {
+                result.OwningDevice = owner;
+                foreach (XmlNode child in node.ChildNodes) {
+                    if (child.Name == "Orig") {
+                        ReadEthFrameEndpointList(child, result.OrigEndpts);
+                    } else if (child.Name == "Targ") {
+                        ReadEthFrameEndpointList(child, result.TargEndpts);
+                    } //endif
+                }
+                this.ReadSignalIdList(node, result);
+            } else {
+                LLog.Error(String.Format("ReadEthFrame: ID 'Owner'={0} nicht gefunden.", ownerId));
+                result = null;
+            } //endif
+            return result;
+        }
+
+        private static void ReadEthFrameEndpointList(XmlNode node, IList<Autosar.EthEndpoint> eplist) {
+            foreach (XmlNode epNode in node.ChildNodes) {
+                if (epNode.Name == "EndPt") {
+                    eplist.Add(new Autosar.EthEndpoint() {
+                        IpAddr = GetAttribute(epNode, "addr"),
+                        Port = GetUnsignedAttribute(epNode, "port"),
+                        IpProtocol = (Autosar.EIpProtocol)GetUnsignedAttribute(epNode, "prot")
+                    });
+                } //endif
+            }
         }
         #endregion
     }

@@ -581,9 +581,80 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 
       AddAttribute(node, "length", series.Length);
     }
+
+    /// <summary>
+    /// Schreibe Ausgaenge (OutputList)
+    /// </summary>
+    /// <param name="root">Konfigurations-Knoten</param>
+    /// <param name="outputs">zu schreibende Ausgaenge</param>
+    private void WriteOutputs(XmlNode root, SortedList<uint, LoggerOutput> outputs)
+    {
+      XmlNode node = root.OwnerDocument.CreateElement("OutputList");
+      root.AppendChild(node);
+
+      foreach (LoggerOutput output in outputs.Values)
+      {
+        XmlNode outputNode = root.OwnerDocument.CreateElement("Output");
+        node.AppendChild(outputNode);
+
+        AddAttribute(outputNode, "id", output.Id);
+        AddAttribute(outputNode, "name", output.Name);
+        AddAttribute(outputNode, "comment", output.Comment);
+        AddAttribute(outputNode, "active", output.Active);
+        if (null != output.Output)
+        {
+          AddAttribute(outputNode, "interface", output.Output.Id);
+        }
+        if (null != output.Input)
+        {
+          AddAttribute(outputNode, "trigger", output.Input.Id);
+        }
+      }
+    }
     #endregion
 
     #region read
+
+    /// <summary>
+    /// Lese Ausgaenge (OutputList), nach Schnittstellen und Triggern
+    /// </summary>
+    /// <param name="outputs">Output-Knoten</param>
+    /// <param name="configuration">Konfiguration</param>
+    private void ReadOutputs(XmlNodeList outputs, RecordingConfiguration configuration)
+    {
+      foreach (XmlNode node in outputs)
+      {
+        if ("Output" != node.Name)
+        {
+          continue;
+        }
+
+        uint interfaceId = GetUnsignedAttribute(node, "interface");
+        if (!interfaces.ContainsKey(interfaceId))
+        {
+          // This is a configuration error
+          OnError(String.Format(System.Globalization.CultureInfo.CurrentCulture,
+            "The interface {0} of output {1} was not found. The output will not be present. " +
+            "Please check and adept your configuration.", interfaceId, GetAttribute(node, "name")));
+          continue;
+        }
+
+        LoggerOutput output = new LoggerOutput();
+        output.Id = GetUnsignedAttribute(node, "id");
+        output.Name = GetAttribute(node, "name");
+        output.Comment = GetAttribute(node, "comment");
+        output.Active = GetBooleanAttribute(node, "active");
+        output.Output = interfaces[interfaceId];
+
+        uint triggerId = GetUnsignedAttribute(node, "trigger");
+        if (trigger.ContainsKey(triggerId))
+        {
+          output.Input = trigger[triggerId];
+        }
+
+        configuration.AddOutput(output);
+      }
+    }
 
     private static IFilter ReadMaskValueFilter(XmlNode node)
     {

@@ -488,7 +488,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 
             AddAttribute(node, "configId", (uint)device.ConfigId);
 
-            if (device.BusType != BusType.None)
+            if (device.BusType != eMeasureBusType.Unknown)
             {
                 AddAttribute(node, "bt", (long)device.BusType);
                 SetMinFileVersion(800);
