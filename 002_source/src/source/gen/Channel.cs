@@ -17,6 +17,10 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     public int SourceNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     public IRec09TimeInterval Rate { get { return this.GetTimeInterval(); } set { this.SetTimeInterval(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
+    public int SourceType { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int GroupNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int ConditionNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -25,6 +25,9 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     public int SourceNumber { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
     public int SourceType { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public double LowerLimit { get { return this.Record.Get<double>(); } set { this.Record.Set(value); } }
+    public double UpperLimit { get { return this.Record.Get<double>(); } set { this.Record.Set(value); } }
+    public bool InnerSphere { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
       base.Dispose();

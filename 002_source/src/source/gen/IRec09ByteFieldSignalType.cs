@@ -13,6 +13,7 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(type)
     {
     }
+    public int Size { get { return this.Impl.Get<int>(); } set { this.Impl.Set(value); } }
     private void __CleanupPrivate()
     {
     }

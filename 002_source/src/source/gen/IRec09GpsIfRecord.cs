@@ -14,6 +14,8 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
       : base(record)
     {
     }
+    public IRec09GpsProtocol Protocol { get { return this.Record.Get<IRec09GpsProtocol>(); } set { this.Record.Set(value); } }
+    public IRec09TimeInterval PollRate { get { return this.GetTimeInterval(); } set { this.SetTimeInterval(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -17,6 +17,41 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     public bool MeasurementStart { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
     public bool MeasurementStop { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
     public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
+    public bool InitialState { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public IRec09TimeInterval FollowUpTime { get { return this.GetTimeInterval(); } set { this.SetTimeInterval(value); } }
+    public bool SuppressLogEvent { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
+    public int ChangeCount { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int OnTermCount { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public int OffTermCount { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public void SetOnTerm(int index, int operand, bool negation, int operation)
+    {
+      this.SetTerm("On" + index, operand, negation, operation);
+    }
+    public void SetOffTerm(int index, int operand, bool negation, int operation)
+    {
+      this.SetTerm("Off" + index, operand, negation, operation);
+    }
+    public void GetOnTerm(int index, out int operand, out bool negation, out int operation)
+    {
+      this.GetTerm("On" + index, out operand, out negation, out operation);
+    }
+    public void GetOffTerm(int index, out int operand, out bool negation, out int operation)
+    {
+      this.GetTerm("Off" + index, out operand, out negation, out operation);
+    }
+    private void SetTerm(string term, int operand, bool negation, int operation)
+    {
+      this.Record.Set(operand, term + "Operand");
+      this.Record.Set(negation, term + "Negation");
+      this.Record.Set(operation, term + "Operation");
+    }
+    private void GetTerm(string term, out int operand, out bool negation, out int operation)
+    {
+      operand = this.Record.Get<int>(term + "Operand");
+      negation = this.Record.Get<bool>(term + "Negation");
+      operation = this.Record.Get<int>(term + "Operation");
+    }
     private void __CleanupPrivate()
     {
     }

@@ -21,6 +21,8 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     public bool PureEventBasedSignal { get { return this.Record.Get<bool>(); } set { this.Record.Set(value); } }
     public IRec09SignalType SignalType { get { return this.GetSignalType<IRec09SignalType>(); } set { this.SetSignalType(value); } }
     public IRec09SourceType SourceType { get { return this.Record.Get<IRec09SourceType>(); } set { this.Record.Set(value); } }
+    public int Number { get { return this.Record.Get<int>(); } set { this.Record.Set(value); } }
+    public string Name { get { return this.Record.Get<string>(); } set { this.Record.Set(value); } }
     private void __CleanupPrivate()
     {
     }

@@ -7,7 +7,7 @@ namespace DE.Velmerix.UniConf.Base.Model.DataLogger
     /// <summary>
     /// This is the common base class of all concrete logger types.
     /// </summary>
-    abstract public class AbstractLogger : Interfaces.IDataLogger
+    abstract public class AbstractLogger : IDataLogger
     {
         #region Fields (5) 
         /// <summary>
@@ -174,7 +174,7 @@ namespace DE.Velmerix.UniConf.Base.Model.DataLogger
                     int i = value.Length; // less than eleven char?
                     if (i < 11)
                     {
-                        for (int l = 0; l < i - 11; l++)
+                        for (int l = 0; l < 11 - i; l++)
                         {
                             serNo += "0"; // padding with 'null'
                         }

@@ -31,7 +31,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
     // in, bzw. ueber einen Container (Factory). 
     // Dabei wird eine Rec09-Konfiguration erzeugt.
     // ---------------------------------------------------------------
-    public partial class Rec09Creator : DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig.IMeasureCreator, DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig.IConfigCreator, System.IDisposable
+    public partial class Rec09Creator : IMeasureCreator, IConfigCreator, IDisposable
     {
         private void SetStreamProperties()
         {
@@ -616,7 +616,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
 
                 var minRecFW = 0;
 
-                if (lConfig.AutoWake != null && lConfig.AutoWake.AutoWakeMode != RecordingConfiguration.AutoWake.eAutoWakeMode.Off)
+                if (lConfig.AutoWake != null && lConfig.AutoWake.AutoWakeMode != AutoWakeModes.Off)
                 {
                     byte mode = 0;
                     IUcfsTimeStamp time = provider.CreateTimeStamp();

@@ -62,7 +62,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
       canIf.ReceiveEcho = can.LocalEcho;
       canIf.ReceiveErrorFrames = can.RecvEFrames;
       var useUds = (dataLogger is UniCan3Logger);      
-      canIf.Identifier = can.CanType == CanType.CAN ? 1 : 2;
+      canIf.Identifier = can.CanType == CanTypeEnumeration.HighSpeed ? 1 : 2;
       if(useUds) {
         canIf.Identifier += 2;
       }
@@ -260,7 +260,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
               mqttCfg.ccfg.pr = cdg.SendPeriod;
         
               // Create descript for the signals included in the channel display list
-              foreach (var ch in cdg.Channels) {
+              foreach (Channel ch in cdg.Channels) {
              
                 MCC_ChannelDescription chD = new MCC_ChannelDescription();
                 chD.id = r09crt.signalNos[ch.Identifier];

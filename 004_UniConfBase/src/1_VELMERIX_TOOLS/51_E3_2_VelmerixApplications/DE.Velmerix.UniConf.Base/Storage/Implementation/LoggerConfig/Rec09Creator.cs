@@ -281,7 +281,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
                 else
                 {
                     xcpecu.TimeCorrelationMode = eTimeCorrelationMode.Extended;
-                    xcpecu.DaqStartSyncState = device.ExpectedSynch;
+                    xcpecu.DaqStartSyncState = (int)device.ExpectedSynch;
                     xcpecu.ClusterIdentifier = device.ClusterId;
                 }
             }
