@@ -12,6 +12,7 @@ using DE.Velmerix.UniConf.Base.Model.Protocols;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
+using DE.Velmerix.UniConf.Base.Model.Protocols.Autosar;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
 using DE.Velmerix.UniConf.Base.Model.Protocols.SystemSignals;
