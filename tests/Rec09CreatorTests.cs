@@ -1,13 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using DE.Velmerix.Library.Ucfs;
 using DE.Velmerix.Library.Ucfs.Rec09;
+using DE.Velmerix.UniConf.Base.Basics;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
+using DE.Velmerix.UniConf.Base.Model.Conditions;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
+using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
+using DE.Velmerix.UniConf.Base.Model.SendGroups;
+using DE.Velmerix.UniConf.Base.Model.Trigger;
 using DE.Velmerix.UniConf.Base.Storage;
+using DE.Velmerix.UniConf.Base.Storage.Implementation;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig;
+using DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage;
 using Xunit;
 
 namespace Tests
@@ -119,6 +127,155 @@ namespace Tests
                 Assert.True(((IUcfsBoolProperty)input.GetProperty(IUcfsProperty.KeyUpdateImmediately)).Value);
                 input.Close();
             }
+        }
+
+        private static string Data(string name)
+        {
+            return Path.Combine(AppContext.BaseDirectory, "data", name);
+        }
+
+        private static DbcStorage LoadDbc(RecordingConfiguration config, LoggerInterface target, string name)
+        {
+            var dbc = Assert.IsType<DbcStorage>(SignalSourceFactory.GetStorage(Data(name)));
+            Assert.True(dbc.Load());
+            config.AddSignalSource(dbc);
+            target.AddSignalSource(dbc);
+            return dbc;
+        }
+
+        private static ISignal SourceSignal(ISignalSource source, string name)
+        {
+            return source.Devices.SelectMany(d => d.Signals).Single(s => s.Name == name);
+        }
+
+        private static TChannel AddChannel<TChannel>(RecordingConfiguration config, ChannelGroupCom group, TChannel channel)
+            where TChannel : AbstractChannel
+        {
+            if (!config.Signals.Values.Contains(channel.Signal))
+            {
+                config.AddSignal(channel.Signal);
+            }
+
+            config.AddSignal(channel);
+            group.AddSignal(channel);
+            return channel;
+        }
+
+        [Fact]
+        public void UniCan3ConfigurationWritesGroupsChannelsSignalsTriggersAndConditionsInTheOverviewsNumbering()
+        {
+            var config = NewConfiguration();
+            LoggerInterface can1 = AddCan(config, 1);
+            LoggerInterface can2 = AddCan(config, 2);
+            var ethernet = new LoggerInterface { HWInterface = new Ethernet { Active = true }, InterfaceNumber = 1, Name = "ETH1" };
+            config.AddInterface(ethernet);
+            var output = new LoggerInterface { HWInterface = new DigitalIO(), InterfaceNumber = 1, Name = "OUT1" };
+            config.AddInterface(output);
+
+            DbcStorage dbc = LoadDbc(config, can1, "sample.dbc");
+            DbcStorage j1939 = LoadDbc(config, can2, "j1939.dbc");
+
+            // a cyclic group with two channels, an event group with one
+            var cyclic = new ChannelGroup { Name = "Cyclic", ShortName = "Cyclic", Identifier = 1, BufferMaxSize = 50, RelativeMaxSize = true };
+            config.AddGroup(cyclic);
+            Channel speed = AddChannel(config, cyclic, new Channel(SourceSignal(dbc, "EngineSpeed")) { Name = "Speed", Rate = 10000 });
+            Channel torque = AddChannel(config, cyclic, new Channel(SourceSignal(j1939, "ActualEnginePercentTorque")) { Name = "Torque", Rate = 100000 });
+            var events = new EvChannelGroup { Name = "Events", ShortName = "Events", Identifier = 2 };
+            config.AddGroup(events);
+            EvChannel coolant = AddChannel(config, events, new EvChannel(SourceSignal(dbc, "CoolantTemp")) { Name = "Coolant" });
+
+            // a message group of the J1939 interface with a PG filter
+            var messages = new MessageGroup { Name = "J1939", ShortName = "J1939", Identifier = 3 };
+            messages.AddFilter(new PGRangeFilter { Interface = can2, SpecificPgn = true, Pgn = 0xF004, PgnLast = 0xF004 });
+            config.AddGroup(messages);
+
+            // a range condition and a trigger: speed in range AND NOT coolant in range
+            var fast = new RangeCondition(speed) { Name = "Fast", Id = 1 };
+            fast.Min = new Value(speed.ValueType) { CurrentValue = 1000.0 };
+            fast.Max = new Value(speed.ValueType) { CurrentValue = 16000.0 };
+            var cold = new RangeCondition(coolant) { Name = "Cold", Id = 2 };
+            config.AddCondition(fast);
+            config.AddCondition(cold);
+            var start = new GatedTrigger
+            {
+                Name = "Start", Id = 1,
+                OnList = new AndExpression { Left = new ConstExpression { Value = fast }, Right = new Negation { Expression = new ConstExpression { Value = cold } } },
+            };
+            config.AddTrigger(start);
+            cyclic.Trigger = start;
+            events.Trigger = new AlwaysOnTrigger { Name = "Always", Id = 2 };
+            messages.Trigger = events.Trigger;
+
+            // a CAN send group of the speed, an output switched by the trigger, auto-wake and wake-on-CAN
+            var send = new SignalSendGroup { Name = "Send", Trigger = start };
+            var entries = new OutputEntries { Output = can2 };
+            entries.Ranges.Add(new NumberRange { Min = 0x700, Max = 0x701 });
+            entries.Signals.Add(new SendSignal(speed) { Rate = 100 });
+            send.OutEntries.Add(entries);
+            config.AddSendGroup(send);
+            config.AddOutput(new LoggerOutput(start, output) { Active = true, Name = "Lamp" });
+            config.AutoWake = new AutoWake { AutoWakeMode = (AutoWakeModes)1, WakeUpTime = 3600, WeekDayMask = 0x1F, MeasureTime = 600 };
+            config.WakeOnCan = new WakeOnCan { CanWakeMask = 1, MinMeasureTime = 60, Trigger = start };
+
+            var logger = new UC3L1273204 { Configuration = config };
+            string card = FormatCard();
+            var creator = (Rec09Creator)LoggerConfigCreatorFactory<IMeasureCreator>.Get(logger);
+            creator.WriteConfiguration(card);
+            Rec09Overview overview = creator.GetRec09Overview();
+
+            List<IRec09Record> records = ReadStream(card, "MeasurementConfig");
+            Assert.IsType<IRec09MasterRecord>(records[0]);
+            Assert.Equal(new[] { 1, 2 }, records.OfType<IRec09CanBusIfRecord>().Select(r => r.PortNumber));
+            Assert.Single(records.OfType<IRec09NetIfRecord>());
+
+            // groups and channels in the overview's numbers
+            var groups = records.OfType<IRec09GroupRecord>().ToDictionary(g => g.Name);
+            Assert.Equal(overview.Groups[cyclic], groups["Cyclic"].Number);
+            Assert.Equal(overview.Groups[events], groups["Events"].Number);
+            var channels = records.OfType<IRec09ChannelRecord>().ToDictionary(c => c.Number);
+            Assert.Equal(groups["Cyclic"].Number, channels[overview.Channels[speed]].GroupNumber);
+            Assert.Equal(10000, channels[overview.Channels[speed]].Rate.Interval);
+            Assert.Equal(0, channels[overview.EvChannels[coolant]].Rate.Interval);
+
+            // the signals the channels measure
+            var signals = records.OfType<IRec09SignalRecord>().ToDictionary(s => s.Number);
+            IRec09SignalRecord speedSignal = signals[channels[overview.Channels[speed]].SourceNumber];
+            Assert.Equal(overview.Signals[speed.Signal], speedSignal.Number);
+            Assert.Equal(256u, speedSignal.Identifier);
+            Assert.Equal(1, speedSignal.Source);
+            Assert.Equal(IRec09SourceType.Can, speedSignal.SourceType);
+            Assert.Equal(IRec09SourceType.J1939, signals[channels[overview.Channels[torque]].SourceNumber].SourceType);
+
+            // the trigger terms: fast, cold negated, AND
+            var trigger = records.OfType<IRec09TriggerRecord>().Single(t => t.Name == "Start");
+            Assert.Equal(overview.Triggers[start], trigger.Number);
+            Assert.Equal(groups["Cyclic"].TriggerNumber, trigger.Number);
+            Assert.Equal(3, trigger.OnTermCount);
+            trigger.GetOnTerm(0, out int operand, out bool negation, out int operation);
+            Assert.Equal((overview.Conditions[fast], false), (operand, negation));
+            trigger.GetOnTerm(1, out operand, out negation, out operation);
+            Assert.Equal((overview.Conditions[cold], true), (operand, negation));
+            trigger.GetOnTerm(2, out operand, out negation, out operation);
+            Assert.Equal((-1, false), (operand, negation));
+            Assert.True(trigger.MeasurementStart);
+
+            var conditions = records.OfType<IRec09ConditionRecord>().ToDictionary(c => c.Number);
+            IRec09ConditionRecord fastRecord = conditions[overview.Conditions[fast]];
+            Assert.Equal(overview.Channels[speed], fastRecord.SourceNumber);
+            Assert.Equal(4000, fastRecord.LowerLimit); // raw value of 1000 rpm at 0.25 rpm/bit
+            Assert.Equal(64000, fastRecord.UpperLimit);
+            // a condition on an event channel takes the signal of the channel
+            Assert.Equal(channels[overview.EvChannels[coolant]].SourceNumber, conditions[overview.Conditions[cold]].SourceNumber);
+
+            // the J1939 filter of the message group and the logger's J1939 address on the interface
+            Assert.Equal(groups["J1939"].Number, records.OfType<IRec09J1939IdRangeRecord>().Single().AssignementNumber);
+            Assert.Equal(2, records.OfType<IRec09J1939CARecord>().Single().Source);
+
+            // the send group, the output and the master's alarm
+            Assert.Equal(trigger.Number, records.OfType<IRec09CanSendGroupRecord>().Single().Trigger);
+            Assert.Equal(0x700, records.OfType<IRec09CanSendMessageRecord>().Single().CanId);
+            Assert.Equal(trigger.Number, records.OfType<IRec09DigOutIfRecord>().Single().TriggerNumber);
+            Assert.Equal(1, ((IRec09MasterRecord)records[0]).AlarmMode);
         }
     }
 }
