@@ -9,6 +9,10 @@ using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.Conditions;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
+using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
+using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
+using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose;
+using DE.Velmerix.UniConf.Base.Model.Protocols.Diagnose.Obd2;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
 using DE.Velmerix.UniConf.Base.Model.SendGroups;
 using DE.Velmerix.UniConf.Base.Model.Trigger;
@@ -20,6 +24,8 @@ using Xunit;
 
 namespace Tests
 {
+    // The A2L signal source reads through the A2LParser singleton: same collection as the parser tests.
+    [Collection("A2LParser")]
     public class Rec09CreatorTests : IDisposable
     {
         private readonly string folder;
@@ -180,6 +186,27 @@ namespace Tests
             config.AddGroup(cyclic);
             Channel speed = AddChannel(config, cyclic, new Channel(SourceSignal(dbc, "EngineSpeed")) { Name = "Speed", Rate = 10000 });
             Channel torque = AddChannel(config, cyclic, new Channel(SourceSignal(j1939, "ActualEnginePercentTorque")) { Name = "Torque", Rate = 100000 });
+
+            // an XCP device of an A2L file on CAN 1: its variable measured in the 10 ms DAQ list
+            var a2l = Assert.IsType<A2LStorage>(SignalSourceFactory.GetStorage(Data("sample.a2l")));
+            a2l.ImportOptionsEvent += (sender, e) => e.Options[ImportOptions.IO_A2L_SELECT_MODE] = ImportOptions.PAR_ASM_PREFER_XCP;
+            Assert.True(a2l.Load());
+            config.AddSignalSource(a2l);
+            can1.AddSignalSource(a2l);
+            var daqList = (XcpDaqList)a2l.Devices.OfType<XcpDevice>().Single().Daq.DaqLists[0];
+            var vehicleSpeed = (XcpVariable)SourceSignal(a2l, "VehicleSpeed");
+            Assert.True(daqList.AddElement(vehicleSpeed));
+            XcpChannel xcpSpeed = AddChannel(config, cyclic, new XcpChannel(vehicleSpeed) { Name = "VehicleSpeed", List = daqList, Raster = daqList.ActiveRaster });
+
+            // an OBD2 client on CAN 1: the engine speed parameter of the ECM
+            var obd2 = new Obd2DiagStorage();
+            Assert.True(obd2.CanHandle(Data(Path.Combine("diagnose", "obd2.xml"))));
+            Assert.True(obd2.Load());
+            config.AddSignalSource(obd2);
+            can1.AddSignalSource(obd2);
+            var rpm = ((Obd2DiagDevice)obd2.Devices[0]).Services[1].Parameters[0x0C].Signals.Single(s => s.Name == "RPM");
+            AddChannel(config, cyclic, new DiagnoseChannel(rpm) { Name = "Rpm", RequestRaster = 100000 });
+
             var events = new EvChannelGroup { Name = "Events", ShortName = "Events", Identifier = 2 };
             config.AddGroup(events);
             EvChannel coolant = AddChannel(config, events, new EvChannel(SourceSignal(dbc, "CoolantTemp")) { Name = "Coolant" });
@@ -246,6 +273,19 @@ namespace Tests
             Assert.Equal(IRec09SourceType.Can, speedSignal.SourceType);
             Assert.Equal(IRec09SourceType.J1939, signals[channels[overview.Channels[torque]].SourceNumber].SourceType);
 
+            // the XCP device, its DAQ list and the element of the measured variable
+            IRec09XcpEcuRecord ecu = records.OfType<IRec09XcpEcuRecord>().Single();
+            Assert.Equal(1u, ecu.MasterOptions);
+            Assert.Equal(daqList.Name, records.OfType<IRec09XcpDaqRecord>().Single().Name);
+            IRec09XcpElementRecord element = records.OfType<IRec09XcpElementRecord>().Single();
+            Assert.Equal(channels[overview.Channels[xcpSpeed]].SourceNumber, element.SignalAssignment);
+            Assert.Equal(IRec09SourceType.Xcp, signals[element.SignalAssignment].SourceType);
+
+            // the OBD2 client and the parameter it requests
+            Assert.Equal(1, records.OfType<IRec09ObdClientRecord>().Single().Source);
+            Assert.Contains(records.OfType<IRec09ObdParameterRecord>(), p => p.SID == 1 && p.PID == 0x0C);
+            Assert.Single(signals.Values, s => s.SourceType == IRec09SourceType.Odbii);
+
             // the trigger terms: fast, cold negated, AND
             var trigger = records.OfType<IRec09TriggerRecord>().Single(t => t.Name == "Start");
             Assert.Equal(overview.Triggers[start], trigger.Number);
@@ -272,10 +312,34 @@ namespace Tests
             Assert.Equal(2, records.OfType<IRec09J1939CARecord>().Single().Source);
 
             // the send group, the output and the master's alarm
-            Assert.Equal(trigger.Number, records.OfType<IRec09CanSendGroupRecord>().Single().Trigger);
-            Assert.Equal(0x700, records.OfType<IRec09CanSendMessageRecord>().Single().CanId);
+            IRec09CanSendGroupRecord sendGroup = records.OfType<IRec09CanSendGroupRecord>().Single(g => g.Name == "Send");
+            Assert.Equal(trigger.Number, sendGroup.Trigger);
+            IRec09CanSendMessageRecord message = records.OfType<IRec09CanSendMessageRecord>().Single(m => m.GroupNumber == sendGroup.Number);
+            Assert.Equal(0x700, message.CanId);
+            Assert.Equal(2, message.Destination);
             Assert.Equal(trigger.Number, records.OfType<IRec09DigOutIfRecord>().Single().TriggerNumber);
             Assert.Equal(1, ((IRec09MasterRecord)records[0]).AlarmMode);
+        }
+
+        [Fact]
+        public void ConfigurationWithMoreChannelsThanNumbersFailsWithNumberOfChannelsExceeded()
+        {
+            var config = NewConfiguration();
+            LoggerInterface can1 = AddCan(config, 1);
+            DbcStorage dbc = LoadDbc(config, can1, "sample.dbc");
+            var group = new ChannelGroup { Name = "All", ShortName = "All" };
+            config.AddGroup(group);
+            ISignal speed = SourceSignal(dbc, "EngineSpeed");
+            for (var i = 0; i <= 4096; i++)
+            {
+                AddChannel(config, group, new Channel(speed) { Name = "Speed" + i });
+            }
+
+            var logger = new UC3L1270401 { Configuration = config };
+            IMeasureCreator creator = LoggerConfigCreatorFactory<IMeasureCreator>.Get(logger);
+
+            var error = Assert.Throws<InvalidOperationException>(() => creator.WriteConfiguration(FormatCard()));
+            Assert.Equal("The configuration has more channels than the logger supports.", error.Message);
         }
     }
 }
