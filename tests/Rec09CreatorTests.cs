@@ -341,5 +341,33 @@ namespace Tests
             var error = Assert.Throws<InvalidOperationException>(() => creator.WriteConfiguration(FormatCard()));
             Assert.Equal("The configuration has more channels than the logger supports.", error.Message);
         }
+
+        [Fact]
+        public void PredefinedDaqListIsWrittenUpToTheLastElementAChannelMeasures()
+        {
+            var config = NewConfiguration();
+            var ethernet = new LoggerInterface { HWInterface = new Ethernet { Active = true }, InterfaceNumber = 1, Name = "ETH1" };
+            config.AddInterface(ethernet);
+            var a2l = Assert.IsType<A2LStorage>(SignalSourceFactory.GetStorage(Data("static_xcp.a2l")));
+            Assert.True(a2l.Load());
+            config.AddSignalSource(a2l);
+            ethernet.AddSignalSource(a2l);
+            var device = a2l.Devices.OfType<XcpDevice>().Single();
+            device.SeparateInterface = ethernet;
+            var list = (XcpDaqList)device.Daq.DaqLists.Single();
+            var group = new ChannelGroup { Name = "Gearbox", ShortName = "Gearbox" };
+            config.AddGroup(group);
+            AddChannel(config, group, new XcpChannel(SourceSignal(a2l, "GearState")) { Name = "Gear", List = list, Raster = list.ActiveRaster });
+
+            var logger = new UC3L1273204 { Configuration = config };
+            string card = FormatCard();
+            LoggerConfigCreatorFactory<IMeasureCreator>.Get(logger).WriteConfiguration(card);
+
+            List<IRec09Record> records = ReadStream(card, "MeasurementConfig");
+            Assert.True(records.OfType<IRec09XcpDaqRecord>().Single().Predefined);
+            // the ECU sends the whole ODT: the unmeasured torque before the gear state is written with it
+            Assert.Equal(new[] { "Torque", "GearState" }, records.OfType<IRec09XcpElementRecord>().Select(e => e.Name));
+            Assert.Equal(new[] { "Torque", "GearState" }, records.OfType<IRec09SignalRecord>().Select(s => s.Name).OrderByDescending(n => n));
+        }
     }
 }

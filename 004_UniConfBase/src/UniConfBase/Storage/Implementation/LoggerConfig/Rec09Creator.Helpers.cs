@@ -464,7 +464,8 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
         }
 
         /// <summary>
-        /// A measurement of a predefined DAQ list: the list is written up to the element's last byte at least.
+        /// A measurement of a predefined DAQ list: the ECU sends the list as it is, so the list is written up to the
+        /// element's last byte at least, and the elements before it get their signals too.
         /// </summary>
         private void CountPredefinedElement(DaqList list, Measurement measurement)
         {
@@ -474,15 +475,32 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
             }
 
             var position = 0;
+            var entries = new List<OdtEntry>();
             foreach (OdtEntry entry in list.Entries)
             {
                 position += (int)entry.Size;
+                entries.Add(entry);
                 if (entry.Variables.Contains(measurement)
                     || entry.Variables.Any(v => v is IndexedMeasurement indexed && indexed.Signal == measurement))
                 {
                     int counted;
                     this.predefinedCount.TryGetValue(list, out counted);
-                    this.predefinedCount[list] = Math.Max(counted, position);
+                    if (position > counted)
+                    {
+                        this.predefinedCount[list] = position;
+                        ProtocolDevice device;
+                        this.daqListDevs.TryGetValue(list, out device);
+                        foreach (var variable in entries.SelectMany(e => e.Variables))
+                        {
+                            if (variable.MeasureDevice == null)
+                            {
+                                variable.MeasureDevice = device;
+                            }
+
+                            CreateSignal(variable);
+                        }
+                    }
+
                     return;
                 }
             }
