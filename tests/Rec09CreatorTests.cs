@@ -369,5 +369,93 @@ namespace Tests
             Assert.Equal(new[] { "Torque", "GearState" }, records.OfType<IRec09XcpElementRecord>().Select(e => e.Name));
             Assert.Equal(new[] { "Torque", "GearState" }, records.OfType<IRec09SignalRecord>().Select(s => s.Name).OrderByDescending(n => n));
         }
+
+        /// <summary>Writes a configuration measuring the torque of sample.dbc on CAN 1, with what configure adds.</summary>
+        private (List<IRec09Record> Records, Rec09Overview Overview) WriteTorqueConfiguration(Action<RecordingConfiguration, Channel, ChannelGroup> configure)
+        {
+            var config = NewConfiguration();
+            LoggerInterface can1 = AddCan(config, 1);
+            DbcStorage dbc = LoadDbc(config, can1, "sample.dbc");
+            var group = new ChannelGroup { Name = "Torque", ShortName = "Torque" };
+            config.AddGroup(group);
+            Channel torque = AddChannel(config, group, new Channel(SourceSignal(dbc, "Torque")) { Name = "Torque" });
+            configure(config, torque, group);
+
+            var logger = new UC3L1270401 { Configuration = config };
+            string card = FormatCard();
+            var creator = (Rec09Creator)LoggerConfigCreatorFactory<IMeasureCreator>.Get(logger);
+            creator.WriteConfiguration(card);
+            return (ReadStream(card, "MeasurementConfig"), creator.GetRec09Overview());
+        }
+
+        [Theory]
+        [InlineData("change", 1, -50.0, 50.0)]
+        [InlineData("rising", 2, 0.0, 50.0)]
+        [InlineData("falling", 2, -50.0, 0.0)]
+        [InlineData("asymmetric", 1, -20.0, 50.0)]
+        public void ChangeConditionsTakeTheirLimitsInRawValues(string kind, int type, double lower, double upper)
+        {
+            SignalChangeCondition condition = null;
+            var (records, overview) = WriteTorqueConfiguration((config, torque, group) =>
+            {
+                condition = kind == "change" ? new SignalChangeCondition(torque)
+                          : kind == "asymmetric" ? new AsymetricChangeCondition(torque)
+                          : new DirectedChangeCondition(torque) { DescendingDirection = kind == "falling" };
+                condition.Name = "Change";
+                condition.Delta.CurrentValue = 5.0; // Nm, at 0.1 Nm per bit
+                if (condition is AsymetricChangeCondition asymmetric)
+                {
+                    asymmetric.DeltaOpposite.CurrentValue = 2.0;
+                }
+
+                config.AddCondition(condition);
+                group.Trigger = new StartOnlyTrigger { Name = "Start", OnList = new ConstExpression { Value = condition } };
+                config.AddTrigger(group.Trigger);
+            });
+
+            IRec09ConditionRecord record = records.OfType<IRec09ConditionRecord>().Single();
+            Assert.Equal(overview.Conditions[condition], record.Number);
+            Assert.Equal(type, record.SourceType);
+            Assert.Equal(lower, record.LowerLimit, 6);
+            Assert.Equal(upper, record.UpperLimit, 6);
+        }
+
+        // Terms in postfix order: a condition by name, & and | join the two terms before them, 1 is the constant
+        // true; ! negates a term.
+        [Theory]
+        [InlineData("or", "A B |")]
+        [InlineData("not-and", "A B !&")]
+        [InlineData("always", "1")]
+        public void TriggerListsBecomeTermsInPostfixOrder(string kind, string terms)
+        {
+            RangeCondition a = null, b = null;
+            ITrigger trigger = null;
+            var (records, overview) = WriteTorqueConfiguration((config, torque, group) =>
+            {
+                a = new RangeCondition(torque) { Name = "A" };
+                b = new RangeCondition(torque) { Name = "B" };
+                config.AddCondition(a);
+                config.AddCondition(b);
+                IBoolExpression both = kind == "or"
+                    ? new OrExpression { Left = new ConstExpression { Value = a }, Right = new ConstExpression { Value = b } }
+                    : new Negation { Expression = new AndExpression { Left = new ConstExpression { Value = a }, Right = new ConstExpression { Value = b } } };
+                trigger = kind == "always" ? new AlwaysOnTrigger { Name = "T" } : new StartOnlyTrigger { Name = "T", OnList = both };
+                config.AddTrigger(trigger);
+                group.Trigger = trigger;
+            });
+
+            IRec09TriggerRecord record = records.OfType<IRec09TriggerRecord>().Single();
+            Assert.Equal(overview.Triggers[trigger], record.Number);
+            var names = overview.Conditions.ToDictionary(c => c.Value, c => c.Key.Name);
+            var written = new List<string>();
+            for (var i = 0; i < record.OnTermCount; i++)
+            {
+                record.GetOnTerm(i, out int operand, out bool negation, out int operation);
+                string term = operation == 0 ? names[operand] : operation == 1 ? "&" : operation == 2 ? "|" : "1";
+                written.Add((negation ? "!" : string.Empty) + term);
+            }
+
+            Assert.Equal(terms, string.Join(" ", written));
+        }
     }
 }
