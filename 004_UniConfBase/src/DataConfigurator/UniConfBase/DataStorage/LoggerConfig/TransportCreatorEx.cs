@@ -7,7 +7,6 @@ using DE.Velmerix.Library.Ucfs;
 using DE.Velmerix.Library.Ucfs.TCfgGeneric;
 using DE.Velmerix.UniConf.Base.Helpers;
 using DE.Velmerix.UniConf.Base.Interfaces;
-using DE.Velmerix.UniConf.Base.Localization;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage;

@@ -9,6 +9,7 @@ using DE.Velmerix.UniConf.Base.Helpers;
 using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
+using Parity = System.IO.Ports.Parity;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
 {

@@ -11,6 +11,7 @@ using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage;
+using Parity = System.IO.Ports.Parity;
 
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
 {

@@ -33,5 +33,17 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig.Parser {
         
         /// <remarks/>
         PPP,
+        
+        /// <remarks/>
+        TKIP,
+        
+        /// <remarks/>
+        AES,
+        
+        /// <remarks/>
+        EAP_TLS,
+        
+        /// <remarks/>
+        EAP_PEAP,
     }
 }
