@@ -7,7 +7,7 @@ namespace DE.Velmerix.UniConf.Base.Model.DataLogger
     /// <summary>
     /// This is the common base class of all concrete logger types.
     /// </summary>
-    abstract public class AbstractLogger : Interfaces.IDataLogger
+    abstract public class AbstractLogger : IDataLogger
     {
         #region Fields (5) 
         /// <summary>
