@@ -8,6 +8,29 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
     {
         private static List<T> creators;
 
+        /// <summary>
+        /// The library's own creators, in the order Get tries them: each factory registers those that implement T
+        /// when it is first used. The SSL creator comes before TransportCreatorEx, which (through TransportCreator)
+        /// takes any logger.
+        /// </summary>
+        private static readonly Type[] libraryCreators =
+        {
+            // ITransportCreator
+            typeof(SslTransportCreator),
+            typeof(TransportCreatorEx),
+        };
+
+        static LoggerConfigCreatorFactory()
+        {
+            foreach (var type in libraryCreators)
+            {
+                if (typeof(T).IsAssignableFrom(type))
+                {
+                    Register((T)Activator.CreateInstance(type));
+                }
+            }
+        }
+
         internal LoggerConfigCreatorFactory() { }
 
         public static T Get(IDataLogger dataLogger)
