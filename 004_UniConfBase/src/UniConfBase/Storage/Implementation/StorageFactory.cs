@@ -29,6 +29,15 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
             // ISummaryStorage
             // IConfigStorage
             // IDataStorage
+            typeof(DataStorage.LocalStorage),
+            typeof(DataStorage.UcfsStorage),
+            typeof(DataStorage.FtpServer),
+            typeof(DataStorage.FtpsServer),
+            typeof(DataStorage.SftpStorage),
+            typeof(DataStorage.HttpServer),
+            typeof(DataStorage.HttpsServer),
+            typeof(DataStorage.AzureBlobServer),
+            typeof(DataStorage.MedapServer),
             // ISignalSource
         };
 

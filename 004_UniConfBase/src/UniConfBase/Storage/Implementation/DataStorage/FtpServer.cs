@@ -112,11 +112,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage
 
             try
             {
-                var response = (FtpWebResponse)request.GetResponse();
-
                 if (access == FileAccess.Read)
                 {
-                    str = response.GetResponseStream();
+                    str = ((FtpWebResponse)request.GetResponse()).GetResponseStream();
                 }
                 else if (access == FileAccess.Write)
                 {
@@ -141,7 +139,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage
             var tmp = new Uri(location.AbsoluteUri + TmpSign);
 
             base.Write(inStream, tmp);
-            FtpWebRequest request = WebRequest.Create(location) as FtpWebRequest;
+            FtpWebRequest request = WebRequest.Create(Validate(location)) as FtpWebRequest;
             request.Method = WebRequestMethods.Ftp.DeleteFile;
             FtpWebResponse response = null;
 
@@ -165,7 +163,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage
                 request.Abort();
             }
 
-            request = WebRequest.Create(tmp) as FtpWebRequest;
+            request = WebRequest.Create(Validate(tmp)) as FtpWebRequest;
             request.Method = WebRequestMethods.Ftp.Rename;
             request.RenameTo = Path.GetFileName(location.LocalPath);
             response = request.GetResponse() as FtpWebResponse;

@@ -128,11 +128,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage
 
             try
             {
-                var response = (FtpWebResponse)request.GetResponse();
-
                 if (access == FileAccess.Read)
                 {
-                    str = response.GetResponseStream();
+                    str = ((FtpWebResponse)request.GetResponse()).GetResponseStream();
                 }
                 else if (access == FileAccess.Write)
                 {
@@ -156,7 +154,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage
             var tmp = new Uri(location.AbsoluteUri + TmpSign);
 
             base.Write(inStream, tmp);
-            FtpWebRequest request = WebRequest.Create(location) as FtpWebRequest;
+            FtpWebRequest request = WebRequest.Create(Validate(location)) as FtpWebRequest;
+            request.EnableSsl = true;
+            request.Credentials = new NetworkCredential(UserName, (string)Password);
             request.Method = WebRequestMethods.Ftp.DeleteFile;
             FtpWebResponse response = null;
 
@@ -180,7 +180,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage
                 request.Abort();
             }
 
-            request = WebRequest.Create(tmp) as FtpWebRequest;
+            request = WebRequest.Create(Validate(tmp)) as FtpWebRequest;
+            request.EnableSsl = true;
+            request.Credentials = new NetworkCredential(UserName, (string)Password);
             request.Method = WebRequestMethods.Ftp.Rename;
             request.RenameTo = Path.GetFileName(location.LocalPath);
             response = request.GetResponse() as FtpWebResponse;
