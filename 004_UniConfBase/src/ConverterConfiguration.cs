@@ -144,6 +144,14 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataConversion
         static List<Type> configs;
 
         /// <summary>
+        /// Registers the library's own configurations.
+        /// </summary>
+        static ConfigurationFactory()
+        {
+            Register(typeof(ConverterConfig));
+        }
+
+        /// <summary>
         /// Returns an instance of IConverterConfig which can be used to generate a valid recorder config.
         /// </summary>
         /// <param name="version">used recorder version</param>

@@ -3,6 +3,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
     using System;
     using System.Collections.ObjectModel;
     using System.IO;
+    using System.Linq;
 
     /// <summary>
     /// Implementation for local access to file storages.
@@ -107,7 +108,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
         protected override Collection<string> ListDirectories(Uri path)
         {
             var fullPath = this.CreateAbsoluteUri(path);
-            return new Collection<string>(Directory.GetDirectories(fullPath.LocalPath, "*", SearchOption.TopDirectoryOnly));
+            return new Collection<string>(Directory.GetDirectories(fullPath.LocalPath, "*", SearchOption.TopDirectoryOnly).Select(Path.GetFileName).ToList());
         }
     }
 }

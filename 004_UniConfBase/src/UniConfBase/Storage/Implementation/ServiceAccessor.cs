@@ -343,7 +343,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
             var creator = LoggerConfigCreatorFactory<ITransportCreator>.Get(logger);
 
             bool result;
-            if (this.Location.Scheme != ResConversion.SchemeDnv)
+            if (this.Location.Scheme + Uri.SchemeDelimiter != ResConversion.SchemeDnv)
             {
                 try
                 {

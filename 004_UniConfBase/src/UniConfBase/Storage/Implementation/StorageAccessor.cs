@@ -221,7 +221,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
                     return false;
             }
 
-            var absPath = SerialNumber.GetFileSerNo(logger.SerNo) + path;
+            var absPath = SerialNumber.GetFileSerNo(logger.SerNo) + "/" + path;
 
             // write file to specific location
             var result = this.Transfer(stream, absPath);
@@ -370,12 +370,12 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
                 if (!dirs.Contains(loggerDir))
                 {
                     result = this.CreateDir(new Uri(loggerDir, UriKind.Relative));
-                    result &= this.CreateDir(new Uri(loggerDir + ResStorage.FtpArchive, UriKind.Relative));
-                    result &= this.CreateDir(new Uri(loggerDir + ResStorage.FtpConfig, UriKind.Relative));
-                    result &= this.CreateDir(new Uri(loggerDir + ResStorage.FtpData, UriKind.Relative));
-                    result &= this.CreateDir(new Uri(loggerDir + ResStorage.FtpDirect, UriKind.Relative));
-                    result &= this.CreateDir(new Uri(loggerDir + ResStorage.FtpError, UriKind.Relative));
-                    result &= this.CreateDir(new Uri(loggerDir + ResStorage.FtpSom, UriKind.Relative));
+                    result &= this.CreateDir(new Uri(loggerDir + "/" + ResStorage.FtpArchive, UriKind.Relative));
+                    result &= this.CreateDir(new Uri(loggerDir + "/" + ResStorage.FtpConfig, UriKind.Relative));
+                    result &= this.CreateDir(new Uri(loggerDir + "/" + ResStorage.FtpData, UriKind.Relative));
+                    result &= this.CreateDir(new Uri(loggerDir + "/" + ResStorage.FtpDirect, UriKind.Relative));
+                    result &= this.CreateDir(new Uri(loggerDir + "/" + ResStorage.FtpError, UriKind.Relative));
+                    result &= this.CreateDir(new Uri(loggerDir + "/" + ResStorage.FtpSom, UriKind.Relative));
                 }
             }
             catch
