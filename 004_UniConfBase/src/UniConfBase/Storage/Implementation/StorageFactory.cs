@@ -39,6 +39,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
             typeof(DataStorage.AzureBlobServer),
             typeof(DataStorage.MedapServer),
             // ISignalSource
+            typeof(SignalStorage.A2LStorage),
         };
 
         /// <summary>
