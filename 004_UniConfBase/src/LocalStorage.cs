@@ -44,8 +44,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage
                 //if absolute scheme is already defined target is on local file system else relative...
                 if (!tmp.IsAbsoluteUri)
                 {
-                    string current = Directory.GetCurrentDirectory() + Resources.Backslash;
-                    current = Uri.UriSchemeFile + Uri.SchemeDelimiter + "/" + current;
+                    string current = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
                     tmp = new Uri(new Uri(current), tmp);
                 }
                 result = (tmp.Scheme == Uri.UriSchemeFile);

@@ -93,6 +93,10 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation {
 
     #region Ctor
 
+    static CardAccessor() {
+      IRec09ContentProvider.Register(UcfsRegistry.Instance);
+    }
+
     /// <summary>
     /// Initializes a new instance of the <see cref="CardAccessor"/> class.
     /// </summary>
@@ -254,6 +258,8 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation {
           catch (System.Runtime.InteropServices.SEHException) {
             this.availableContainer = -1;
             this.capacityContainer = -1;
+            this.card = null;
+            success = false;
           }
 
           if (this.capacityContainer > 0) {
@@ -452,7 +458,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation {
       }
       filePath = filePath.Replace('\\', '/');
       return new Uri(DataStorage.ResData.VelmerixSchemeSpace + Uri.UriSchemeFile + Uri.SchemeDelimiter + host + '/' + filePath.Substring(start)
-        + DataStorage.ResData.Query + DataStorage.ResData.UcfsModeWrite + DataStorage.ResData.Fragment + fragment);
+        + DataStorage.ResData.Query + DataStorage.ResData.UcfsModeWrite + ResLoggerConfig.Fragment + fragment);
     }
 
     private static bool CreateDir(string path) {
@@ -525,8 +531,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation {
         if (!CreateDir(dataDir)) {
           return;
         }
+        dataDir += Path.DirectorySeparatorChar;
       } else {
-        dataDir = loggerSerDir + ResStorage.DataDirF;
+        dataDir = loggerSerDir + ResStorage.DataDirF + '/';
       }
 
       this.WriteLog(dataDir, secOrder, storage, tempDir);
@@ -755,7 +762,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation {
         rootDir = dir + Path.DirectorySeparatorChar + loggerSerDir;
         if (!string.IsNullOrEmpty(repositoryConfigDir)) {
           if (CreateDir(dir + Path.DirectorySeparatorChar + ResStorage.Repository)) {
-            repositoryConfigDir = dir + Path.DirectorySeparatorChar + ResStorage.Repository + repositoryConfigDir;
+            repositoryConfigDir = dir + Path.DirectorySeparatorChar + ResStorage.Repository + Path.DirectorySeparatorChar + repositoryConfigDir;
           } else {
             repositoryConfigDir = string.Empty;
           }
@@ -769,10 +776,11 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation {
         if (!CreateDir(configDir)) {
           return;
         }
+        configDir += Path.DirectorySeparatorChar;
       } else {
-        configDir = loggerSerDir + ResStorage.ConfigDirF;
+        configDir = loggerSerDir + ResStorage.ConfigDirF + '/';
         if (!string.IsNullOrEmpty(repositoryConfigDir)) {
-          repositoryConfigDir = ResStorage.RepositoryF + repositoryConfigDir;
+          repositoryConfigDir = ResStorage.RepositoryF + '/' + repositoryConfigDir;
         }
       }
 
