@@ -23,6 +23,7 @@ namespace Tests
         private readonly string card;
         private readonly string target;
         private readonly Guid uuid = Guid.NewGuid();
+        private readonly UcfsRegistry registry;
 
         public CardTests()
         {
@@ -31,16 +32,15 @@ namespace Tests
             this.target = Path.Combine(this.folder, "target");
             Directory.CreateDirectory(this.card);
             Directory.CreateDirectory(this.target);
-            IRec09ContentProvider.Register(UcfsRegistry.Instance);
-            // as the transport creators register it
-            if (UcfsRegistry.Instance.GetContentProviderType(ITCfgContentProvider.InterfaceName) == null)
-            {
-                UcfsRegistry.Instance.RegisterContentProvider(ITCfgContentProvider.InterfaceName, typeof(ITCfgContentProvider));
-            }
+            // the card is written through an own registry, so the process-wide one keeps only the library's registrations
+            this.registry = new UcfsRegistry();
+            IRec09ContentProvider.Register(this.registry);
+            this.registry.RegisterContentProvider(ITCfgContentProvider.InterfaceName, typeof(ITCfgContentProvider));
         }
 
         public void Dispose()
         {
+            this.registry.Dispose();
             Directory.Delete(this.folder, true);
         }
 
@@ -49,9 +49,9 @@ namespace Tests
             return "velmerix-ucfs+file:///" + path.Replace('\\', '/').TrimStart('/');
         }
 
-        private static IUcfsFactory Factory()
+        private IUcfsFactory Factory()
         {
-            return UcfsRegistry.Instance.GetFactory("V0000");
+            return this.registry.GetFactory("V0000");
         }
 
         /// <summary>Formats the folder as a card and writes a measurement and a transport configuration to it.</summary>
@@ -59,7 +59,7 @@ namespace Tests
         {
             Assert.Equal(Ok, MemoryCard.FormatCard(CardUri(this.card), 1, Ok, Err, DrvNr));
 
-            IUcfsFactory factory = Factory();
+            IUcfsFactory factory = this.Factory();
             using (IUcfsContainer container = factory.OpenContainer(new Uri(CardUri(this.card)), false, null))
             {
                 var rec09 = (IRec09ContentProvider)factory.GetContentProvider("MeasurementConfig");
@@ -97,7 +97,7 @@ namespace Tests
         /// <summary>Writes a recorder stream as the logger does, under /sys/recdata/ on the card.</summary>
         private void WriteRecData(string name, byte[] data)
         {
-            using (IUcfsContainer container = Factory().OpenContainer(new Uri(CardUri(this.card)), false, null))
+            using (IUcfsContainer container = this.Factory().OpenContainer(new Uri(CardUri(this.card)), false, null))
             {
                 IUcfsStream output = container.OpenStream("?W/sys/recdata/" + name);
                 output.Write(data, 0, data.Length);
