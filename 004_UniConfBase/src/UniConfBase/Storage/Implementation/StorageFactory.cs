@@ -31,6 +31,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
             // IDataStorage
             // ISignalSource
             typeof(SignalStorage.A2LStorage),
+            typeof(SignalStorage.AutosarStorage),
+            typeof(SignalStorage.DbcStorage),
+            typeof(SignalStorage.DbcStorageExtended),
         };
 
         /// <summary>
