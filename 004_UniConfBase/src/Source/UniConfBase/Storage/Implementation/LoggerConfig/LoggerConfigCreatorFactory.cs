@@ -9,7 +9,6 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
         private static List<T> creators;
 
         /// <summary>
-<<<<<<< HEAD
         /// The library's own creators, in the order the factories try them: the first whose CanHandle accepts a
         /// logger is taken. The SSL transport creator comes before TransportCreatorEx, which (through its base
         /// TransportCreator) accepts any logger.
@@ -18,25 +17,14 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
         {
             // IMeasureCreator
             typeof(Rec09Creator),
-=======
-        /// The library's own creators, in the order Get tries them: each factory registers those that implement T
-        /// when it is first used. The SSL creator comes before TransportCreatorEx, which (through TransportCreator)
-        /// takes any logger.
-        /// </summary>
-        private static readonly Type[] libraryCreators =
-        {
->>>>>>> transport
             // ITransportCreator
             typeof(SslTransportCreator),
             typeof(TransportCreatorEx),
         };
 
-<<<<<<< HEAD
         /// <summary>
         /// Registers the library's own creators of <typeparamref name="T"/> when the factory is first used.
         /// </summary>
-=======
->>>>>>> transport
         static LoggerConfigCreatorFactory()
         {
             foreach (var type in libraryCreators)
