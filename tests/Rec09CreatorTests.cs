@@ -133,6 +133,10 @@ namespace Tests
                 Assert.True(((IUcfsBoolProperty)input.GetProperty(IUcfsProperty.KeyUpdateImmediately)).Value);
                 input.Close();
             }
+
+            // the meta attributes stand in their own stream beside the configuration
+            IRec09StringAttributeRecord uuid = ReadStream(card, "MeasurementMeta").OfType<IRec09StringAttributeRecord>().Single(a => a.Name == "ConfigUuid");
+            Assert.Equal(config.Guid3.ToString(), uuid.Value);
         }
 
         private static string Data(string name)
