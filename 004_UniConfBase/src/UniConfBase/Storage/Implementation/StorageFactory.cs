@@ -20,6 +20,46 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
         private static List<Type> storages;
 
         /// <summary>
+        /// The library's own storage types, in the order the factories try them: each factory registers
+        /// those that implement <typeparamref name="T"/> when it is first used.
+        /// </summary>
+        private static readonly Type[] libraryStorages =
+        {
+            // IProjectStorage
+            // ISummaryStorage
+            // IConfigStorage
+            // IDataStorage
+            typeof(DataStorage.LocalStorage),
+            typeof(DataStorage.UcfsStorage),
+            typeof(DataStorage.FtpServer),
+            typeof(DataStorage.FtpsServer),
+            typeof(DataStorage.SftpStorage),
+            typeof(DataStorage.HttpServer),
+            typeof(DataStorage.HttpsServer),
+            typeof(DataStorage.AzureBlobServer),
+            typeof(DataStorage.MedapServer),
+            // ISignalSource
+            typeof(SignalStorage.A2LStorage),
+            typeof(SignalStorage.AutosarStorage),
+            typeof(SignalStorage.DbcStorage),
+            typeof(SignalStorage.DbcStorageExtended),
+        };
+
+        /// <summary>
+        /// Registers the library's own storage types for <typeparamref name="T"/>.
+        /// </summary>
+        static StorageFactory()
+        {
+            foreach (var storage in libraryStorages)
+            {
+                if (typeof(T).IsAssignableFrom(storage))
+                {
+                    RegisterStorage(storage);
+                }
+            }
+        }
+
+        /// <summary>
         /// Internal construction to avoid instantiating
         /// </summary>
         internal StorageFactory()
