@@ -461,5 +461,32 @@ namespace Tests
 
             Assert.Equal(terms, string.Join(" ", written));
         }
+
+        [Fact]
+        public void MeasuredGpsSignalAddsModemAndGpsReceiverPolledAsFastAsItsChannel()
+        {
+            var config = NewConfiguration();
+            LoggerInterface can1 = AddCan(config, 1);
+            var system = new SystemSignalStorage();
+            Assert.True(system.CanHandle(Data("gps_system.xml")));
+            Assert.True(system.Load());
+            config.AddSignalSource(system);
+            var group = new ChannelGroup { Name = "Position", ShortName = "Position" };
+            config.AddGroup(group);
+            AddChannel(config, group, new Channel(SourceSignal(system, "Latitude")) { Name = "Latitude", Rate = 200000 });
+
+            var logger = new UC3L1270401 { Configuration = config };
+            string card = FormatCard();
+            LoggerConfigCreatorFactory<IMeasureCreator>.Get(logger).WriteConfiguration(card);
+
+            List<IRec09Record> records = ReadStream(card, "MeasurementConfig");
+            IRec09SignalRecord latitude = records.OfType<IRec09SignalRecord>().Single();
+            Assert.Equal(IRec09SourceType.System, latitude.SourceType);
+            Assert.Equal(0x62000001u, latitude.Identifier);
+            Assert.Equal(1, records.OfType<IRec09ModemIfRecord>().Single().PortNumber);
+            IRec09GpsIfRecord gps = records.OfType<IRec09GpsIfRecord>().Single();
+            Assert.Equal(1, gps.PortNumber);
+            Assert.Equal(200000, gps.PollRate.Interval); // 200 ms instead of the receiver's default 1000 ms
+        }
     }
 }
