@@ -122,7 +122,7 @@ namespace Tests
             creator.WriteConfiguration(this.card);
 
             var content = Assert.IsType<ITCfgGenericConfiguration>(this.Read("V0SSL", "TransportConfig"));
-            Assert.Equal("0815", content.SerialNumber);
+            Assert.Equal(logger.SerNo, content.SerialNumber);
             Assert.Equal(config.Uuid, content.Uuid);
             Assert.Equal(1, content.Content.Get<int>("device type"));
             Assert.Equal("upload.example.org", content.Content.Get<string>("HTTPS url"));
@@ -167,7 +167,7 @@ namespace Tests
             creator.WriteConfiguration(this.card);
 
             var content = Assert.IsType<ITCfgGenericConfiguration>(this.Read("V0000", "TransportConfigEx"));
-            Assert.Equal("0815", content.SerialNumber);
+            Assert.Equal(logger.SerNo, content.SerialNumber);
             Assert.Equal("WVWZZZ1JZXW000001", content.Vin);
             Assert.Equal(config.Uuid, content.Uuid);
             Assert.False(content.Content.Get<bool>("EncodedData"));
@@ -237,7 +237,7 @@ namespace Tests
             var content = Assert.IsType<ITCfgConfiguration>(this.Read("V0000", "TransportConfig"));
             Assert.Equal(0, content.DeviceType);
             Assert.False(content.Encrypted);
-            Assert.Equal("0815", content.SerialNumber);
+            Assert.Equal(logger.SerNo, content.SerialNumber);
             Assert.Equal(config.Uuid.ToString(), content.Uuid);
             Assert.Equal("GPRS upload", content.Description);
             Assert.True(content.TransmissionOnK15Off);

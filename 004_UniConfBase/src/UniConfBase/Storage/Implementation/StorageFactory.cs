@@ -26,8 +26,11 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
         private static readonly Type[] libraryStorages =
         {
             // IProjectStorage
+            typeof(ProjectStorage.XmlProjectStorage),
             // ISummaryStorage
+            typeof(ProjectStorage.XmlSummaryStorage),
             // IConfigStorage
+            typeof(ProjectStorage.XmlConfigStorage),
             // IDataStorage
             typeof(DataStorage.LocalStorage),
             typeof(DataStorage.UcfsStorage),
@@ -43,6 +46,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
             typeof(SignalStorage.AutosarStorage),
             typeof(SignalStorage.DbcStorage),
             typeof(SignalStorage.DbcStorageExtended),
+            typeof(SignalStorage.SystemSignalStorage),
+            typeof(Model.Protocols.Diagnose.Obd2.Obd2DiagStorage),
+            typeof(Model.Protocols.Diagnose.J1939.J1939DiagStorage),
         };
 
         /// <summary>
