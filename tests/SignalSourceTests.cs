@@ -8,6 +8,7 @@ using DE.Velmerix.UniConf.Base.Model.Functions;
 using DE.Velmerix.UniConf.Base.Model.Protocols;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Autosar;
 using DE.Velmerix.UniConf.Base.Model.Protocols.J1939;
+using DE.Velmerix.UniConf.Base.Model.Protocols.SystemSignals;
 using DE.Velmerix.UniConf.Base.Model.SendGroups;
 using DE.Velmerix.UniConf.Base.Storage;
 using DE.Velmerix.UniConf.Base.Storage.Implementation;
@@ -138,6 +139,8 @@ namespace Tests
         [InlineData(typeof(AutosarStorage), "no_database.txt")]
         [InlineData(typeof(AutosarStorage), "sample.dbc")]
         [InlineData(typeof(AutosarStorage), "system.xml")]
+        [InlineData(typeof(SystemSignalStorage), "sample.arxml")]
+        [InlineData(typeof(SystemSignalStorage), "sample.dbc")]
         public void CanHandle_FileOfAnotherKind_IsRefused(Type type, string name)
         {
             var source = (ISignalSource)Activator.CreateInstance(type, true);
@@ -147,8 +150,8 @@ namespace Tests
 
         // SignalSourceFactory finds the source of a file through the library's registration; none for other files.
         [Theory]
-        [InlineData("sample.arxml", typeof(AutosarStorage))]
         [InlineData("sample.dbc", typeof(DbcStorage))]
+        [InlineData("sample.arxml", typeof(AutosarStorage))]
         [InlineData("no_database.txt", null)]
         public void GetStorage_File_GivesTheSourceThatHandlesIt(string name, Type expected)
         {
@@ -239,6 +242,39 @@ namespace Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void Load_SystemSignalFile_GivesSystemAndCanDevices()
+        {
+            var source = Open(typeof(SystemSignalStorage), Data("system.xml"));
+
+            Assert.True(source.Load());
+
+            var logger = Assert.IsType<SystemDevice>(source.Devices[0]);
+            Assert.Equal("UniCAN", logger.Name);
+            var supply = Assert.Single(logger.Series.OfType<SystemMessage>());
+            Assert.Equal(0x60000001u, supply.SystemId);
+            var voltage = Signal<SystemSignal>(logger, "Voltage");
+            Assert.Equal(0.01, Factors(voltage).Factor);
+            Assert.Equal("V", voltage.Unit);
+            Assert.Equal(16u, voltage.SignalType.DataSize);
+
+            var sensor = Assert.IsType<CanDevice>(source.Devices[1]);
+            Assert.Equal(291u, Assert.Single(sensor.Series.OfType<CanMessage>()).MessageId);
+            var temperature = Signal<CanSignal>(sensor, "Temperature");
+            Assert.Equal(8u, temperature.DataOffset);
+            Assert.True(temperature.IsMotorola);
+            Assert.Equal(-40.0, Factors(temperature).Offset);
+            Assert.Equal(SignalBaseType.Signed, temperature.SignalType.BaseType);
+        }
+
+        [Fact]
+        public void Load_SystemSignalNamingAnUnknownFunction_Throws()
+        {
+            var source = Open(typeof(SystemSignalStorage), Data("system_unknown_function.xml"));
+
+            Assert.Throws<InvalidOperationException>(() => source.Load());
         }
 
         [Fact]
