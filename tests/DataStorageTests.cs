@@ -1,9 +1,13 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Text;
+using DE.Velmerix.UniConf.Base.Model;
+using DE.Velmerix.UniConf.Base.Model.DataLogger;
 using DE.Velmerix.UniConf.Base.Storage;
 using DE.Velmerix.UniConf.Base.Storage.Implementation;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage;
+using Renci.SshNet;
 using Xunit;
 
 namespace Tests
@@ -27,6 +31,7 @@ namespace Tests
     public class DataStorageTests
     {
         private const string Ftp = "VELMERIX_TEST_FTP";
+        private const string Sftp = "VELMERIX_TEST_SFTP";
 
         private static FtpServer FtpServer(string password = null)
         {
@@ -38,6 +43,41 @@ namespace Tests
             }
 
             return server;
+        }
+
+        private static IDataLogger Logger(string serNo)
+        {
+            var project = new Project { Configuration = new RecordingConfiguration() };
+            var logger = new UC2S1210101 { SerNo = serNo };
+            project.AddDataLogger(logger);
+            return logger;
+        }
+
+        /// <summary>
+        /// Prepares the storage for a logger (twice: the second time finds its directories), writes its measurement
+        /// configuration with the repository copy and a data file, and checks them through <paramref name="read"/>
+        /// (text of a file by its path in the storage).
+        /// </summary>
+        private static void PrepareAndWrite(Uri location, string serNo, Func<string, string> read)
+        {
+            var logger = Logger(serNo);
+            using (var accessor = StorageAccessor.CreateStorageAccessor(location))
+            {
+                Assert.True(accessor.Prepare(logger));
+                Assert.True(accessor.Prepare(logger));
+                Assert.True(accessor.Write(logger, new MemoryStream(Encoding.UTF8.GetBytes("measurement")), ConfigurationType.Measurement, false, true));
+                Assert.True(accessor.WriteData(logger, new MemoryStream(Encoding.UTF8.GetBytes("data")), "DAT_1.clg"));
+            }
+
+            Assert.Equal("measurement", read(serNo + "/CONFIG/MSR.cxp"));
+            Assert.Equal("measurement", read("REPOSITORY/CFG_" + logger.Project.Configuration.Guid.ToString().ToUpperInvariant() + ".VELMERIX"));
+            Assert.Equal("data", read(serNo + "/DATA/DAT_1.clg"));
+        }
+
+        private static string ServerSerNo()
+        {
+            // the server's directory outlives a test run: a fresh logger directory each time
+            return "9" + new Random().Next(100000, 999999);
         }
 
         [Theory]
@@ -66,6 +106,72 @@ namespace Tests
 
             Assert.IsType<LocalStorage>(DataStorageFactory.GetStorage(new Uri(Path.GetTempPath()).AbsoluteUri));
             Assert.Null(DataStorageFactory.GetStorage("gopher://example.org/"));
+        }
+
+        [Fact]
+        public void FileStorageAccessorPreparesTheLoggerAndWritesItsConfiguration()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "storage-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            try
+            {
+                PrepareAndWrite(new Uri(root + "/"), "4711", path => File.ReadAllText(Path.Combine(root, path)));
+                Assert.True(Directory.Exists(Path.Combine(root, "4711", "ARCHIVE")));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void ZipStorageAccessorPreparesTheLoggerAndWritesItsConfiguration()
+        {
+            var zip = Path.Combine(Path.GetTempPath(), "storage-" + Guid.NewGuid().ToString("N") + ".zip");
+            try
+            {
+                PrepareAndWrite(new Uri("zip://" + zip), "4711", path =>
+                {
+                    using (var archive = ZipFile.OpenRead(zip))
+                    using (var reader = new StreamReader(archive.GetEntry(path).Open()))
+                    {
+                        return reader.ReadToEnd();
+                    }
+                });
+                using (var archive = ZipFile.OpenRead(zip))
+                {
+                    Assert.NotNull(archive.GetEntry("4711/ARCHIVE/"));
+                }
+            }
+            finally
+            {
+                File.Delete(zip);
+            }
+        }
+
+        [ServerFact(Ftp)]
+        public void FtpStorageAccessorPreparesTheLoggerAndWritesItsConfiguration()
+        {
+            PrepareAndWrite(new Uri(Environment.GetEnvironmentVariable(Ftp)), ServerSerNo(), path =>
+            {
+                using (var server = FtpServer())
+                using (var reader = new StreamReader(server.Open(new Uri(server.Location, path), FileAccess.Read)))
+                {
+                    return reader.ReadToEnd();
+                }
+            });
+        }
+
+        [ServerFact(Sftp)]
+        public void SftpStorageAccessorPreparesTheLoggerAndWritesItsConfiguration()
+        {
+            var location = new Uri(Environment.GetEnvironmentVariable(Sftp));
+            var user = location.UserInfo.Split(':');
+            using (var client = new SftpClient(location.Host, location.Port, Uri.UnescapeDataString(user[0]), Uri.UnescapeDataString(user[1])))
+            {
+                client.Connect();
+                PrepareAndWrite(location, ServerSerNo(), path => client.ReadAllText(location.AbsolutePath + path));
+            }
         }
 
         [ServerFact(Ftp)]

@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using DE.Velmerix.Library.Dnv;
+using DE.Velmerix.UniConf.Base.Basics;
+using DE.Velmerix.UniConf.Base.Model;
+using DE.Velmerix.UniConf.Base.Model.DataLogger;
+using DE.Velmerix.UniConf.Base.Model.OutputFormat;
+using DE.Velmerix.UniConf.Base.Storage.Implementation;
+using DE.Velmerix.UniConf.Base.Storage.Implementation.DataConversion;
+using Xunit;
+
+namespace Tests
+{
+    public class ConverterTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "dnv-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(this.folder))
+            {
+                Directory.Delete(this.folder, true);
+            }
+        }
+
+        /// <summary>Two loggers of a project whose conversion reads from an FTP server and writes MDF files to a folder.</summary>
+        private static Collection<IDataLogger> TwoLoggers()
+        {
+            var conversion = new Conversion();
+            conversion.Source = DataStorageFactory.GetStorage("ftp://loader:secret@10.0.0.5:2121/LOGGERS/");
+            conversion.Source.Name = "loggers";
+            conversion.DefaultTarget = DataStorageFactory.GetStorage(new Uri(Path.GetTempPath()).AbsoluteUri);
+            conversion.DefaultTarget.Name = "results";
+            conversion.AddTarget(new ChannelMdfOutput());
+            var project = new Project();
+            project.AddDataConversion(conversion);
+            project.ActiveConversion = conversion;
+            var loggers = new Collection<IDataLogger> { new UC2S1210101 { SerNo = "4711" }, new UC3L1270401 { SerNo = "815" } };
+            foreach (var logger in loggers)
+            {
+                project.AddDataLogger(logger);
+            }
+
+            return loggers;
+        }
+
+        private static string[] Values(XmlDocument xml, string xpath)
+        {
+            return xml.SelectNodes(xpath).Cast<XmlNode>().Select(node => node.Value).ToArray();
+        }
+
+        private Uri Service()
+        {
+            return new UriBuilder("dnv", "localhost") { Path = this.folder }.Uri;
+        }
+
+        [Fact]
+        public void ConverterConfigWritesTheXmlNamingBothLoggersAndTheirServers()
+        {
+            var config = (ConverterConfig)ConfigurationFactory.Get(new VelmerixVersion("1.00"));
+            Assert.True(config.Add(TwoLoggers()));
+            Directory.CreateDirectory(this.folder);
+            var file = Path.Combine(this.folder, "dnv.xml");
+
+            Assert.True(config.Write(new Uri(file)));
+
+            var xml = new XmlDocument();
+            xml.Load(file);
+            Assert.Equal(new[] { "4711", "815" }, Values(xml, "/uniCan2Dnv/Jobs/dataLogger/@deviceId"));
+            Assert.Equal(new[] { "loggers", "loggers" }, Values(xml, "/uniCan2Dnv/Jobs/dataLogger/serverref/@fileserver"));
+            Assert.Equal(new[] { "loggers", "results" }, Values(xml, "/uniCan2Dnv/Servers/fileserver/@name"));
+            Assert.Equal(new[] { "10.0.0.5", "2121", "loader" }, Values(xml, "/uniCan2Dnv/Servers/fileserver[@name='loggers']/parameters/parameter[@name='serverName' or @name='port' or @name='userName']/@value"));
+        }
+
+        [Fact]
+        public void ServiceAccessorHandsTheProcessingConfigurationToTheConverter()
+        {
+            var progress = new List<byte>();
+            using (var service = new ServiceAccessor(this.Service()))
+            {
+                Assert.True(service.Write(TwoLoggers(), ConfigurationType.PostProcessing));
+                service.ProgressEvent += (sender, e) => progress.Add(e.CurrentProgress);
+                Assert.True(service.StartConversion());
+            }
+
+            Assert.Equal(new byte[] { 100 }, progress);
+            var job = File.ReadAllLines(Path.Combine(this.folder, DnvService.JobList)).Single().Split('\t');
+            Assert.Equal(new[] { "PostProcessing", "4711,815", "done" }, job.Skip(1));
+            var xml = new XmlDocument();
+            xml.Load(Path.Combine(this.folder, job[0]));
+            Assert.Equal(new[] { "4711", "815" }, Values(xml, "/uniCan2Dnv/Jobs/dataLogger/@deviceId"));
+        }
+
+        [Fact]
+        public void CancelledConversionLeavesTheRestWaiting()
+        {
+            using (var service = new ServiceAccessor(this.Service()))
+            {
+                var loggers = TwoLoggers();
+                Assert.True(service.Write(loggers, ConfigurationType.PostProcessing));
+                Assert.True(service.Finalize(loggers));
+                service.ProgressEvent += (sender, e) => e.Cancel = true;
+
+                Assert.True(service.StartConversion());
+                Assert.Equal(new[] { "done", "waiting" }, File.ReadAllLines(Path.Combine(this.folder, DnvService.JobList)).Select(line => line.Split('\t')[3]));
+                Assert.True(service.StartConversion());
+            }
+
+            Assert.Equal(new[] { "done", "done" }, File.ReadAllLines(Path.Combine(this.folder, DnvService.JobList)).Select(line => line.Split('\t')[3]));
+        }
+
+        [Fact]
+        public void LocationWithoutConverterWritesNoProcessingConfiguration()
+        {
+            var location = new Uri(new Uri(Path.GetTempPath()).AbsoluteUri);
+            Assert.Null(DataConverterFactory.Get(location));
+            using (var service = new ServiceAccessor(location))
+            {
+                Assert.False(service.Write(TwoLoggers(), ConfigurationType.PostProcessing));
+                Assert.False(service.StartConversion());
+                Assert.Throws<InvalidOperationException>(() => service.Finalize(TwoLoggers()));
+            }
+        }
+
+        [Fact]
+        public void ConverterConfigRefusesALoggerWithoutConversion()
+        {
+            var logger = new UC2S1210101 { SerNo = "4711" };
+            new Project().AddDataLogger(logger);
+            var config = new ConverterConfig();
+
+            Assert.False(config.Add(logger));
+            Assert.Empty(config.Loggers);
+        }
+    }
+}
