@@ -26,14 +26,29 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
         private static readonly Type[] libraryStorages =
         {
             // IProjectStorage
+            typeof(ProjectStorage.XmlProjectStorage),
             // ISummaryStorage
+            typeof(ProjectStorage.XmlSummaryStorage),
             // IConfigStorage
+            typeof(ProjectStorage.XmlConfigStorage),
             // IDataStorage
+            typeof(DataStorage.LocalStorage),
+            typeof(DataStorage.UcfsStorage),
+            typeof(DataStorage.FtpServer),
+            typeof(DataStorage.FtpsServer),
+            typeof(DataStorage.SftpStorage),
+            typeof(DataStorage.HttpServer),
+            typeof(DataStorage.HttpsServer),
+            typeof(DataStorage.AzureBlobServer),
+            typeof(DataStorage.MedapServer),
             // ISignalSource
             typeof(SignalStorage.A2LStorage),
             typeof(SignalStorage.AutosarStorage),
             typeof(SignalStorage.DbcStorage),
             typeof(SignalStorage.DbcStorageExtended),
+            typeof(SignalStorage.SystemSignalStorage),
+            typeof(Model.Protocols.Diagnose.Obd2.Obd2DiagStorage),
+            typeof(Model.Protocols.Diagnose.J1939.J1939DiagStorage),
         };
 
         /// <summary>
