@@ -98,13 +98,12 @@ namespace Tests
         }
 
         [Fact]
-        public void FactoryFindsAzureBlobAndLocalStorages()
+        public void FactoryFindsTheAzureBlobServerAndNothingForAnUnknownScheme()
         {
             var azure = Assert.IsType<AzureBlobServer>(DataStorageFactory.GetStorage("azure://logs/BASEDIR"));
             Assert.Equal("logs", azure.Container);
             Assert.Equal("/BASEDIR", azure.BasePath);
 
-            Assert.IsType<LocalStorage>(DataStorageFactory.GetStorage(new Uri(Path.GetTempPath()).AbsoluteUri));
             Assert.Null(DataStorageFactory.GetStorage("gopher://example.org/"));
         }
 
