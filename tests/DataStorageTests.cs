@@ -202,6 +202,13 @@ namespace Tests
         [ServerFact(Ftp)]
         public void FtpServerRefusingTheLoginGivesNoStream()
         {
+            using (var server = FtpServer())
+            using (var stream = server.Open(new Uri(server.Location, "accepted.txt"), FileAccess.Write))
+            {
+                // the server is there and takes the test user's login
+                Assert.NotNull(stream);
+            }
+
             using (var server = FtpServer("not-the-password"))
             {
                 Assert.Null(server.Open(new Uri(server.Location, "refused.txt"), FileAccess.Write));
