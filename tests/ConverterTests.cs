@@ -3,14 +3,19 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Xml;
 using DE.Velmerix.Library.Dnv;
+using DE.Velmerix.Library.Ucfs;
+using DE.Velmerix.Library.Ucfs.Rec09;
+using DE.Velmerix.Library.Ucfs.TCfgGeneric;
 using DE.Velmerix.UniConf.Base.Basics;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
 using DE.Velmerix.UniConf.Base.Model.OutputFormat;
 using DE.Velmerix.UniConf.Base.Storage.Implementation;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.DataConversion;
+using DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage;
 using Xunit;
 
 namespace Tests
@@ -46,6 +51,40 @@ namespace Tests
             }
 
             return loggers;
+        }
+
+        /// <summary>An SSL logger with a recording configuration (of a summary in <paramref name="folder"/>) and an upload.</summary>
+        private static IDataLogger SslLogger(string folder)
+        {
+            var config = new RecordingConfiguration { FileName = "config.ucc", Guid = Guid.NewGuid(), Guid3 = Guid.NewGuid() };
+            new ProjectSummary { FileName = new Uri(Path.Combine(folder, "project.ucs")).AbsoluteUri }.AddConfiguration(config);
+            var server = new HttpsServer();
+            Assert.True(server.CanHandle("https://upload.example.org:8443/data"));
+            server.Address = IPAddress.Parse("198.51.100.20");
+            var transport = new SslTransportConfiguration { Name = "ssl", Uuid = Guid.NewGuid(), FileSize = 2048, Target = server };
+            var project = new Project();
+            project.AddTransportConfiguration(transport);
+            var logger = new UniCan2Ssl4 { Configuration = config, SerNo = "815" };
+            project.AddDataLogger(logger);
+            logger.Transport = transport;
+            return logger;
+        }
+
+        private static IUcfsContent ReadCard(string card, string format, string name)
+        {
+            IUcfsFactory factory = UcfsRegistry.Instance.GetFactory(format);
+            using (IUcfsContainer container = factory.OpenContainer(new Uri(card), false, null))
+            {
+                IUcfsStream input = container.OpenStream("?R#" + name);
+                try
+                {
+                    return factory.GetContentProvider(name, false, null).ReadFrom(input);
+                }
+                finally
+                {
+                    input.Close();
+                }
+            }
         }
 
         private static string[] Values(XmlDocument xml, string xpath)
@@ -93,6 +132,39 @@ namespace Tests
             var xml = new XmlDocument();
             xml.Load(Path.Combine(this.folder, job[0]));
             Assert.Equal(new[] { "4711", "815" }, Values(xml, "/uniCan2Dnv/Jobs/dataLogger/@deviceId"));
+        }
+
+        [Fact]
+        public void ServiceAccessorWritesMeasurementAndTransportToACardOrHandsThemToTheConverter()
+        {
+            Directory.CreateDirectory(this.folder);
+            var card = "velmerix-ucfsfile:///" + this.folder.Replace('\\', '/').TrimStart('/');
+            using (IUcfsVolume volume = UcfsRegistry.Instance.GetFactory("V0000").OpenVolume(new Uri(card), false, null))
+            {
+                volume.CreateContainer(1 << 20, "0815");
+            }
+
+            var logger = SslLogger(this.folder);
+            using (var service = new ServiceAccessor(new Uri(card)))
+            {
+                Assert.True(service.Write(logger, ConfigurationType.Measurement | ConfigurationType.Transport));
+            }
+
+            var master = Assert.IsType<IRec09MasterRecord>(ReadCard(card, "V0000", "MeasurementConfig"));
+            Assert.Equal(logger.Configuration.Guid, master.Uuid);
+            var transport = Assert.IsType<ITCfgGenericConfiguration>(ReadCard(card, "V0SSL", "TransportConfig"));
+            Assert.Equal(logger.SerNo, transport.SerialNumber);
+
+            var converter = Path.Combine(this.folder, "dnv");
+            using (var service = new ServiceAccessor(new UriBuilder("dnv", "localhost") { Path = converter }.Uri))
+            {
+                Assert.True(service.Write(new Collection<IDataLogger> { logger }, ConfigurationType.Measurement | ConfigurationType.Transport));
+            }
+
+            var jobs = File.ReadAllLines(Path.Combine(converter, DnvService.JobList)).Select(line => line.Split('\t')).ToArray();
+            Assert.Equal(new[] { "Measurement", "Transport" }, jobs.Select(job => job[1]));
+            Assert.All(jobs, job => Assert.Equal("815", job[2]));
+            Assert.All(jobs, job => Assert.NotEmpty(File.ReadAllBytes(Path.Combine(converter, job[0]))));
         }
 
         [Fact]

@@ -438,7 +438,19 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
                     creator = LoggerConfigCreatorFactory<IMeasureCreator>.Get(set[0]);
                 }
 
-                if (creator != null)
+                if (creator != null && this.Location.Scheme + Uri.SchemeDelimiter != ResConversion.SchemeDnv)
+                {
+                    // a card or folder: the creator writes there itself, as for the transport configuration
+                    try
+                    {
+                        creator.WriteConfiguration(this.Location.ToString());
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        result = false;
+                    }
+                }
+                else if (creator != null)
                 {
                     var path = CreateTemporaryConfiguration(creator);
 
