@@ -160,7 +160,7 @@ namespace Example
             {
                 loggers.Add(logger);
                 Console.WriteLine($"  logger {logger.GetType().Name} serial number {logger.SerNo}, VIN {logger.Vin}, firmware {logger.Firmware?.VersionString}, "
-                    + $"configuration {logger.Configuration?.Name} {logger.Configuration?.Guid}, transport {logger.Transport?.Name}, conversion {logger.Conversion?.Name}");
+                    + $"configuration {logger.Configuration?.Guid} \"{logger.Configuration?.Name}\", transport {logger.Transport?.Name ?? "none"}, conversion {logger.Conversion?.Name ?? "none"}");
             }
             foreach (Conversion conversion in project.DataConversions)
             {
