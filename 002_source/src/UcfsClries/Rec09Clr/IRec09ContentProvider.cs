@@ -222,9 +222,12 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
         /// </summary>
         public static void Register(UcfsRegistry registry)
         {
-            if (registry.GetContentProviderType(InterfaceName) == null)
+            lock (registry)
             {
-                registry.RegisterContentProvider(InterfaceName, typeof(IRec09ContentProvider));
+                if (registry.GetContentProviderType(InterfaceName) == null)
+                {
+                    registry.RegisterContentProvider(InterfaceName, typeof(IRec09ContentProvider));
+                }
             }
         }
 
