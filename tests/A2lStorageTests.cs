@@ -6,6 +6,8 @@ using DE.Velmerix.UniConf.Base.Model.Functions;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp;
 using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
+using DE.Velmerix.UniConf.Base.Model;
+using DE.Velmerix.UniConf.Base.Storage;
 using DE.Velmerix.UniConf.Base.Storage.Implementation;
 using DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage;
 using Xunit;
@@ -146,6 +148,38 @@ namespace Tests
             Module module = Assert.Single(storage.Modules);
             Assert.Contains(module.Signals, s => s.Name == "GoodOne");
             Assert.Empty(storage.Devices);
+        }
+
+        // A configuration that names the A2L file as its signal source loads it again through XmlConfigStorage.
+        [Fact]
+        public void Configuration_WithA2lSource_LoadsItThroughXmlConfigStorage()
+        {
+            A2LStorage storage = Open("sample.a2l");
+            storage.ImportOptionsEvent += (sender, e) => e.Options[ImportOptions.IO_A2L_SELECT_MODE] = ImportOptions.PAR_ASM_PREFER_XCP;
+            Assert.True(storage.Load());
+            var config = new RecordingConfiguration { Name = "A2L" };
+            config.AddSignalSource(storage);
+            Measurement speed = Assert.Single(storage.Modules).Signals.OfType<Measurement>().Single(s => s.Name == "VehicleSpeed");
+            config.AddSignal(speed);
+            string path = Path.Combine(Directory.CreateTempSubdirectory("a2lconfig").FullName, "config.cxp");
+            try
+            {
+                Assert.True(StorageFactory<IConfigStorage>.GetStorage(path).Write(config));
+
+                RecordingConfiguration loaded = StorageFactory<IConfigStorage>.GetStorage(path).Load();
+
+                A2LStorage source = Assert.IsType<A2LStorage>(Assert.Single(loaded.SignalSources));
+                Assert.Equal(Data("sample.a2l"), new Uri(source.SourcePath).LocalPath);
+                Module module = Assert.Single(source.Modules);
+                Assert.Equal("EngineEcu", module.Name);
+                Measurement signal = Assert.IsAssignableFrom<Measurement>(Assert.Single(loaded.Signals.Values));
+                Assert.Equal("VehicleSpeed", signal.Name);
+                Assert.Same(module, signal.Module);
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(path), true);
+            }
         }
     }
 }
