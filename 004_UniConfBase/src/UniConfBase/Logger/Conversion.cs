@@ -146,7 +146,7 @@ namespace DE.Velmerix.UniConf.Base.Model
 			{
 				if (value != null)
 				{
-					if (value.Scheme != ResConversion.SchemeDnv)
+					if (value.Scheme + Uri.SchemeDelimiter != ResConversion.SchemeDnv)
 					{
 						throw ExceptionRaiser.Argument(MethodInfo.GetCurrentMethod());
 					}
