@@ -241,21 +241,11 @@ namespace Example
                 Console.WriteLine($"{dir}: cannot be formatted as a card");
                 return 1;
             }
-            foreach (IDataLogger logger in loggers)
-            {
-                IMeasureCreator creator = LoggerConfigCreatorFactory<IMeasureCreator>.Get(logger);
-                if (creator == null)
-                {
-                    Console.WriteLine($"{dir}: no measurement configuration for a {logger.GetType().Name}");
-                    return 1;
-                }
-                creator.WriteConfiguration(card);
-            }
             using (var service = new ServiceAccessor(new Uri(card)))
             {
-                if (!service.Write(loggers, ConfigurationType.Transport))
+                if (!service.Write(loggers, ConfigurationType.Measurement | ConfigurationType.Transport))
                 {
-                    Console.WriteLine($"{dir}: the transport configurations were not all written");
+                    Console.WriteLine($"{dir}: the configurations were not all written");
                     return 1;
                 }
             }
