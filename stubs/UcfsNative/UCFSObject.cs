@@ -96,11 +96,6 @@ namespace de.velmerix.lib.UCFS
             return (T)value;
         }
 
-        public bool Has(string name)
-        {
-            return this.fields.ContainsKey(name);
-        }
-
         public virtual UCFSObject Clone()
         {
             UCFSObject copy = (UCFSObject)this.MemberwiseClone();

@@ -36,10 +36,6 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
     {
       this.GetTerm("On" + index, out operand, out negation, out operation);
     }
-    public void GetOffTerm(int index, out int operand, out bool negation, out int operation)
-    {
-      this.GetTerm("Off" + index, out operand, out negation, out operation);
-    }
     private void SetTerm(string term, int operand, bool negation, int operation)
     {
       this.Record.Set(operand, term + "Operand");
