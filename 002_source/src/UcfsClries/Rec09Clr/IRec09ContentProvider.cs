@@ -239,14 +239,6 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
             }
         }
 
-        /// <summary>Creates the record of wrapper class T (the native record is named after it).</summary>
-        internal T CreateRecord<T>() where T : IRec09Record
-        {
-            T record = UcfsWrapper.Wrap<T>(typeof(T).Namespace, this.Rec09.CreateRecord(typeof(T).Name));
-            record.Provider = this;
-            return record;
-        }
-
         /// <summary>Creates the signal type of wrapper class T (the native signal type is named after it).</summary>
         internal T CreateSignalType<T>() where T : IRec09SignalType
         {
@@ -270,227 +262,227 @@ namespace DE.Velmerix.Library.Ucfs.Rec09
 
         public IRec09ArCanFrameRecord CreateArCanFrameRecord()
         {
-            return this.CreateRecord<IRec09ArCanFrameRecord>();
+            return this.CreateContent<IRec09ArCanFrameRecord>();
         }
 
         public IRec09ArEthFrameRecord CreateArEthFrameRecord()
         {
-            return this.CreateRecord<IRec09ArEthFrameRecord>();
+            return this.CreateContent<IRec09ArEthFrameRecord>();
         }
 
         public IRec09ArModuleRecord CreateArModuleRecord()
         {
-            return this.CreateRecord<IRec09ArModuleRecord>();
+            return this.CreateContent<IRec09ArModuleRecord>();
         }
 
         public IRec09ArPduRecord CreateArPduRecord()
         {
-            return this.CreateRecord<IRec09ArPduRecord>();
+            return this.CreateContent<IRec09ArPduRecord>();
         }
 
         public IRec09BinaryAttributeRecord CreateBinaryAttributeRecord()
         {
-            return this.CreateRecord<IRec09BinaryAttributeRecord>();
+            return this.CreateContent<IRec09BinaryAttributeRecord>();
         }
 
         public IRec09CanBusIfRecord CreateCanBusIfRecord()
         {
-            return this.CreateRecord<IRec09CanBusIfRecord>();
+            return this.CreateContent<IRec09CanBusIfRecord>();
         }
 
         public IRec09CanBusIfExtRecord CreateCanBusIfExtRecord()
         {
-            return this.CreateRecord<IRec09CanBusIfExtRecord>();
+            return this.CreateContent<IRec09CanBusIfExtRecord>();
         }
 
         public IRec09CanSendElementRecord CreateCanSendElementRecord()
         {
-            return this.CreateRecord<IRec09CanSendElementRecord>();
+            return this.CreateContent<IRec09CanSendElementRecord>();
         }
 
         public IRec09CanSendGroupRecord CreateCanSendGroupRecord()
         {
-            return this.CreateRecord<IRec09CanSendGroupRecord>();
+            return this.CreateContent<IRec09CanSendGroupRecord>();
         }
 
         public IRec09CanSendMessageRecord CreateCanSendMessageRecord()
         {
-            return this.CreateRecord<IRec09CanSendMessageRecord>();
+            return this.CreateContent<IRec09CanSendMessageRecord>();
         }
 
         public IRec09CcpDaqRecord CreateCcpDaqRecord()
         {
-            return this.CreateRecord<IRec09CcpDaqRecord>();
+            return this.CreateContent<IRec09CcpDaqRecord>();
         }
 
         public IRec09CcpEcuRecord CreateCcpEcuRecord()
         {
-            return this.CreateRecord<IRec09CcpEcuRecord>();
+            return this.CreateContent<IRec09CcpEcuRecord>();
         }
 
         public IRec09CcpElementRecord CreateCcpElementRecord()
         {
-            return this.CreateRecord<IRec09CcpElementRecord>();
+            return this.CreateContent<IRec09CcpElementRecord>();
         }
 
         public IRec09CcpUploadRecord CreateCcpUploadRecord()
         {
-            return this.CreateRecord<IRec09CcpUploadRecord>();
+            return this.CreateContent<IRec09CcpUploadRecord>();
         }
 
         public IRec09ChannelRecord CreateChannelRecord()
         {
-            return this.CreateRecord<IRec09ChannelRecord>();
+            return this.CreateContent<IRec09ChannelRecord>();
         }
 
         public IRec09ConditionRecord CreateConditionRecord()
         {
-            return this.CreateRecord<IRec09ConditionRecord>();
+            return this.CreateContent<IRec09ConditionRecord>();
         }
 
         public IRec09DigOutIfRecord CreateDigOutIfRecord()
         {
-            return this.CreateRecord<IRec09DigOutIfRecord>();
+            return this.CreateContent<IRec09DigOutIfRecord>();
         }
 
         public IRec09DtcRecord CreateDtcRecord()
         {
-            return this.CreateRecord<IRec09DtcRecord>();
+            return this.CreateContent<IRec09DtcRecord>();
         }
 
         public IRec09GpsIfRecord CreateGpsIfRecord()
         {
-            return this.CreateRecord<IRec09GpsIfRecord>();
+            return this.CreateContent<IRec09GpsIfRecord>();
         }
 
         public IRec09GroupRecord CreateGroupRecord()
         {
-            return this.CreateRecord<IRec09GroupRecord>();
+            return this.CreateContent<IRec09GroupRecord>();
         }
 
         public IRec09IdRangeRecord CreateIdRangeRecord()
         {
-            return this.CreateRecord<IRec09IdRangeRecord>();
+            return this.CreateContent<IRec09IdRangeRecord>();
         }
 
         public IRec09IntAttributeRecord CreateIntAttributeRecord()
         {
-            return this.CreateRecord<IRec09IntAttributeRecord>();
+            return this.CreateContent<IRec09IntAttributeRecord>();
         }
 
         public IRec09J1939CARecord CreateJ1939CARecord()
         {
-            return this.CreateRecord<IRec09J1939CARecord>();
+            return this.CreateContent<IRec09J1939CARecord>();
         }
 
         public IRec09J1939IdRangeRecord CreateJ1939IdRangeRecord()
         {
-            return this.CreateRecord<IRec09J1939IdRangeRecord>();
+            return this.CreateContent<IRec09J1939IdRangeRecord>();
         }
 
         public IRec09J1939MaskValueRecord CreateJ1939MaskValueRecord()
         {
-            return this.CreateRecord<IRec09J1939MaskValueRecord>();
+            return this.CreateContent<IRec09J1939MaskValueRecord>();
         }
 
         public IRec09J1939TPRangeRecord CreateJ1939TPRangeRecord()
         {
-            return this.CreateRecord<IRec09J1939TPRangeRecord>();
+            return this.CreateContent<IRec09J1939TPRangeRecord>();
         }
 
         public IRec09LastRecord CreateLastRecord()
         {
-            return this.CreateRecord<IRec09LastRecord>();
+            return this.CreateContent<IRec09LastRecord>();
         }
 
         public IRec09LastFWRecord CreateLastFWRecord()
         {
-            return this.CreateRecord<IRec09LastFWRecord>();
+            return this.CreateContent<IRec09LastFWRecord>();
         }
 
         public IRec09LiveMonitorRecord CreateLiveMonitorRecord()
         {
-            return this.CreateRecord<IRec09LiveMonitorRecord>();
+            return this.CreateContent<IRec09LiveMonitorRecord>();
         }
 
         public IRec09MaskValueRecord CreateMaskValueRecord()
         {
-            return this.CreateRecord<IRec09MaskValueRecord>();
+            return this.CreateContent<IRec09MaskValueRecord>();
         }
 
         public IRec09MasterRecord CreateMasterRecord()
         {
-            return this.CreateRecord<IRec09MasterRecord>();
+            return this.CreateContent<IRec09MasterRecord>();
         }
 
         public IRec09ModemIfRecord CreateModemIfRecord()
         {
-            return this.CreateRecord<IRec09ModemIfRecord>();
+            return this.CreateContent<IRec09ModemIfRecord>();
         }
 
         public IRec09NetIfRecord CreateNetIfRecord()
         {
-            return this.CreateRecord<IRec09NetIfRecord>();
+            return this.CreateContent<IRec09NetIfRecord>();
         }
 
         public IRec09ObdClientRecord CreateObdClientRecord()
         {
-            return this.CreateRecord<IRec09ObdClientRecord>();
+            return this.CreateContent<IRec09ObdClientRecord>();
         }
 
         public IRec09ObdParameterRecord CreateObdParameterRecord()
         {
-            return this.CreateRecord<IRec09ObdParameterRecord>();
+            return this.CreateContent<IRec09ObdParameterRecord>();
         }
 
         public IRec09SeedKeyRecord CreateSeedKeyRecord()
         {
-            return this.CreateRecord<IRec09SeedKeyRecord>();
+            return this.CreateContent<IRec09SeedKeyRecord>();
         }
 
         public IRec09SignalRecord CreateSignalRecord()
         {
-            return this.CreateRecord<IRec09SignalRecord>();
+            return this.CreateContent<IRec09SignalRecord>();
         }
 
         public IRec09SingleShotRecord CreateSingleShotRecord()
         {
-            return this.CreateRecord<IRec09SingleShotRecord>();
+            return this.CreateContent<IRec09SingleShotRecord>();
         }
 
         public IRec09SKBLibraryRecord CreateSKBLibraryRecord()
         {
-            return this.CreateRecord<IRec09SKBLibraryRecord>();
+            return this.CreateContent<IRec09SKBLibraryRecord>();
         }
 
         public IRec09StringAttributeRecord CreateStringAttributeRecord()
         {
-            return this.CreateRecord<IRec09StringAttributeRecord>();
+            return this.CreateContent<IRec09StringAttributeRecord>();
         }
 
         public IRec09TimeAdjustmentRecord CreateTimeAdjustmentRecord()
         {
-            return this.CreateRecord<IRec09TimeAdjustmentRecord>();
+            return this.CreateContent<IRec09TimeAdjustmentRecord>();
         }
 
         public IRec09TriggerRecord CreateTriggerRecord()
         {
-            return this.CreateRecord<IRec09TriggerRecord>();
+            return this.CreateContent<IRec09TriggerRecord>();
         }
 
         public IRec09XcpDaqRecord CreateXcpDaqRecord()
         {
-            return this.CreateRecord<IRec09XcpDaqRecord>();
+            return this.CreateContent<IRec09XcpDaqRecord>();
         }
 
         public IRec09XcpEcuRecord CreateXcpEcuRecord()
         {
-            return this.CreateRecord<IRec09XcpEcuRecord>();
+            return this.CreateContent<IRec09XcpEcuRecord>();
         }
 
         public IRec09XcpElementRecord CreateXcpElementRecord()
         {
-            return this.CreateRecord<IRec09XcpElementRecord>();
+            return this.CreateContent<IRec09XcpElementRecord>();
         }
 
         public IRec09BitFieldSignalType CreateBitFieldSignalType()

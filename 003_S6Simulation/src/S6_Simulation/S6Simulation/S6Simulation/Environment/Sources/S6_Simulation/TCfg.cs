@@ -23,9 +23,7 @@ namespace DE.Velmerix.Library.Ucfs.TCfg
         /// <summary>Creates an empty transport configuration of this provider.</summary>
         public ITCfgConfiguration CreateConfiguration()
         {
-            ITCfgConfiguration configuration = UcfsWrapper.Wrap<ITCfgConfiguration>(typeof(ITCfgConfiguration).Namespace, this.ContentProvider.CreateContent(typeof(ITCfgConfiguration).Name));
-            configuration.Provider = this;
-            return configuration;
+            return this.CreateContent<ITCfgConfiguration>();
         }
     }
 

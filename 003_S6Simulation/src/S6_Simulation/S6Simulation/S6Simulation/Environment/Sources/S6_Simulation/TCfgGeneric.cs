@@ -25,9 +25,7 @@ namespace DE.Velmerix.Library.Ucfs.TCfgGeneric
         /// <summary>Creates an empty transport configuration of this provider.</summary>
         public ITCfgGenericConfiguration CreateConfiguration()
         {
-            ITCfgGenericConfiguration configuration = UcfsWrapper.Wrap<ITCfgGenericConfiguration>(typeof(ITCfgGenericConfiguration).Namespace, this.ContentProvider.CreateContent(typeof(ITCfgGenericConfiguration).Name));
-            configuration.Provider = this;
-            return configuration;
+            return this.CreateContent<ITCfgGenericConfiguration>();
         }
     }
 

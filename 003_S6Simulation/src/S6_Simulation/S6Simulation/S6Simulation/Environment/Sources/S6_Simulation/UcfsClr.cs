@@ -724,6 +724,14 @@ namespace DE.Velmerix.Library.Ucfs
             return new IUcfsTimeStampProperty(this.provider.CreateTimestampProperty());
         }
 
+        /// <summary>Creates the content of wrapper class T (the native content is named after it).</summary>
+        internal T CreateContent<T>() where T : IUcfsContent
+        {
+            T content = UcfsWrapper.Wrap<T>(typeof(T).Namespace, this.provider.CreateContent(typeof(T).Name));
+            content.Provider = this;
+            return content;
+        }
+
         ~IUcfsContentProvider()
         {
             Dispose(false);
