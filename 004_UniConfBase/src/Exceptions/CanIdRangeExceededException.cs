@@ -12,15 +12,5 @@ namespace DE.Velmerix.UniConf.Base.Basics.Exceptions
             : base("The CAN identifier range is exhausted.")
         {
         }
-
-        public CanIdRangeExceededException(string message)
-            : base(message)
-        {
-        }
-
-        public CanIdRangeExceededException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
     }
 }

@@ -17,10 +17,5 @@ namespace DE.Velmerix.UniConf.Base.Basics.Exceptions
             : base(message)
         {
         }
-
-        public UnexpectedTypeException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
     }
 }
