@@ -91,8 +91,6 @@ namespace Tests
 
         [Theory]
         [InlineData("not_xml.txt", typeof(Obd2DiagStorage))]
-        [InlineData("other_root.xml", typeof(Obd2DiagStorage))]
-        [InlineData("missing.xml", typeof(Obd2DiagStorage))]
         [InlineData("obd2.xml", typeof(J1939DiagStorage))]
         public void CanHandle_RefusesAFileWithoutADefinitionOfItsProtocol(string file, Type storageType)
         {

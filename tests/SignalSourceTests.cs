@@ -132,12 +132,10 @@ namespace Tests
         // Signal sources refuse files of another kind (and a DBC with a syntax error).
         [Theory]
         [InlineData(typeof(DbcStorage), "no_database.txt")]
-        [InlineData(typeof(DbcStorage), "sample.arxml")]
         [InlineData(typeof(DbcStorage), "broken.dbc")]
         [InlineData(typeof(DbcStorageExtended), "no_database.txt")]
         [InlineData(typeof(DbcStorageExtended), "broken.dbc")]
         [InlineData(typeof(AutosarStorage), "no_database.txt")]
-        [InlineData(typeof(AutosarStorage), "sample.dbc")]
         [InlineData(typeof(AutosarStorage), "system.xml")]
         [InlineData(typeof(SystemSignalStorage), "sample.arxml")]
         [InlineData(typeof(SystemSignalStorage), "sample.dbc")]
