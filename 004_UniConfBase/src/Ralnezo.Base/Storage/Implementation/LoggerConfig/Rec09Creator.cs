@@ -31,7 +31,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
     // in, bzw. ueber einen Container (Factory). 
     // Dabei wird eine Rec09-Konfiguration erzeugt.
     // ---------------------------------------------------------------
-    public partial class Rec09Creator : IMeasureCreator, IConfigCreator, IDisposable
+    public partial class Rec09Creator : IMeasureCreator, IConfigCreator, System.IDisposable
     {
         private void SetStreamProperties()
         {
