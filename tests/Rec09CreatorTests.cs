@@ -95,6 +95,16 @@ namespace Tests
             return records;
         }
 
+        [Theory]
+        [InlineData(typeof(UC2P1131701))]
+        [InlineData(typeof(UC3L1270401))]
+        public void FactoryAnswersARec09CreatorForUniCan2AndUniCan3Loggers(Type loggerType)
+        {
+            var logger = (IDataLogger)Activator.CreateInstance(loggerType);
+
+            Assert.IsType<Rec09Creator>(LoggerConfigCreatorFactory<IMeasureCreator>.Get(logger));
+        }
+
         [Fact]
         public void ConfigurationWithOneCanInterfaceWritesMasterAndInterfaceRecord()
         {
