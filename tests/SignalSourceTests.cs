@@ -146,11 +146,14 @@ namespace Tests
             Assert.False(source.CanHandle(Data(name)));
         }
 
-        // SignalSourceFactory finds the source of a file through the library's registration; none for other files.
+        // SignalSourceFactory finds the source of a file through the library's registration; none for other files
+        // and none for an ARXML file with a number that does not parse or a reference that names no element.
         [Theory]
         [InlineData("sample.dbc", typeof(DbcStorage))]
         [InlineData("sample.arxml", typeof(AutosarStorage))]
         [InlineData("no_database.txt", null)]
+        [InlineData("bad_number.arxml", null)]
+        [InlineData("dangling_ref.arxml", null)]
         public void GetStorage_File_GivesTheSourceThatHandlesIt(string name, Type expected)
         {
             ISignalSource source = SignalSourceFactory.GetStorage(Data(name));

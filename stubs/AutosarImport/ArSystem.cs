@@ -17,7 +17,8 @@ namespace DE.Velmerix.Library.AutosarImport.Data
         public IList<INetwork> Networks { get; } = new List<INetwork>();
 
         /// <summary>Reads an ARXML file.</summary>
-        /// <exception cref="InvalidDataException">The file is no XML or its root is no AUTOSAR 4 element.</exception>
+        /// <exception cref="InvalidDataException">The file is no XML, its root is no AUTOSAR 4 element, a number does not parse
+        /// or a reference names no element of the file.</exception>
         public static ArSystem Load(string path)
         {
             XDocument document;

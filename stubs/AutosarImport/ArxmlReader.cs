@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -55,7 +56,7 @@ namespace DE.Velmerix.Library.AutosarImport.Data
         // The ECU instances connected to the cluster (by a COMM-CONNECTOR or a frame port), each with the frames it sends.
         private void ReadNodes(XElement cluster, IList<INetworkNode> nodes, bool isCan)
         {
-            List<XElement> connectors = cluster.Descendants(Ar4 + "COMMUNICATION-CONNECTOR-REF").Select(Resolve).Where(c => c != null).ToList();
+            List<XElement> connectors = cluster.Descendants(Ar4 + "COMMUNICATION-CONNECTOR-REF").Select(Resolve).ToList();
             List<XElement> triggerings = cluster.Descendants(Ar4 + "FRAME-TRIGGERINGS").Elements().ToList();
 
             foreach (XElement ecu in this.root.Descendants(Ar4 + "ECU-INSTANCE"))
@@ -407,10 +408,18 @@ namespace DE.Velmerix.Library.AutosarImport.Data
             }
         }
 
-        // The element an absolute reference points to, or null.
+        // The element an absolute reference points to; null where there is no reference.
         private XElement Resolve(XElement reference)
         {
-            return reference != null && this.byPath.TryGetValue(reference.Value.Trim(), out XElement target) ? target : null;
+            if (reference == null)
+            {
+                return null;
+            }
+            if (!this.byPath.TryGetValue(reference.Value.Trim(), out XElement target))
+            {
+                throw new InvalidDataException($"ARXML: {reference.Name.LocalName} '{reference.Value.Trim()}' names no element of the file.");
+            }
+            return target;
         }
 
         private XElement Ref(XElement element, string referenceName)
@@ -420,7 +429,7 @@ namespace DE.Velmerix.Library.AutosarImport.Data
 
         private IEnumerable<XElement> FramePorts(XElement triggering)
         {
-            return triggering.Descendants(Ar4 + "FRAME-PORT-REF").Select(Resolve).Where(p => p != null);
+            return triggering.Descendants(Ar4 + "FRAME-PORT-REF").Select(Resolve);
         }
 
         private static bool IsIn(XElement element, XElement ancestor)
@@ -472,7 +481,7 @@ namespace DE.Velmerix.Library.AutosarImport.Data
         {
             if (!TryParseLong(text, out long value))
             {
-                throw new FormatException($"ARXML: '{text}' is no integer.");
+                throw new InvalidDataException($"ARXML: '{text}' is no integer.");
             }
             return value;
         }
@@ -484,9 +493,15 @@ namespace DE.Velmerix.Library.AutosarImport.Data
             {
                 return text[0] == '-' ? double.NegativeInfinity : double.PositiveInfinity;
             }
-            return TryParseLong(text, out long value)
-                       ? value
-                       : double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
+            if (TryParseLong(text, out long value))
+            {
+                return value;
+            }
+            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double number))
+            {
+                throw new InvalidDataException($"ARXML: '{text}' is no number.");
+            }
+            return number;
         }
     }
 }
