@@ -35,7 +35,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Xcp
                 else if (tkns[i].Value == "FIXED")
                 {
                     i++;
-                    if (tkns[i].TryParse(out val))
+                    if (i < tkns.Count && tkns[i].TryParse(out val))
                     {
                         Fixed = val;
                     }
