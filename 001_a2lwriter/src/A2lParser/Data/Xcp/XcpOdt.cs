@@ -31,6 +31,7 @@ namespace DE.Velmerix.Parser.A2L.Data.Xcp
             if (!node.CheckTokens(MinTokenNumber))
             {
                 HasError = true;
+                return;
             }
 
             if (node.Token[TokenPosNumber].TryParse(out uint numberValue))
