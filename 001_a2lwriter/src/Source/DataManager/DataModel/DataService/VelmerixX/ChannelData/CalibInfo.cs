@@ -57,7 +57,7 @@ namespace DE.Velmerix.Parser.A2L.Data.VelmerixX.ChannelData
 
             Name = token[i + 2].Value;
 
-            return start + 2;
+            return i + 2;
         }
 
         #endregion Methods
