@@ -192,7 +192,7 @@ namespace DE.Velmerix.Parser.A2L.Data.VelmerixX.ChannelData
 
             OutUnit = token[i + PosOutUnit].Value;
 
-            return start + PosOutUnit;
+            return i + PosOutUnit;
         }
     }
 }
