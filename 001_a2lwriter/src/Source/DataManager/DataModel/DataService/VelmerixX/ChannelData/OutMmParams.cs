@@ -254,7 +254,7 @@ namespace DE.Velmerix.Parser.A2L.Data.VelmerixX.ChannelData
                 HasError = true;
             }
 
-            return start + PosOutValue2;
+            return i + PosOutValue2;
         }
     }
 }
