@@ -90,7 +90,7 @@ namespace DE.Velmerix.Parser.A2L.Data.VelmerixX.ChannelData
 
             TimeStamp = token[start + 4].Value;
 
-            for (int ii = start + 5; ii < start + 5 + TedsPage.DefaultPageSize; ii++)
+            for (int ii = start + 5; ii < start + 5 + TedsPage.DefaultPageSize && ii < token.Count; ii++)
             {
                 if (token[ii].Value == TedsPage.TokenA2LName)
                 {
