@@ -63,7 +63,7 @@ namespace DE.Velmerix.Parser.A2L.Data.VelmerixX.ChannelData
                 HasError = true;
             }
 
-            return start + 2;
+            return start + 3;
         }
 
 
