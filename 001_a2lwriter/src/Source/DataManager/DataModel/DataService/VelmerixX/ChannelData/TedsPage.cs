@@ -33,7 +33,7 @@ namespace DE.Velmerix.Parser.A2L.Data.VelmerixX.ChannelData
             // Get to the first values
             int i = start + 1;
 
-            if (token.Count - i < MinTokenNumber)
+            if (token.Count - i < PosData + DefaultPageSize)
             {
                 HasError = true;
                 return start;
