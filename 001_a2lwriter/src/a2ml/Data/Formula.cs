@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace DE.Velmerix.Parser.A2L.Data
 {
@@ -13,28 +14,30 @@ namespace DE.Velmerix.Parser.A2L.Data
             var inverting = false;
             foreach (var token in formula.Token)
             {
+                var value = token.Value;
                 if (constants != null)
                 {
                     foreach (var constant in constants.Keys)
                     {
-                        if (token.Value.Contains(constant))
+                        if (value.Contains(constant))
                         {
-                            token.Value = token.Value.Replace(constant, constants[constant]);
+                            var replacement = constants[constant];
+                            value = Regex.Replace(value, @"(?<!\w)" + Regex.Escape(constant) + @"(?!\w)", m => replacement);
                         }
                     }
                 }
 
-                if (token.Value == "FORMULA_INV")
+                if (value == "FORMULA_INV")
                 {
                     inverting = true;
                 }
                 else if (inverting)
                 {
-                    this.inverted += token.Value + " ";
+                    this.inverted += value + " ";
                 }
                 else
                 {
-                    this.formula += token.Value + " ";
+                    this.formula += value + " ";
                 }
             }
             this.inverted = this.inverted.Trim();
