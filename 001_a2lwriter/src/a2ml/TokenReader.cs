@@ -228,7 +228,7 @@ namespace DE.Velmerix.Parser.A2L
                     case 30:    // NemhBString;
                         if ((src_0 == '"' && src_1 == '"') || (src_0 == '\\' && src_1 == '"'))
                         {
-                            this.dst.Append(src_0);
+                            this.dst.Append(src_1);
                             removeCount = 2;
                         }
                         else if (src_0 == '"')
