@@ -1,7 +1,8 @@
 // Stands in for the C++ runtime pieces the C++/CLI-rendered code calls: the module functions (Module1: operator
 // new/delete, the std::wstring constructor, std::exception_ptr copy/destroy) and the std::string/std::wstring
 // objects (std.basic_string, std.nBasicString): 24 bytes, the characters inline in the first 16 bytes while the
-// capacity (offset 20) is below 8, else a pointer to them there; the size at offset 16.
+// capacity (offset 20) is below 16 (std::string) or 8 (std::wstring), else a pointer to them there; the size at
+// offset 16.
 using System;
 using System.Runtime.InteropServices;
 

@@ -16,7 +16,7 @@ namespace DE.Velmerix.Library.Ucfs
         {
             int count = *(int*)((byte*)input + 16);
             sbyte* strPtr = (sbyte*)input;
-            if (*(uint*)((byte*)input + 20) >= 8u)
+            if (*(uint*)((byte*)input + 20) >= 16u)
             {
                 // the characters live outside the string object
                 strPtr = *(sbyte**)input;
