@@ -120,7 +120,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
         {
             var fwVersion = dataLogger.FormatVersion;
 
-            if (fwVersion.Major != 1 && fwVersion.Minor != 1)
+            if (fwVersion.Major != 1 || fwVersion.Minor != 1)
             {
                 return false;
             }
