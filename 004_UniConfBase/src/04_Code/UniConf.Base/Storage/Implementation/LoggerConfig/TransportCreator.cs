@@ -88,6 +88,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
                     var isProtected = false;
                     AesCallbackDef callback = null;
 
+                    this.aesSupp = null;
                     var tmpDataLogger = dataLogger as ISecureDevice;
                     if (tmpDataLogger != null && tmpDataLogger.IsProtected)
                     {
