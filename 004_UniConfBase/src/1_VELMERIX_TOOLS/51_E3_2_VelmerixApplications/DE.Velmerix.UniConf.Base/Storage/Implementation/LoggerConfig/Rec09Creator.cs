@@ -60,6 +60,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
             ccpecu.CcpAddress = (ushort)protocol.StationAddress;
             ccpecu.CcpVersion = protocol.Version.VersionInt;
 
+            interval = provider.CreateTimeInterval();
             interval.Interval = protocol.GetTimeout(0);
             ccpecu.CmdTimeout = interval;
 
@@ -67,6 +68,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
 
             canid.Id = CCP_transportLayer.MasterId ?? 0;
             ccpecu.Cro = canid;
+            canid = provider.CreateCanId();
             canid.Id = CCP_transportLayer.SlaveId ?? 0;
             ccpecu.Dto = canid;
 
@@ -395,6 +397,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
             datalist.Dto = canid;
             datalist.DaqAssignment = 0;
 
+            canid = provider.CreateCanId();
             canid.Id = GetProtocolMessageId(list);
             datalist.ProtocolMessage = canid;
             datalist.Name = list.Name;
