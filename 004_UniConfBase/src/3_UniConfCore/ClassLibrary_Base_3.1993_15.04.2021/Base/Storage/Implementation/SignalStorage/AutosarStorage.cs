@@ -337,10 +337,18 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
                 && container.MultiplexorSignals.Count == 1)
             {
                 var arMSig = container.MultiplexorSignals[0];
-                ProcessArSignal(mDev, arMSig, container, series).IsMultiplexor = true;
+                var muxSig = ProcessArSignal(mDev, arMSig, container, series);
+                if (muxSig != null)
+                {
+                    muxSig.IsMultiplexor = true;
+                }
                 foreach (var mp in container.MultiplexedSignals)
                 {
                     var mSig = ProcessArSignal(mDev, mp, container, series);
+                    if (mSig == null)
+                    {
+                        continue;
+                    }
                     mSig.IsMultiplexed = true;
                     if (mSig is PduSignal pduSig)
                     {
