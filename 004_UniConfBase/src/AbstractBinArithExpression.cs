@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace DE.Velmerix.UniConf.Base.Basics
 {
     /// <summary>
@@ -18,7 +20,7 @@ namespace DE.Velmerix.UniConf.Base.Basics
 
             if (left.GetType() == typeof(string))
             {
-                success = double.TryParse((string)left, out leftVal);
+                success = double.TryParse((string)left, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out leftVal);
             }
             else if (left.GetType() == typeof(double))
             {
@@ -32,7 +34,7 @@ namespace DE.Velmerix.UniConf.Base.Basics
 
             if (right.GetType() == typeof(string))
             {
-                success &= double.TryParse((string)right, out rightVal);
+                success &= double.TryParse((string)right, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out rightVal);
             }
             else if (right.GetType() == typeof(double))
             {
