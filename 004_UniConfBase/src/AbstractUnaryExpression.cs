@@ -83,9 +83,9 @@ namespace DE.Velmerix.UniConf.Base.Basics
         {
             if (expression != null && expression.Contains(operand))
             {
-                return expression.Remove(operand);
+                expression = expression.Remove(operand);
             }
-            return expression;
+            return expression != null ? this : null;
         }
 
         /// <summary>
