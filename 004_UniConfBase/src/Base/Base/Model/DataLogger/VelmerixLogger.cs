@@ -98,7 +98,7 @@ namespace DE.Velmerix.UniConf.Base.Model.DataLogger
         public UC2P1130301()
             : base()
         {
-            F_ART = "ART1130201";
+            F_ART = "ART1130301";
             F_TP = 0;
             F_LT = 0;
             F_CG = 8;
