@@ -550,7 +550,10 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
         {
             XmlNode node = root.OwnerDocument.CreateElement("Sequence");
             root.AppendChild(node);
-            AddAttribute(node, "interface", sequence.Output.Id);
+            if (sequence.Output != null)
+            {
+                AddAttribute(node, "interface", sequence.Output.Id);
+            }
             AddAttribute(node, "delay", sequence.CycleDelay);
             AddAttribute(node, "initRequired", sequence.InitRequired);
 
