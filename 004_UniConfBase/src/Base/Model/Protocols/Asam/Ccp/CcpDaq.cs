@@ -36,7 +36,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Ccp
                 if (raster != null) {
                     CcpRaster copiedRaster = CcpRaster.Copy(raster);
                     target.Add(copiedRaster);
-                    oldRasters.Add(copiedRaster.Number, copiedRaster);
+                    oldRasters[copiedRaster.Number] = copiedRaster;
                 }
             }
             foreach (CcpDaqList daqList in source.DaqLists) {
