@@ -311,7 +311,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
             }
             const int DefaultValue = 0xFE;
 
-            int pgnSrc = DefaultValue, pgnDest = DefaultValue, pgnPrio = 0x06, pgnDp, pgnR1;
+            int pgnSrc = DefaultValue, pgnDest = DefaultValue, pgnPrio = 0x06, pgnDp = 0, pgnR1;
             if ((m.attr_list != null) && (m.attr_list.Count > 0))
             {
                 foreach (var attrVal in m.attr_list)
@@ -344,8 +344,8 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.SignalStorage
                 }
             }
             //At this point m.id contains the PGN
-            int pgn = (int)(m.id & 0xffff);
-            m.id = (uint)(Int32.MinValue | (pgnPrio << 26) | (pgn << 8) | pgnSrc | ((pgn < 0xF000) ? pgnDest << 8 : 0));
+            int pgn = (int)(m.id & 0x3ffff) | ((pgnDp & 0x01) << 16);
+            m.id = (uint)(Int32.MinValue | (pgnPrio << 26) | (pgn << 8) | pgnSrc | (((pgn & 0xffff) < 0xF000) ? pgnDest << 8 : 0));
         }
 
         private void AddSignal(IMeasureDevice device, CanDBMessage message)
