@@ -123,6 +123,21 @@ namespace Tests
             Assert.Equal(File.ReadAllText(saved), File.ReadAllText(savedAgain));
         }
 
+        [Fact]
+        public void Project_WithAWepWlan_KeepsItsKeyThroughSaveAndLoad()
+        {
+            var project = new Project { Name = "Wlan" };
+            var wlan = new Wlan { Ssid = "fleet-wlan", WlanSecurity = eWlanSecurity.WEP_OPEN, Key = "wep-key" };
+            project.AddTransportConfiguration(new TransportConfiguration { Name = "wlan", HardwareInterface = wlan });
+            string saved = Path.Combine(dir, "wlan.ucfx");
+            Assert.True(StorageFactory<IProjectStorage>.GetStorage(saved).Write(project));
+
+            Project again = StorageFactory<IProjectStorage>.GetStorage(saved).Load();
+            wlan = Assert.IsType<Wlan>(Assert.Single(again.TransportConfigurations).HardwareInterface);
+            Assert.Equal(eWlanSecurity.WEP_OPEN, wlan.WlanSecurity);
+            Assert.Equal("wep-key", (string)wlan.Key);
+        }
+
         [Theory]
         [InlineData(false)]
         [InlineData(true)]

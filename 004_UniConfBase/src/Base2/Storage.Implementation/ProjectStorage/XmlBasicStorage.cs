@@ -855,7 +855,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 			AddAttribute(node, "sec", Cpc.EnumInOut.GetDescription(wlan.WlanSecurity));
 
 			String str;
-			if (wlan.WlanSecurity == Csi.eWlanSecurity.WPA_PSK ||
+			if (wlan.WlanSecurity == Csi.eWlanSecurity.WEP_OPEN ||
+				wlan.WlanSecurity == Csi.eWlanSecurity.WEP_SHARED ||
+				wlan.WlanSecurity == Csi.eWlanSecurity.WPA_PSK ||
 				wlan.WlanSecurity == Csi.eWlanSecurity.WPA2_PSK)
 			{
 				if (wlan.Key.GetMappedText(out str))
@@ -868,6 +870,12 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
 				if (wlan.NetAuthent != Csi.eNetAuthent.NONE)
 					AddAttribute(node, "auth",
 						Helpers.EnumUtils.ToEnumString(wlan.NetAuthent));
+
+				if (!String.IsNullOrEmpty(wlan.EapServerCert))
+					AddAttribute(node, "certf", wlan.EapServerCert);
+
+				if (!String.IsNullOrEmpty(wlan.EapServerCertShadowCopy))
+					AddAttribute(node, "certsh", wlan.EapServerCertShadowCopy);
 
 				if (!String.IsNullOrEmpty(wlan.EapAnonUser))
 					AddAttribute(node, "anon", wlan.EapAnonUser);
