@@ -33,7 +33,7 @@ namespace DE.Velmerix.UniConf.Base.Model.DataLogger
           true
         )
     {
-      F_ART = "ART1270401";
+      F_ART = "ART1271301";
       F_TP  = 3;
       F_LT  = 0;
       F_CG  = 8;
