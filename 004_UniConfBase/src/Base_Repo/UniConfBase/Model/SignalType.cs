@@ -118,8 +118,8 @@ namespace DE.Velmerix.UniConf.Base.Model
 				case SignalBaseType.Float:
 				case SignalBaseType.Double:
 					baseType = Basics.BaseType.Decimal;
-					vMin = BitConverter.ToDouble(minBackup, 0);
-					vMax = BitConverter.ToDouble(maxBackup, 0);
+					vMin = this.baseType == SignalBaseType.Float ? (double)BitConverter.ToSingle(minBackup, 0) : BitConverter.ToDouble(minBackup, 0);
+					vMax = this.baseType == SignalBaseType.Float ? (double)BitConverter.ToSingle(maxBackup, 0) : BitConverter.ToDouble(maxBackup, 0);
 					break;
 				case SignalBaseType.Unsigned:
 					baseType = Basics.BaseType.Unsigned;
@@ -129,7 +129,7 @@ namespace DE.Velmerix.UniConf.Base.Model
 				case SignalBaseType.Signed:
 				default:
 					baseType = Basics.BaseType.Integer;
-					vMin = BitConverter.ToInt64(minBackup, 0);
+					vMin = (BitConverter.ToInt64(minBackup, 0) << (int)(64 - this.dataSize)) >> (int)(64 - this.dataSize);
 					vMax = BitConverter.ToInt64(maxBackup, 0);
 					break;
 			}
