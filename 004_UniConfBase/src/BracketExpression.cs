@@ -59,10 +59,17 @@ namespace DE.Velmerix.UniConf.Base.Basics
         /// </summary>
         public override IExpression Evaluate()
         {
-            IExpression result = this.Expression.Evaluate();
+            IExpression result = (value != null ? value : this.Expression).Evaluate();
             if (result.GetType() != typeof(ConstExpression))
             {
-                Expression = result;
+                if (value != null)
+                {
+                    this.value = result;
+                }
+                else
+                {
+                    Expression = result;
+                }
                 result = this;
             }
             return result;
