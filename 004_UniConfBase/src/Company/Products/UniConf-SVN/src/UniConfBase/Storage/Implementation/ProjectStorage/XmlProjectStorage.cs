@@ -73,7 +73,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage {
 
             // now parsing documents root
             var result = new Project {
-                FileName        = Location.ToString(),
+                FileName        = Location != null ? Location.ToString() : "Stream",
                 Name            = GetAttribute(docRoot, "name"),
                 ApiLevel        = GetSignedAttribute(docRoot, "apiLevel"),
                 ApiLevel3       = GetSignedAttribute(docRoot, "apiLevel3"),
