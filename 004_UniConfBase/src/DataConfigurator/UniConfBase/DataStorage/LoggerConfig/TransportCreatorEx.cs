@@ -74,6 +74,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
             else
             {
                 useBase = false;
+                aesSupp = null;
                 factory = UcfsRegistry.Instance.GetFactory(ResLoggerConfig.V0000);
                 if (factory != null)
                 {
