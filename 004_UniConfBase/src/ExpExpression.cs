@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace DE.Velmerix.UniConf.Base.Basics
 {
@@ -44,7 +45,7 @@ namespace DE.Velmerix.UniConf.Base.Basics
                 double res = 0;
                 if (expr.Value.GetType() == typeof(string))
                 {
-                    if (!double.TryParse((string)expr.Value, out res))
+                    if (!double.TryParse((string)expr.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out res))
                     {
                         return this;
                     }
