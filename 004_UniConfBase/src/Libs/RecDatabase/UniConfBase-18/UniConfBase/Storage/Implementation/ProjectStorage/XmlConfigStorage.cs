@@ -58,7 +58,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
             } //endif
 
             result.Daq.Alternating = !GetBooleanAttribute(node, "burstMode");
-            daq.Alternating = !GetAttribute(node, "sourceBurstMode", result.Daq.Alternating);
+            daq.Alternating = !GetAttribute(node, "sourceBurstMode", !result.Daq.Alternating);
 
             protocolSource.ByteOrder = (ByteOrder)GetUnsignedAttribute(node, "byteOrder");
             protocol.ByteOrder = (ByteOrder)GetAttribute(node, "sourceByteOrder", (uint)protocolSource.ByteOrder);
