@@ -35,7 +35,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
             CcpDaq cdaq = device.Daq as CcpDaq;
             CcpDaq cdaqs = cdaq.Source as CcpDaq;
             CcpProtocol cprot = device.Protocol as CcpProtocol;
-            CcpProtocol cprots = cprot.Source as CcpProtocol;
+            CcpProtocol cprots = cprot != null ? cprot.Source as CcpProtocol : null;
 
             WriteRasters(node, device.Daq.Rasters, device.Id);
             WriteDaqLists(node, device.Daq.DaqLists, device.Id);
@@ -332,7 +332,10 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
             AddAttribute(n, "asyncAq", daqList.AsynchronousAcquisition);
 
             DaqListCanSettings ll = daqList.Transport as DaqListCanSettings;
-            AddAttribute(n, "canId", ll.CanId);
+            if (ll != null)
+            {
+                AddAttribute(n, "canId", ll.CanId);
+            }
             AddAttribute(n, "shortName", daqList.DisplayName);
 
             if (daqList.FirstPid != null)
@@ -352,14 +355,14 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
                 AddAttribute(n, "scalingFactor", daqList.ActiveRaster.Number);
             }
 
-            if (daqList.Transport != null)
+            if (ll != null)
             {
                 AddAttribute(n, "ecuDto", ll.DefaultCanId);
             }
 
             AddAttribute(n, "id", GetDaqListId(daqList));
 
-            DaqListCanSettings ds = ll.Source as DaqListCanSettings;
+            DaqListCanSettings ds = ll != null ? ll.Source as DaqListCanSettings : null;
             if (ds != null)
             {
                 AddAttribute(n, "sourceCanId", ds.CanId);
