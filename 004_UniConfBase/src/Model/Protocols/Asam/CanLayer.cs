@@ -149,6 +149,18 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam
 
 			if (source.SyncEdge != null)
 				target.SyncEdge = source.SyncEdge.Value;
+
+			target.HasCanFd = source.HasCanFd;
+			target.CFD_Brs = source.CFD_Brs;
+			target.CFD_MaxDlc = source.CFD_MaxDlc;
+			target.CFD_Baudrate = source.CFD_Baudrate;
+			target.CFD_SamplePoint = source.CFD_SamplePoint;
+			target.CFD_SecondarySamplePoint = source.CFD_SecondarySamplePoint;
+			target.CFD_BtlCycles = source.CFD_BtlCycles;
+			target.CFD_Sjw = source.CFD_Sjw;
+			target.CFD_SyncEdge = source.CFD_SyncEdge;
+			target.CFD_MaxDlcRequired = source.CFD_MaxDlcRequired;
+			target.CFD_TdcOn = source.CFD_TdcOn;
 		}
 	}
 }
