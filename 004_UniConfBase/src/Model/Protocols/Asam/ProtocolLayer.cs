@@ -109,6 +109,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam
             target.ByteOrder = source.ByteOrder;
             target.MaxSizeCto = source.MaxSizeCto;
             target.MaxSizeDto = source.MaxSizeDto;
+            target.MeasurementSplitAllowed = source.MeasurementSplitAllowed;
             target.Version = new DE.Velmerix.UniConf.Base.Basics.VelmerixVersion(source.Version.VersionString);
 
             foreach (uint identifier in source.Commands)
