@@ -40,7 +40,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam
         /// <param name="target">The target.</param>
         protected static void Copy(TransportLayer source, TransportLayer target)
         {
-            target.Name = string.Copy(source.Name);
+            target.Name = source.Name == null ? null : string.Copy(source.Name);
             target.Version = new DE.Velmerix.UniConf.Base.Basics.VelmerixVersion(source.Version.VersionString);
         }
     }
