@@ -154,6 +154,10 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp
       target.TimeCorrLevel = source.TimeCorrLevel;
       target.ExpectedSynch = source.ExpectedSynch;
       target.ClusterId = source.ClusterId;
+      if (source.Segments != null)
+      {
+        target.Segments = new List<Segment>(source.Segments);
+      }
       if (source.DeviceIdentification != null)
       {
         target.DeviceIdentification = XcpDeviceIdentification.Copy(source.DeviceIdentification);
@@ -182,10 +186,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp
       Retries = src.Retries;
       if (src.Segments != null)
       {
-        if (Segments == null)
-        {
-          Segments = new List<Segment>();
-        }
+        Segments = new List<Segment>();
         foreach (Segment seg in src.Segments)
         {
           Segments.Add(seg);
