@@ -52,6 +52,14 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp
       {
         target.MaxDlcRequired = source.MaxDlcRequired;
       }
+      if (source.MeasurementSplitAllowed != null)
+      {
+        target.MeasurementSplitAllowed = source.MeasurementSplitAllowed;
+      }
+      if (source.MaxBusLoad != null)
+      {
+        target.MaxBusLoad = source.MaxBusLoad;
+      }
       if (source.Source != null)
       {
         target.Source = Copy(source.Source as XcpOnCan);
