@@ -27,8 +27,9 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp
                               XcpOnEthernet target)
     {
       TransportLayer.Copy(source, target);
-      target.Host = String.Copy(source.Host);
+      target.Host = source.Host == null ? null : String.Copy(source.Host);
       target.Port = source.Port;
+      target.PacketAlignment = source.PacketAlignment;
       target.Tcp = source.Tcp;
       if (source.Source != null)
       {
