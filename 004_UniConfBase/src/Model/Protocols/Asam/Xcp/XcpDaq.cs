@@ -266,7 +266,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp
                             copiedDaqList.ActiveRaster = target.Rasters[(int)daqList.ActiveRaster.Number];
                             if (daqList.Source != null && daqList.Source.ActiveRaster != null)
                             {
-                                copiedDaqList.Source.ActiveRaster = target.Rasters[(int)daqList.ActiveRaster.Number].Source;
+                                copiedDaqList.Source.ActiveRaster = target.Rasters[(int)daqList.Source.ActiveRaster.Number].Source;
                             }
                         }
                     }
