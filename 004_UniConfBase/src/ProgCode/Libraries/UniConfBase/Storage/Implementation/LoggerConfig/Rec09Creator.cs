@@ -476,7 +476,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
 			if (filter.TransportProtocol)
 			{
 				IRec09J1939TPRangeRecord transport = provider.CreateJ1939TPRangeRecord();
-				transport.SetMaskValue(filter.Source, filter.Source);
+				transport.SetMaskValue((int)mask.Id, (int)value.Id);
 				transport.Source = (int)filter.Interface.InterfaceNumber;
 				transportRecords.Add(transport);
 			}
