@@ -145,6 +145,10 @@ namespace DE.Velmerix.UniConf.Base.Interfaces
                 {
                     mode = IPv4Modes.DhcpFB;
                 }
+                else if (mode == IPv4Modes.DhcpFB && !value)
+                {
+                    mode = IPv4Modes.Dhcp;
+                }
             }
         }
 
@@ -159,7 +163,7 @@ namespace DE.Velmerix.UniConf.Base.Interfaces
                     return;
                 }
 
-                mode = IPv4Modes.Static;
+                mode = value ? IPv4Modes.AutoIP : IPv4Modes.Static;
             }
         }
 
@@ -186,10 +190,10 @@ namespace DE.Velmerix.UniConf.Base.Interfaces
             }
 
             ipAddr = new IPAddress(src.ipAddr.GetAddressBytes());
-            ipMask = new IPAddress(src.ipMask.GetAddressBytes());
-            defGW = new IPAddress(src.defGW.GetAddressBytes());
-            dns1 = new IPAddress(src.dns1.GetAddressBytes());
-            dns2 = new IPAddress(src.dns2.GetAddressBytes());
+            ipMask = src.ipMask == null ? null : new IPAddress(src.ipMask.GetAddressBytes());
+            defGW = src.defGW == null ? null : new IPAddress(src.defGW.GetAddressBytes());
+            dns1 = src.dns1 == null ? null : new IPAddress(src.dns1.GetAddressBytes());
+            dns2 = src.dns2 == null ? null : new IPAddress(src.dns2.GetAddressBytes());
             Dhcp = src.Dhcp;
             UseFallback = src.UseFallback;
         }
