@@ -38,7 +38,7 @@ namespace DE.Velmerix.UniConf.Base.Interfaces
                 if (value?.AddressFamily == AddressFamily.InterNetwork)
                 {
                     byte[] addr = value.GetAddressBytes();
-                    if (addr[0] != 10 && (addr[0] != 172 || ((addr[1] & 0xF7) != 0x10)))
+                    if (addr[0] != 10 && (addr[0] != 172 || ((addr[1] & 0xF0) != 0x10)))
                     {
                         throw new InvalidDataException("Must be class A or Class B private network.");
                     }
