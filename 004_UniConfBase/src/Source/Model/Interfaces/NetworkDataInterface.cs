@@ -6,7 +6,7 @@ namespace DE.Velmerix.UniConf.Base.Interfaces
     public abstract class NetworkDataInterface : AbstractNetworkInterface
     {
         #region Fields
-        private readonly IPv4Settings ipv4 = new IPv4Settings();
+        private IPv4Settings ipv4 = new IPv4Settings();
         public IPv4Settings Ipv4 
         {
             get => ipv4;
@@ -16,6 +16,7 @@ namespace DE.Velmerix.UniConf.Base.Interfaces
                 {
                     throw new NullReferenceException("No null allowed for IPv4Settings.");
                 }
+                ipv4 = value;
             }
         }
         private readonly IPv4SrvSettings ipv4Srv = new IPv4SrvSettings();
