@@ -7,7 +7,7 @@ using System.Reflection;
 namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
 {
     public static class OutputStreamFactory {
-        private static List<IOutputStream> streams;
+        private static List<IOutputStream> streams = new List<IOutputStream>();
 
         public static IOutputStream Get(VelmerixVersion version, string output) {
             // check the input argument
