@@ -94,9 +94,9 @@ namespace DE.Velmerix.UniConf.Base.Model.DataLogger
                         result = (can.CanType == CanTypeEnumeration.HighSpeed);
                         break;
                     }
-                case 2: // HS
+                case 2: // LS
                     {
-                        result = (can.CanType == CanTypeEnumeration.HighSpeed);
+                        result = (can.CanType == CanTypeEnumeration.LowSpeed);
                         break;
                     }
                 default:
