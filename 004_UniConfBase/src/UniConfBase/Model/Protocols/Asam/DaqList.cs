@@ -50,6 +50,8 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam
 			{
 			    if (value == desired) return;
 
+				desired = value;
+
 				fillPackedMode = false;
 				fillPmElCount = 1;
 			}
