@@ -101,6 +101,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam
 		{
 			target.AddressExtension = source.AddressExtension;
 			target.Alternating = source.Alternating;
+			target.MaxOdtEntrySize = source.MaxOdtEntrySize;
 			target.ResumeSupported = source.ResumeSupported;
 			target.StoreSupported = source.StoreSupported;
 		}
