@@ -168,7 +168,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols
             {
                 result = min.ValueType;
             }
-            else if (min.ValueType.BaseType == BaseType.Decimal)
+            else if (min.ValueType.BaseType == BaseType.Decimal || max.ValueType.BaseType == BaseType.Decimal)
             {
                 result = new VelmerixValueType(BaseType.Decimal);
             }
