@@ -228,6 +228,10 @@ namespace DE.Velmerix.UniConf.Base.Model.SendGroups
             {
                 var size = 0u;
                 var signalsInCurMsg = GroupSignals(normalSignals, (uint)maxSize, out size);
+                if (signalsInCurMsg.Count == 0)
+                {
+                    throw new InvalidOperationException("Signal data size exceeds the frame capacity.");
+                }
 
                 var currentMsg = this.CreateCanSendMessage(rate, signalsInCurMsg);
 
@@ -271,6 +275,10 @@ namespace DE.Velmerix.UniConf.Base.Model.SendGroups
                 multiplexorSignal.Name = multiplicador.Name = MultiplexorName;
 
                 var signalsInCurMsg = GroupSignals(multiplexedSignals, (uint)maxSize, out size);
+                if (signalsInCurMsg.Count == 0)
+                {
+                    throw new InvalidOperationException("Signal data size exceeds the frame capacity.");
+                }
 
                 var currentMsg = this.CreateCanSendMessage(rate, signalsInCurMsg, multiplexorSignal);
 
