@@ -763,12 +763,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataConversion
         anyConfig = true;
       }
 
-      if (anyConfig)
-      {
-        configNode.AppendChild(configParam);
-      }
+      configNode.AppendChild(configParam);
 
-      if (config.Segmentations.Count >= 0)
+      if (config.Segmentations.Count > 0)
       {
         this.CreateParameter(configParam, AttrUseSegmentation, "true");
       }
