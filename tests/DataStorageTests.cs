@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Net;
 using System.Text;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.DataLogger;
@@ -195,12 +196,12 @@ namespace Tests
             using (var server = FtpServer())
             {
                 // the temporary name is gone after the rename
-                Assert.Null(server.Open(new Uri(server.Location, name + "~"), FileAccess.Read));
+                Assert.Throws<WebException>(() => server.Open(new Uri(server.Location, name + "~"), FileAccess.Read));
             }
         }
 
         [ServerFact(Ftp)]
-        public void FtpServerRefusingTheLoginGivesNoStream()
+        public void FtpServerRefusingTheLoginThrows()
         {
             using (var server = FtpServer())
             using (var stream = server.Open(new Uri(server.Location, "accepted.txt"), FileAccess.Write))
@@ -211,7 +212,7 @@ namespace Tests
 
             using (var server = FtpServer("not-the-password"))
             {
-                Assert.Null(server.Open(new Uri(server.Location, "refused.txt"), FileAccess.Write));
+                Assert.Throws<WebException>(() => server.Open(new Uri(server.Location, "refused.txt"), FileAccess.Write));
             }
         }
     }

@@ -123,6 +123,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage
             }
             catch (WebException)
             {
+                throw;
             }
 
             return str;
