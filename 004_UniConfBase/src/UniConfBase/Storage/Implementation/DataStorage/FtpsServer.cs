@@ -139,6 +139,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataStorage
             }
             catch (WebException)
             {
+                throw;
             }
 
             return str;
