@@ -72,7 +72,9 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig.Diagnose
             // the new items
             var sid = 0;
             oprd.Clear();
+            itrd.Clear();
             dsrd.Clear();
+            periodicGrpDict.Clear();
             obd2DiagClient = null;
 
             // find the obd2 client
