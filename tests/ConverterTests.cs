@@ -135,6 +135,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ServiceAccessorHandsFirmwareToTheConverterAndKeepsTheFile()
+        {
+            Directory.CreateDirectory(this.folder);
+            var firmware = Path.Combine(this.folder, "firmware.bin");
+            File.WriteAllBytes(firmware, new byte[] { 1, 2, 3 });
+            using (var service = new ServiceAccessor(this.Service()))
+            {
+                Assert.True(service.WriteFirmware(TwoLoggers(), new Uri(firmware)));
+            }
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(firmware));
+            var job = File.ReadAllLines(Path.Combine(this.folder, DnvService.JobList)).Single().Split('\t');
+            Assert.Equal(new[] { "Firmware", "4711,815", "waiting" }, job.Skip(1));
+        }
+
+        [Fact]
         public void ServiceAccessorWritesMeasurementAndTransportToACardOrHandsThemToTheConverter()
         {
             Directory.CreateDirectory(this.folder);

@@ -398,7 +398,10 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
                 {
                     fileStream.Close();
                     fileStream.Dispose();
-                    File.Delete(path);
+                    if (type != ConfigurationType.Firmware)
+                    {
+                        File.Delete(path);
+                    }
                 }
             }
 
