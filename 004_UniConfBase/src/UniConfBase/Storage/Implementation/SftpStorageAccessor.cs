@@ -51,7 +51,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
         /// Determines whether a storage can be accessed locally.
         /// </summary>
         /// <value><code>true</code> if storage can be accessed locally, otherwise <code>false</code>.</value>
-        public override bool IsLocal => true;
+        public override bool IsLocal => false;
 
         /// <summary>Writes data provided by a stream to a given path.</summary>
         /// <param name="stream">Stream which provides the data to write.</param>
@@ -179,7 +179,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation
 
             foreach (var fileInfo in files)
             {
-                if (fileInfo.IsDirectory)
+                if (fileInfo.IsDirectory && fileInfo.Name != "." && fileInfo.Name != "..")
                 {
                     folders.Add(fileInfo.Name);
                 }
