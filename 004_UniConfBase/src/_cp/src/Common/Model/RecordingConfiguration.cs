@@ -1470,7 +1470,7 @@ public sealed class RecordingConfiguration
 		{
 			if (device is ProtocolDevice)
 			{
-				foreach (CcpDaqList daqList in ((ProtocolDevice)device).Daq.DaqLists)
+				foreach (DaqList daqList in ((ProtocolDevice)device).Daq.DaqLists)
 				{
 					if (daqList.ActiveRaster == raster)
 					{
@@ -1876,7 +1876,10 @@ public sealed class RecordingConfiguration
 			else if (abstractChannel.Signal is IndexedMeasurement indexedMeasurement && indexedMeasurement.Signal == oldSignal)
 			{
 				indexedMeasurement.Signal = newSignal as Measurement;
-				protChannels.Add(abstractChannel as IProtocolChannel);
+				if (abstractChannel is IProtocolChannel protocolChannel)
+				{
+					protChannels.Add(protocolChannel);
+				}
 			}
 		}
 	}
