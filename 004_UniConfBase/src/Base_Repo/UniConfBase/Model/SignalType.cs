@@ -118,8 +118,8 @@ namespace DE.Velmerix.UniConf.Base.Model
 				case SignalBaseType.Float:
 				case SignalBaseType.Double:
 					baseType = Basics.BaseType.Decimal;
-					vMin = this.baseType == SignalBaseType.Float ? (double)BitConverter.ToSingle(minBackup, 0) : BitConverter.ToDouble(minBackup, 0);
-					vMax = this.baseType == SignalBaseType.Float ? (double)BitConverter.ToSingle(maxBackup, 0) : BitConverter.ToDouble(maxBackup, 0);
+					vMin = this.baseType == SignalBaseType.Float ? BitConverter.ToSingle(minBackup, 0) : BitConverter.ToDouble(minBackup, 0);
+					vMax = this.baseType == SignalBaseType.Float ? BitConverter.ToSingle(maxBackup, 0) : BitConverter.ToDouble(maxBackup, 0);
 					break;
 				case SignalBaseType.Unsigned:
 					baseType = Basics.BaseType.Unsigned;
