@@ -749,18 +749,15 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.DataConversion
       root.AppendChild(configNode);
 
       XmlNode configParam = this.Xml.CreateElement(ResConversion.XmlParameters);
-      bool anyConfig = false;
 
       if (config.Measurement)
       {
         this.CreateParameter(configParam, AttrConfigType, Mcfg);
-        anyConfig = true;
       }
 
       if (config.Transport)
       {
         this.CreateParameter(configParam, AttrConfigType, Tcfg);
-        anyConfig = true;
       }
 
       configNode.AppendChild(configParam);
