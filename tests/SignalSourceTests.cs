@@ -129,6 +129,18 @@ namespace Tests
             Assert.Equal(0.125, Factors(Signal<CanSignal>(source.Devices[0], "EngineSpeed")).Factor);
         }
 
+        // A database of type "J1939PGN" names the PGN as message id; priority, data page and source are attributes.
+        [Fact]
+        public void Load_J1939DbcWithPgnAttributes_PutsTheDataPageIntoTheIdentifier()
+        {
+            var source = Open(typeof(DbcStorage), Data("j1939_pgn.dbc"));
+
+            Assert.True(source.Load());
+
+            var groups = source.Devices[0].Series.OfType<ParameterGroup>().OrderBy(m => m.MessageId);
+            Assert.Equal(new[] { 0x98F00400u, 0x99FEEE00u }, groups.Select(g => g.MessageId));
+        }
+
         // Signal sources refuse files of another kind (and a DBC with a syntax error).
         [Theory]
         [InlineData(typeof(DbcStorage), "no_database.txt")]
