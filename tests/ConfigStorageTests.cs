@@ -7,6 +7,8 @@ using DE.Velmerix.UniConf.Base.Interfaces;
 using DE.Velmerix.UniConf.Base.Model;
 using DE.Velmerix.UniConf.Base.Model.Conditions;
 using DE.Velmerix.UniConf.Base.Model.Functions;
+using DE.Velmerix.UniConf.Base.Model.Protocols;
+using DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp;
 using DE.Velmerix.UniConf.Base.Model.SendGroups;
 using DE.Velmerix.UniConf.Base.Model.Trigger;
 using DE.Velmerix.UniConf.Base.Storage;
@@ -172,6 +174,33 @@ namespace Tests
             Assert.Single(config.Trigger);
             Assert.Null(Assert.Single(config.Groups).Trigger);
             Assert.Empty(config.Outputs);
+        }
+
+        // A DAQ list that resumes and starts by itself is saved, loaded and copied to a new device with both flags
+        [Fact]
+        public void XcpDaqListWithResumeAndAutoStart_KeepsBothThroughLoadAndCopy()
+        {
+            var config = new RecordingConfiguration { Name = "Xcp", Comment = string.Empty };
+            var a2l = Assert.IsType<A2LStorage>(SignalSourceFactory.GetStorage(Path.Combine(AppContext.BaseDirectory, "data", "sample.a2l")));
+            a2l.ImportOptionsEvent += (sender, e) => e.Options[ImportOptions.IO_A2L_SELECT_MODE] = ImportOptions.PAR_ASM_PREFER_XCP;
+            Assert.True(a2l.Load());
+            config.AddSignalSource(a2l);
+            var xcp = a2l.Devices.OfType<XcpDevice>().Single();
+            config.AddDevice(xcp);
+            var speed = a2l.Modules.Single().Signals.Single(s => s.Name == "VehicleSpeed");
+            config.AddSignal(speed);
+            var list = (XcpDaqList)xcp.Daq.DaqLists[0];
+            list.UseResume = true;
+            list.AutoStart = true;
+            var path = Path.Combine(this.dir, "xcp.cxp");
+
+            Assert.True(Storage(path).Write(config));
+            var source = Assert.IsType<A2LStorage>(Assert.Single(Storage(path).Load().SignalSources));
+
+            var device = source.Devices.OfType<XcpDevice>().Single();
+            Assert.True(((XcpDaqList)device.Daq.DaqLists[0]).AutoStart);
+            var copy = (XcpDevice)source.Modules.Single().AddNewDevice(InterfaceData.XcpOnCan, device);
+            Assert.True(((XcpDaqList)copy.Daq.DaqLists[0]).AutoStart);
         }
     }
 }

@@ -673,6 +673,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
             }
 
             list.AlternatingTransfer = GetBooleanAttribute(node, "alternating");
+            list.UseResume = GetBooleanAttribute(node, "resume");
             list.AutoStart = GetBooleanAttribute(node, "autoStart");
             list.DisableIdentification = GetBooleanAttribute(node, "pidOff");
             list.FixedEvent = GetBooleanAttribute(node, "fixedEvent");
@@ -691,7 +692,6 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.ProjectStorage
             list.StimulationMode = GetBooleanAttribute(node, "stimulation");
             list.Timestamp = GetBooleanAttribute(node, "timestamp");
             list.UserDefined = GetBooleanAttribute(node, "user");
-            list.UseResume = GetBooleanAttribute(node, "resume");
             list.PackedModeSupported = GetBooleanAttribute(node, "pmode");
         }
 

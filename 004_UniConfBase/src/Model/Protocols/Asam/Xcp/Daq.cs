@@ -282,6 +282,7 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp
                               XcpDaqList target)
     {
       DaqList.Copy(source, target);
+      target.UseResume = source.UseResume;
       target.AutoStart = source.AutoStart;
       target.DisableIdentification = source.DisableIdentification;
       target.FixedEvent = source.FixedEvent;
@@ -290,7 +291,6 @@ namespace DE.Velmerix.UniConf.Base.Model.Protocols.Asam.Xcp
       target.Priority = source.Priority;
       target.StimulationMode = source.StimulationMode;
       target.Timestamp = source.Timestamp;
-      target.UseResume = source.UseResume;
       target.UserDefined = source.UserDefined;
       target.PackedModeSupported = source.PackedModeSupported;
       if (source.Transport != null)
