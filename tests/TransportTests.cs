@@ -213,6 +213,25 @@ namespace Tests
         }
 
         [Fact]
+        public void AnMqttBrokerWithCertificatesIsCheckedByTheLogger()
+        {
+            var config = new TransportConfiguration { Name = "mqtt", Comment = string.Empty, Uuid = Guid.NewGuid(), FileSize = 1024 };
+            config.Target = Ftp("ftp://logger:ftp-secret@ftp.example.org/upload", "192.0.2.7");
+            config.HardwareInterface = new Wlan { Ssid = "fleet-wlan", WlanSecurity = eWlanSecurity.WPA2_PSK, Key = "psk-secret" };
+            config.MqttBrokerInfo = new MqttBroker { Host = "broker.example.org", Port = 8883, CredType = eCredTypes.CERTIFICATE };
+            var logger = Attach(new UC3L1271101(), config);
+
+            LoggerConfigCreatorFactory<ITransportCreator>.Get(logger).WriteConfiguration(this.card);
+
+            // the logger checks the broker's certificate and name with its device certificates
+            MqttServerType mqtt = ReadXml(Assert.IsType<ITCfgGenericConfiguration>(this.Read("V0000", "TransportConfigEx"))).Mqtt;
+            Assert.Equal("broker.example.org", mqtt.host);
+            Assert.True(mqtt.Certs.deviceCert);
+            Assert.True(mqtt.Certs.checkCA);
+            Assert.True(mqtt.Certs.checkURI);
+        }
+
+        [Fact]
         public void AUniCan2LoggerWithAModemGetsTheBinaryConfiguration()
         {
             var config = new TransportConfiguration { Name = "gprs", Comment = "GPRS upload", Uuid = Guid.NewGuid(), FileSize = 1024 };

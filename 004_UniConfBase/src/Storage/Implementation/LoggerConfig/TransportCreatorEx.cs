@@ -394,7 +394,7 @@ namespace DE.Velmerix.UniConf.Base.Storage.Implementation.LoggerConfig
                 {
                     transportCfg.Mqtt.Certs = new MqttCertsType
                     {
-                        deviceCert = true, checkCert = true, checkCA = false, checkURI = false
+                        deviceCert = true, checkCert = true, checkCA = true, checkURI = true
                     };
                 }
             }
