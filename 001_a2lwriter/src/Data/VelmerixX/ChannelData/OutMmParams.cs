@@ -27,7 +27,7 @@ namespace DE.Velmerix.Parser.A2L.Data.VelmerixX.ChannelData
         private const int PosSignalValue2 = 15;
         private const int PosOutValue2 = 16;
 
-        private OutMmParams()
+        internal OutMmParams()
         {
         }
 
